@@ -461,14 +461,14 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                 {
                     var s = inner.Value.Trim();
                     // Out-of-range numbers are ignored and the previous value is kept.
-                    if (Int32.TryParse(s, out int result) && result >= (int)VoiceAlertType.None && result <= (int)VoiceAlertType.Verbose)
+                    if (Int32.TryParse(s, out int result) && result >= (int)VoiceAlertType.None && result <= (int)VoiceAlertType.AllLimitLast)
                         _VoiceAlert = (VoiceAlertType)result;
                 }
                 inner = l.FirstOrDefault(x => String.Compare(x.Name.LocalName, "Priority") == 0);
                 if (inner != null)
                 {
                     var s = inner.Value.Trim();
-                    if (Int32.TryParse(s, out int result) && result >= (int)AlertPriority.NotSet && result <= (int)AlertPriority.High)
+                    if (Int32.TryParse(s, out int result) && result >= (int)AlertPriority.None && result <= (int)AlertPriority.High)
                         _Priority = (AlertPriority)result;
                 }
                 inner = l.FirstOrDefault(x => String.Compare(x.Name.LocalName, "FirstWarningSound") == 0);

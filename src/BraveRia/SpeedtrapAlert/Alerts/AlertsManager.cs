@@ -877,7 +877,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                             a.SetFriendlyDistanceValues();
 
                             // update distances
-                            if (a.Units == UnitsType.Imperial && a.VariableDistanceWarning == true)
+                            if (a.Units != UnitsType.Metric && a.VariableDistanceWarning == true)
                             {
                                 // The 1-unit tolerance absorbs rounding from unit conversion.
                                 // Example: 799.6 counts as 800 and becomes 825.
@@ -1091,7 +1091,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                             }
                         }
                         else
-                            speedtrap.Violations = (uint)ViolationType.SpeedingTreshold;
+                            speedtrap.Violations = (uint)ViolationType.Speed;
                     }
                     else
                     {
@@ -1120,7 +1120,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                 {
                     speedtrap.SpeedtrapType = 100400;
                     speedtrap.Alert = alert;
-                    speedtrap.Violations = (uint)ViolationType.SpeedingTreshold;
+                    speedtrap.Violations = (uint)ViolationType.Speed;
                     assigned = true;
                 }
             }
@@ -1247,7 +1247,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             if (speedtrap == null)
                 return false;
             return (speedtrap.Violations == 0 ||
-                   ((speedtrap.Violations & (uint)ViolationType.SpeedingTreshold) != 0));
+                   ((speedtrap.Violations & (uint)ViolationType.Speed) != 0));
         }
 
         #endregion

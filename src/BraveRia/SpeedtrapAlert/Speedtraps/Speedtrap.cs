@@ -498,7 +498,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
             get
             {
                 // Type -2 and any non-Ok status are never active, regardless of schedule.
-                if (SpeedtrapType == -2 || (Status != SpeedtrapStatus.Ok)) return false;
+                if (SpeedtrapType == -2 || (Status != SpeedtrapStatus.Enabled)) return false;
                 if (BikeMode && !ForBikes) return false;
                 // Realtime reports need at least 0.5 reliability to alert.
                 if ((IsRealtime) && (Reliability < 0.5)) return false;
@@ -1112,7 +1112,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
             // alert units. An unknown limit or a negative margin removes the speed test, e.g.
             // limit 60 with margin 10 requires 50 converted to metric.
             return ((Alert == null) || 
-                (((Alert.VoiceAlert != VoiceAlert.Off) || (Alert.FirstWarningSound != "_")) &&
+                (((Alert.VoiceAlert != VoiceAlertType.None) || (Alert.FirstWarningSound != "_")) &&
                 ((sl <= 0.0) || (Alert.FirstWarningRelativeSpeed < 0.0) ||
                  (speed >= Alert.ToMetricSpeed(sl - Alert.FirstWarningRelativeSpeed, Alert.Units)))));
         }

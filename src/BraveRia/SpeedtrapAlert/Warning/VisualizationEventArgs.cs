@@ -149,7 +149,7 @@ namespace BraveRia.SpeedtrapAlert.Warning
 			{
 				if (Section != null)
 				{
-					if (OverspeedAlert != AlertLevel.Quiet || AverageSpeedAlert != AlertLevel.Quiet)
+					if (OverspeedAlert != AlertLevel.Zero || AverageSpeedAlert != AlertLevel.Zero)
 						res += (int)OverspeedAlert + (int)AverageSpeedAlert;
 					else
 						res -= (float)(now.Subtract (Section.TimeStart).TotalSeconds / 100000000.0);
