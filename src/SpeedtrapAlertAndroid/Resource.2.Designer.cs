@@ -286,7 +286,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int alert_voice_none=2131296666;
 			
 			// aapt resource value: 0x7f090176
-			public const int alerts_megacity=2131296630;
+			public const int MEGACITYMODE_DLG_TITLE=2131296630;
 			
 			// aapt resource value: 0x7f090178
 			public const int alerts_megacity_description=2131296632;
@@ -295,10 +295,10 @@ namespace SpeedtrapAlertAndroid {
 			public const int alerts_megacity_label=2131296631;
 			
 			// aapt resource value: 0x7f090179
-			public const int alerts_reset_list=2131296633;
+			public const int alert_confirm_reset_dialog_title=2131296633;
 			
 			// aapt resource value: 0x7f090173
-			public const int alerts_schedule=2131296627;
+			public const int TFP_DLG_TITLE=2131296627;
 			
 			// aapt resource value: 0x7f090175
 			public const int alerts_schedule_description=2131296629;
@@ -309,11 +309,17 @@ namespace SpeedtrapAlertAndroid {
 			// aapt resource value: 0x7f090172
 			public const int alerts_title=2131296626;
 			
+			// aapt resource value: 0x7f09020a
+			public const int alertservice_notification_title=2131296778;
+			
 			// aapt resource value: 0x7f09003a
 			public const int app_name=2131296314;
 			
 			// aapt resource value: 0x7f09003b
 			public const int app_name_moto=2131296315;
+			
+			// aapt resource value: 0x7f090209
+			public const int app_ok=2131296777;
 			
 			// aapt resource value: 0x7f090031
 			public const int appbar_scrolling_view_behavior=2131296305;
@@ -643,7 +649,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int label_any=2131296477;
 			
 			// aapt resource value: 0x7f0900d8
-			public const int label_attention=2131296472;
+			public const int app_alert_dangerous_params_title=2131296472;
 			
 			// aapt resource value: 0x7f0900d1
 			public const int label_average=2131296465;
@@ -652,7 +658,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int label_avg=2131296464;
 			
 			// aapt resource value: 0x7f0900d5
-			public const int label_cancel=2131296469;
+			public const int DIALOG_BTN_CANCEL=2131296469;
 			
 			// aapt resource value: 0x7f0900d6
 			public const int label_close=2131296470;
@@ -697,13 +703,13 @@ namespace SpeedtrapAlertAndroid {
 			public const int label_next=2131296494;
 			
 			// aapt resource value: 0x7f0900d3
-			public const int label_no=2131296467;
+			public const int app_button_label_no=2131296467;
 			
 			// aapt resource value: 0x7f0900dc
 			public const int label_none=2131296476;
 			
 			// aapt resource value: 0x7f0900d4
-			public const int label_ok=2131296468;
+			public const int DIALOG_BTN_OK=2131296468;
 			
 			// aapt resource value: 0x7f0900d9
 			public const int label_open=2131296473;
@@ -727,7 +733,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int label_weekly=2131296488;
 			
 			// aapt resource value: 0x7f0900d2
-			public const int label_yes=2131296466;
+			public const int app_button_label_yes=2131296466;
 			
 			// aapt resource value: 0x7f090057
 			public const int mainmenu_quick_test=2131296343;
@@ -763,7 +769,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int msg_alert_exists=2131296515;
 			
 			// aapt resource value: 0x7f090106
-			public const int msg_alerts_reset=2131296518;
+			public const int alert_confirm_reset_dialog_message=2131296518;
 			
 			// aapt resource value: 0x7f090109
 			public const int msg_avgspeed_control=2131296521;
@@ -787,7 +793,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int msg_confirm_title=2131296501;
 			
 			// aapt resource value: 0x7f090108
-			public const int msg_dangerous_params=2131296520;
+			public const int app_alert_dangerous_params_message=2131296520;
 			
 			// aapt resource value: 0x7f090100
 			public const int msg_db_exists=2131296512;
@@ -829,7 +835,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int msg_no_disk_permission=2131296523;
 			
 			// aapt resource value: 0x7f09010d
-			public const int msg_no_permissions=2131296525;
+			public const int MSG_ObtainPermissionsWarning=2131296525;
 			
 			// aapt resource value: 0x7f09010c
 			public const int msg_no_popup_permission=2131296524;
@@ -874,7 +880,7 @@ namespace SpeedtrapAlertAndroid {
 			public const int msg_sl_learnmore=2131296541;
 			
 			// aapt resource value: 0x7f090114
-			public const int msg_trial_expire=2131296532;
+			public const int MSG_LoadTrapsWarning=2131296532;
 			
 			// aapt resource value: 0x7f09004d
 			public const int nav_about=2131296333;
@@ -955,10 +961,10 @@ namespace SpeedtrapAlertAndroid {
 			public const int notify_rn_unzip=2131296359;
 			
 			// aapt resource value: 0x7f09005f
-			public const int notify_stop=2131296351;
+			public const int alertservice_notification_buttontext=2131296351;
 			
 			// aapt resource value: 0x7f090061
-			public const int notify_text=2131296353;
+			public const int alertservice_notification_contenttext=2131296353;
 			
 			// aapt resource value: 0x7f090034
 			public const int password_toggle_content_description=2131296308;

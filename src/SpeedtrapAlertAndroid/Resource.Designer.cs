@@ -3,6 +3,36 @@
 namespace SpeedtrapAlertAndroid {
 	public partial class Resource {
 		
+		public class Attr {
+			
+			public const int distanceTextColor = 2130771970;
+			
+			public const int distanceTextSize = 2130771969;
+			
+			public const int secondaryTextSize = 2130771968;
+			
+			static Attr() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Attr() {
+			}
+		}
+		
+		public class Drawable {
+			
+			public const int ic_car_info = 2130837504;
+			
+			public const int secondarybutton_mini = 2130837505;
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
 		public class Id {
 			
 			public const int ALT = 2131492925;
@@ -16,6 +46,8 @@ namespace SpeedtrapAlertAndroid {
 			public const int SHIFT = 2131492929;
 			
 			public const int SYM = 2131492930;
+			
+			public const int TextwidgetDesc = 2131493394;
 			
 			public const int about_copyright = 2131493018;
 			
@@ -43,13 +75,13 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int action_alert_save_apply = 2131493358;
 			
-			public const int action_alerts_add = 2131493360;
+			public const int aletslist_add = 2131493360;
 			
-			public const int action_alerts_megacity = 2131493361;
+			public const int aletslist_megacity_options = 2131493361;
 			
-			public const int action_alerts_reset_list = 2131493363;
+			public const int aletslist_reset = 2131493363;
 			
-			public const int action_alerts_schedule = 2131493362;
+			public const int aletslist_schedules_options = 2131493362;
 			
 			public const int action_bar = 2131492998;
 			
@@ -199,11 +231,11 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int alert_voice = 2131493041;
 			
-			public const int alertlist_recycler = 2131493062;
+			public const int aledroid_alertslist_list = 2131493062;
 			
-			public const int alerts_megacity_chkbox = 2131493063;
+			public const int MC_UseMegacityMode = 2131493063;
 			
-			public const int alerts_schedule_chkbox = 2131493064;
+			public const int SC_UseScheduleMode = 2131493064;
 			
 			public const int all = 2131492956;
 			
@@ -331,7 +363,7 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int collapseActionView = 2131492932;
 			
-			public const int color_circle = 2131493107;
+			public const int ColorItemButton = 2131493107;
 			
 			public const int color_picker_recycler = 2131493106;
 			
@@ -683,15 +715,15 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int poi_direction = 2131493269;
 			
-			public const int poi_icon = 2131493169;
+			public const int IconItemImage = 2131493169;
 			
-			public const int poi_icon_frame = 2131493168;
+			public const int IconItemFrame = 2131493168;
 			
 			public const int poi_items_recycler = 2131493267;
 			
 			public const int poi_name = 2131493268;
 			
-			public const int poi_pictogram = 2131493266;
+			public const int item_icon = 2131493266;
 			
 			public const int poi_send = 2131493274;
 			
@@ -1045,7 +1077,7 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int widgetBackground = 2131493350;
 			
-			public const int widgetIcon = 2131493351;
+			public const int ImagewidgetActive = 2131493351;
 			
 			public const int widget_frame = 2131493060;
 			
@@ -1169,11 +1201,11 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int alert_list_item = 2130903069;
 			
-			public const int alerts = 2130903070;
+			public const int alertslist = 2130903070;
 			
-			public const int alerts_megacity = 2130903071;
+			public const int dialog_megacity_option = 2130903071;
 			
-			public const int alerts_schedules = 2130903072;
+			public const int dialog_schedule_option = 2130903072;
 			
 			public const int avgspeed_control = 2130903073;
 			
@@ -1187,13 +1219,13 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int color_picker = 2130903078;
 			
-			public const int color_picker_item = 2130903079;
+			public const int item_color = 2130903079;
 			
 			public const int databases = 2130903080;
 			
 			public const int db_file = 2130903081;
 			
-			public const int db_list_item = 2130903082;
+			public const int radar_source_content = 2130903082;
 			
 			public const int db_online = 2130903083;
 			
@@ -1247,7 +1279,7 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int icon_picker = 2130903108;
 			
-			public const int icon_picker_item = 2130903109;
+			public const int item_icon = 2130903109;
 			
 			public const int main = 2130903110;
 			
@@ -1325,7 +1357,7 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int purchase = 2130903147;
 			
-			public const int report_poi_item = 2130903148;
+			public const int poi_to_report_item = 2130903148;
 			
 			public const int report_window = 2130903149;
 			
@@ -1393,7 +1425,7 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int warning_with_text = 2130903181;
 			
-			public const int widget = 2130903182;
+			public const int appwidget = 2130903182;
 			
 			public const int zip_list_picker_item = 2130903183;
 			
@@ -1413,7 +1445,7 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int alert_new = 2131755009;
 			
-			public const int alerts = 2131755010;
+			public const int alerts_list = 2131755010;
 			
 			public const int db = 2131755011;
 			
@@ -1440,6 +1472,49 @@ namespace SpeedtrapAlertAndroid {
 			}
 			
 			private Menu() {
+			}
+		}
+		
+		public class Mipmap {
+			
+			public const int ic_stat_car_info = 2130968576;
+			
+			static Mipmap() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Mipmap() {
+			}
+		}
+		
+		public class Styleable {
+			
+			public static int[] DoubleTextView = new int[] {
+					2130771968};
+			
+			public static int[] IconDistanceLabel = new int[] {
+					2130771969,
+					2130771970};
+			
+			static Styleable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Styleable() {
+			}
+		}
+		
+		public class Xml {
+			
+			public const int appwidgetprovider = 2131034112;
+			
+			public const int preferences = 2131034113;
+			
+			static Xml() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml() {
 			}
 		}
 	}
