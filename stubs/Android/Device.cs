@@ -221,6 +221,8 @@ namespace Android.StandIn
 		}
 
 		public static ViewGroup ContentOf(Activity activity) => activity.Content;
+		/// <summary>A view's id name, or the key of a preference row.</summary>
+		public static string NameOf(View view) => ResourceName(view.Id, "Id") ?? view.Key;
 		public static IMenu MenuOf(Activity activity) => activity.OptionsMenu;
 		public static IReadOnlyList<RecyclerView.ViewHolder> Rows(RecyclerView list) { list.LayoutRows(); return list.Holders.ToList(); }
 

@@ -81,10 +81,11 @@ namespace Android.Speech.Tts
 			lock (_Lock) _Earcons.TryGetValue(text, out sound);
 			return Enqueue(queueMode, utteranceId, () =>
 			{
+				var usage = AudioAttributes != null ? $", {AudioAttributes.Usage}" : "";
 				if (sound != null)
-					Device.Record("played", $"{sound} ({AudioAttributes?.Usage})");
+					Device.Record("played", $"{sound} (speech{usage})");
 				else
-					Device.Record("spoken", $"{text} ({Voice?.Name}, {AudioAttributes?.Usage})");
+					Device.Record("spoken", $"{text} ({Voice?.Name}{usage})");
 			});
 		}
 
