@@ -146,7 +146,7 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
                 Client = null,
                 ErrorMessage = readText == null ? errMsg : null,
                 Result = readText,
-                CompleteStatus = readText == null ? CommunicationStatus.Failed : CommunicationStatus.Succeedeed
+                CompleteStatus = readText == null ? CommunicationStatus.Failed : CommunicationStatus.Success
             });
         }
 

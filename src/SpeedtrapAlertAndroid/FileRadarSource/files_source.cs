@@ -325,14 +325,14 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
             }
 
             // A null result, whether from an exception or a rejected OV2, is reported as
-            // DownloadError. The error message is set only in that case.
+            // Failed. The error message is set only in that case.
             RaiseDownloadCompletedEvent(new WebClientOperationCompletedEventArgs()
             {
                 Cancelled = false,
                 Client = null,
                 ErrorMessage = txt == null ? error : null,
                 Result = txt,
-                CompleteStatus = txt == null ? CommunicationStatus.DownloadError : CommunicationStatus.Ok
+                CompleteStatus = txt == null ? CommunicationStatus.Failed : CommunicationStatus.Success
             });
         }
     }

@@ -65,6 +65,9 @@ namespace BraveRia.SpeedtrapAlert.RadarSources
             SourceType = RadarSourceType.Personal;
             DBFormat = RadarSourceFormat.Igo8;
             QueryParamsFormat = "?onlymy={0}&identity={1}";
+            Account = Text(xElement, "Account");
+            OnlyMyPoints = Text(xElement, "OnlyMyPoints") != bool.FalseString;
+            Regions = Text(xElement, "Regions");
         }
 
         protected override string BuildCompleteUrl()
@@ -114,7 +117,7 @@ namespace BraveRia.SpeedtrapAlert.RadarSources
             RaiseDownloadCompletedEvent(opResult);
         }
 
-        public string ToXml()
+        public override string ToXml()
         {
             string typeName = GetType().Name;
             // Strips a generic arity suffix such as "`1" so the element name stays valid XML.
