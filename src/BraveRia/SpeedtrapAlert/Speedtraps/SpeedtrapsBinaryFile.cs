@@ -26,6 +26,9 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
 			foreach (Speedtrap sp in speedtraps)
 			{
 				SpeedtrapExtra x = sp.ExtraInfo;
+				sp.ExtraInfo = null;	// the limit itself, not the one a schedule puts in force now
+				double speedLimit = sp.SpeedLimit;
+				sp.ExtraInfo = x;
 				byte[] description = Encoding.UTF8.GetBytes(sp.Description ?? "");
 				byte[] zone = FromCoordinates(sp.Zone);
 				byte[] model = Encoding.Unicode.GetBytes(x?.DeviceModel ?? "");
@@ -42,7 +45,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
 					SpeedtrapType = sp.SpeedtrapType,
 					Dir = sp.Dir,
 					DirType = sp.DirType,
-					Speedlimit = sp.SpeedLimit,
+					Speedlimit = speedLimit,
 					SpeakDescription = sp.SpeakDescription,
 					Own = sp.Own ? 1 : 0,
 					Private = sp.Private ? 1 : 0,
