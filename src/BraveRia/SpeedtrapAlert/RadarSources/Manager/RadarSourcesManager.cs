@@ -22,8 +22,8 @@ namespace BraveRia.SpeedtrapAlert.RadarSources.Manager
 	public class RadarSourcesManager : ModelDataContext, IModelDataContext
 	{
 		public const string RADAR_SOURCES_FILENAME = "radar-sources.xml";
-		public const string PERSONAL_PATH = "radars/personal";
-		public const string REALTIME_PATH = "radars/realtime";
+		public const string PERSONAL_PATH = "user";
+		public const string REALTIME_PATH = "realtime";
 
 		protected object _LockObject = new object();
 		protected bool _PendingChanges;
