@@ -4,7 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using BraveRia.SpeedtrapAlert;
+using BraveRia.SpeedtrapAlert.Alerts;
 using BraveRia.SpeedtrapAlert.Communication;
+using BraveRia.SpeedtrapAlert.Detection;
+using BraveRia.SpeedtrapAlert.POI;
 using BraveRia.SpeedtrapAlert.RadarSources;
 using BraveRia.SpeedtrapAlert.RadarSources.Manager;
 using BraveRia.SpeedtrapAlert.Speedtraps;
@@ -145,6 +148,33 @@ namespace SpeedtrapAlert.Tests
 			Assert.False(handedOn[1].Online);
 			Assert.Equal(online.LoadedSpeedtraps.Select(sp => (sp.Lat, sp.Lon, sp.SpeedtrapType, sp.SpeedLimit)), stored.Select(sp => (sp.Lat, sp.Lon, sp.SpeedtrapType, sp.SpeedLimit)));
 			Assert.All(stored, sp => Assert.Same(source, sp.Source));
+		}
+
+		[Fact]
+		public void TwoSourcesWithTheSameCamera20mApart_UnderDatabasePriority_GiveOneDisabledByDatabase()
+		{
+			var manager = new RadarSourcesManager("http://127.0.0.1:8085/");
+			var detection = new DetectionSystem() { UseDatabasePriority = true, AlertsManager = new AlertsManager() { Alerts = new List<Alert>() { new Alert(1, "Camera", UnitsType.Metric) }, POITypes = new Dictionary<int, POIType>() } };
+			var changed = new CountdownEvent(2);
+			detection.SpeedtrapsChanged += (s, e) => changed.Signal();
+			manager.RadarsDataReady += detection.OnRadarsDataReady;
+			var comm = new CommunicationSystem();
+			var sources = new[] { 55.75, 55.75018 }.Select(lat =>
+			{
+				string db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+				File.WriteAllText(db, $"X,Y,TYPE,SPEED,DIRTYPE,DIRECTION\n37.6,{lat},1,60,0,0\n");
+				var source = new RadarSource() { Url = new Uri(db).AbsoluteUri, SourceType = RadarSourceType.Online };
+				manager.AddSource(source);
+				return source;
+			}).ToArray();
+
+			foreach (var source in sources)
+				comm.AddClient(source);
+			Assert.True(changed.Wait(10000));
+
+			var disabled = Assert.Single(detection.Speedtraps, sp => sp.Status == SpeedtrapStatus.DisabledByDatabase);
+			Assert.Same(sources[1], disabled.Source);
+			Assert.Equal((1, 0), (sources[0].ActiveSpeedtraps, sources[1].ActiveSpeedtraps));
 		}
 
 		class Client : ICommunicationClient
