@@ -67,7 +67,21 @@ namespace Java.Util
 
 	public interface IIterator : IJavaObject { bool HasNext { get; } Java.Lang.Object Next(); }
 
-	public class ArrayList : Java.Lang.Object { }
+	public class ArrayList : Java.Lang.Object, Java.Lang.IIterable
+	{
+		readonly System.Collections.Generic.List<Java.Lang.Object> _Items = new System.Collections.Generic.List<Java.Lang.Object>();
+		public bool Add(Java.Lang.Object item) { _Items.Add(item); return true; }
+		public IIterator Iterator() => new ListIterator(_Items);
+
+		class ListIterator : Java.Lang.Object, IIterator
+		{
+			readonly System.Collections.Generic.List<Java.Lang.Object> _Items;
+			int _Next;
+			public ListIterator(System.Collections.Generic.List<Java.Lang.Object> items) { _Items = items; }
+			public bool HasNext => _Next < _Items.Count;
+			public Java.Lang.Object Next() => _Items[_Next++];
+		}
+	}
 
 	public class Locale : Java.Lang.Object
 	{

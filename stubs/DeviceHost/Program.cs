@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.Content;
+using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
 using Android.StandIn;
 using Android.Support.V7.Widget;
 using Android.Views;
@@ -83,6 +85,7 @@ static class Program
 				}
 				break;
 			case "wait": Device.Pump(int.Parse(Arg(1))); return;
+			case "tile": WriteTile(int.Parse(Arg(1)), int.Parse(Arg(2)), int.Parse(Arg(3)), Arg(4)); return;
 			case "broadcast": Device.Broadcast(Arg(1), Arg(2)); break;
 			case "notification":
 				var n = Device.Notifications.TryGetValue(int.Parse(Arg(1)), out var shown) ? shown : throw new ArgumentException("No notification " + words[1]);
@@ -98,6 +101,28 @@ static class Program
 	}
 
 	static void Settle() => Device.Pump(SettleMilliseconds);
+
+	/// <summary>
+	/// Shows the tile's middle at its zoom on the top screen's map, as the user would, and writes the tile its
+	/// overlay gets there; where the overlay draws nothing, a blank tile.
+	/// </summary>
+	static void WriteTile(int x, int y, int zoom, string file)
+	{
+		var map = Views(Device.TopActivity == null ? null : Device.ContentOf(Device.TopActivity)).OfType<MapView>().FirstOrDefault()?.Map ?? throw new InvalidOperationException("No map is shown");
+		var overlay = map.TileOverlays.FirstOrDefault() ?? throw new InvalidOperationException("The map has no tile overlay");
+		double n = Math.Pow(2, zoom), lat = Math.Atan(Math.Sinh(Math.PI * (1 - 2 * (y + 0.5) / n))) * 180 / Math.PI;
+		map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new LatLng(lat, (x + 0.5) / n * 360 - 180), zoom, 0, 0)));
+		Settle();
+		var tile = overlay.GetTile(x, y, zoom);
+		if (tile?.Data != null)
+			File.WriteAllBytes(file, tile.Data);
+		else
+			using (var stream = File.Create(file))
+				Android.Graphics.Bitmap.CreateBitmap((int)(256 * Device.Density), (int)(256 * Device.Density), Android.Graphics.Bitmap.Config.Argb8888).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);
+		Console.WriteLine($"  tile {x} {y} {zoom}: " + (tile?.Data != null ? $"{tile.Width}x{tile.Height}" : "nothing drawn") + " written to " + file);
+	}
+
+	static IEnumerable<View> Views(View v) => v == null ? Enumerable.Empty<View>() : new[] { v }.Concat(v is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => Views(g.GetChildAt(i))) : Enumerable.Empty<View>());
 
 	static View View(string name, int row = -1) => Device.FindView(name, row) ?? throw new ArgumentException($"No view {name}{(row >= 0 ? " in row " + row : "")} on the screen");
 
@@ -144,7 +169,7 @@ static class Program
 	{
 		var name = Device.NameOf(v);
 		var text = v is CompoundButton b && b.Text == "" ? null : v is TextView t ? t.Text : v is Toolbar bar ? bar.Title : null;
-		bool show = name != null || !string.IsNullOrEmpty(text);
+		bool show = name != null || !string.IsNullOrEmpty(text) || v is MapView;
 		var indent = new string(' ', depth * 2);
 		if (show)
 			Console.WriteLine(indent + (name ?? "-") + " " + v.GetType().Name
@@ -153,7 +178,8 @@ static class Program
 				+ (v is ProgressBar p ? $" {p.Progress}/{p.Max}" : "")
 				+ (v is ImageView i && i.Bitmap != null ? $" image {i.Bitmap.Width}x{i.Bitmap.Height}" : "")
 				+ (v.Visibility != ViewStates.Visible ? " " + v.Visibility.ToString().ToLower() : "")
-				+ (!v.Enabled ? " disabled" : ""));
+				+ (!v.Enabled ? " disabled" : "")
+				+ (v is MapView map ? " " + map.Map : ""));
 		if (v.Visibility == ViewStates.Gone)
 			return;
 		if (v is RecyclerView list)
