@@ -103,6 +103,8 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int action_create_alert = 2131493392;
 			
+			public const int action_databases = 2131493420;
+			
 			public const int action_divider = 2131493206;
 			
 			public const int action_image = 2131493200;

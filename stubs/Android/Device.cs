@@ -65,6 +65,7 @@ namespace Android.StandIn
 		public static Activity TopActivity => _Stack.LastOrDefault();
 		public static IReadOnlyList<AlertDialog> Dialogs => _Dialogs.ToList();
 		public static AlertDialog TopDialog => _Dialogs.LastOrDefault();
+		public static PopupMenu Popup { get; internal set; }
 		public static IEnumerable<Service> Services { get { lock (_Services) return _Services.Values.Select(r => r.Service).ToList(); } }
 		public static Dictionary<int, Notification> Notifications { get; } = new Dictionary<int, Notification>();
 		public static Dictionary<string, RemoteViews> Widgets { get; } = new Dictionary<string, RemoteViews>();
@@ -122,6 +123,7 @@ namespace Android.StandIn
 			foreach (var r in _Services.Values.ToList())
 				Destroy(r);
 			_Dialogs.Clear();
+			Popup = null;
 			_Bindings.Clear();
 			_DocumentRequest = null;
 			lock (Notifications) Notifications.Clear();
@@ -206,6 +208,11 @@ namespace Android.StandIn
 		/// <summary>The back key: closes the top dialog, else goes to the top activity's views and then to its OnBackPressed.</summary>
 		public static void Back()
 		{
+			if (Popup != null)
+			{
+				Popup.Dismiss();
+				return;
+			}
 			if (TopDialog is AlertDialog dialog)
 			{
 				if (dialog.Cancelable)
@@ -244,9 +251,11 @@ namespace Android.StandIn
 			return lists.Select(r => Rows(r).ElementAtOrDefault(row)?.ItemView.Find(Match)).FirstOrDefault(v => v != null);
 		}
 
-		/// <summary>Selects an item of the top activity's options menu by id name ("home" is the toolbar's up button).</summary>
+		/// <summary>Selects an item of the shown popup menu, else of the top activity's options menu, by id name ("home" is the toolbar's up button).</summary>
 		public static bool SelectMenuItem(string name)
 		{
+			if (Popup != null)
+				return Popup.Menu.FindItem(ResourceId("Id", name)) is IMenuItem popupItem && popupItem.IsVisible && Popup.Select(popupItem);
 			var activity = TopActivity ?? throw new InvalidOperationException("No activity is shown");
 			var item = name == "home" ? new Menu().Add(0, Android.Resource.Id.Home, 0, "home") : activity.OptionsMenu?.FindItem(ResourceId("Id", name));
 			if (item == null || !item.IsVisible || !item.IsEnabled)

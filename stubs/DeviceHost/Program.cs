@@ -118,6 +118,11 @@ static class Program
 
 	static void PrintScreen()
 	{
+		if (Device.Popup is PopupMenu popup)
+		{
+			Console.WriteLine("  popup menu: " + string.Join(", ", Enumerable.Range(0, popup.Menu.Size()).Select(popup.Menu.GetItem).Where(i => i.IsVisible).Select(i => $"{Device.ResourceName(i.ItemId, "Id")} \"{i.Title}\"")));
+			return;
+		}
 		if (Device.TopDialog is Android.Support.V7.App.AlertDialog dialog)
 		{
 			Console.WriteLine($"  dialog \"{dialog.Title}\"" + (dialog.Message != null ? $": {dialog.Message}" : ""));
