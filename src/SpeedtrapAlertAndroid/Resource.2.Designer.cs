@@ -735,6 +735,15 @@ namespace SpeedtrapAlertAndroid {
 			// aapt resource value: 0x7f0900d2
 			public const int app_button_label_yes=2131296466;
 			
+			// aapt resource value: 0x7f09020b
+			public const int main_realtime_fail=2131296779;
+			
+			// aapt resource value: 0x7f09020c
+			public const int main_start_service=2131296780;
+			
+			// aapt resource value: 0x7f09020d
+			public const int main_stop_service=2131296781;
+			
 			// aapt resource value: 0x7f090057
 			public const int mainmenu_quick_test=2131296343;
 			

@@ -1,0 +1,214 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using BraveRia.SpeedtrapAlert;
+using BraveRia.SpeedtrapAlert.Alerts;
+using BraveRia.SpeedtrapAlert.Detection;
+using BraveRia.SpeedtrapAlert.POI;
+using BraveRia.SpeedtrapAlert.RadarSources.Manager;
+using BraveRia.SpeedtrapAlert.RoadNetwork;
+using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
+using BraveRia.SpeedtrapAlert.Speedtraps;
+using SpeedtrapAlertAndroid.Activities;
+using SpeedtrapAlertAndroid.Communication;
+using SpeedtrapAlertAndroid.LocationTrackingSystem;
+using SpeedtrapAlertAndroid.Services;
+using SpeedtrapAlertAndroid.Settings;
+
+namespace SpeedtrapAlertAndroid
+{
+	/// <summary>
+	/// The application: creates, loads and joins the systems the screens and the location service
+	/// use, and starts the location service.
+	/// </summary>
+	[Application]
+	public class App : Application
+	{
+		public static App Current { get; protected set; }
+		public static bool ServiceIsRunning { get; protected set; }
+
+		public event EventHandler LocationServiceStopped;
+
+		public AppSettings Settings { get; protected set; }
+		public RegionSystemBase RegionSystem { get; protected set; }
+		public AlertsManager AlertsManager { get; protected set; }
+		public DetectionSystem DetectionSystem { get; protected set; }
+		public CommunicationSystem CommunicationSystem { get; protected set; }
+		public RadarSourcesManager RadarSourcesManager { get; protected set; }
+		public RoadNetworkManager<RoadNetworkFileBase> RoadNetworkManager { get; protected set; }
+		public TrackingSystem TrackingSystem { get; protected set; }
+
+		protected LocationServiceConnection _ServiceConnection;
+		protected SpeedtrapAlertLocationService _Service;
+
+		public App(IntPtr javaReference, JniHandleOwnership transfer)
+			: base(javaReference, transfer)
+		{
+		}
+
+		public override void OnCreate()
+		{
+			base.OnCreate();
+
+			Current = this;
+
+			Settings = new AppSettings(this);
+
+			// The region and language of the device; the unit labels in the order of
+			// RegionSystemBase.Labels, and the seconds label after them for Alert.
+			var locale = Java.Util.Locale.Default;
+			string[] labels = new int[] {
+				Resource.String.units_distance_metric, Resource.String.units_distance_large_metric, Resource.String.units_speed_metric,
+				Resource.String.units_distance_imperial1, Resource.String.units_distance_large_imperial1, Resource.String.units_speed_imperial,
+				Resource.String.units_distance_imperial2, Resource.String.units_distance_large_imperial2, Resource.String.units_speed_imperial,
+				Resource.String.units_time_s }.Select(Resources.GetString).ToArray();
+			RegionSystem = new RegionSystemBase()
+			{
+				Region = RegionSystemBase.SafeRegionCode(locale.Country),
+				Language = RegionSystemBase.SafeLanguageCode(locale.Language),
+				Labels = string.Join(",", labels)
+			};
+			RegionSystem.Units = Settings.GetUnits(RegionSystem.Region);
+
+			POIType.POITypeNames = POITypeNames.International;
+			POIType.HiddenOnMapLabel = Resources.GetString(Resource.String.poitype_hidden_on_map);
+			Alert.HiddenOnMapLabel = Resources.GetString(Resource.String.alert_hidden_on_map);
+			Alert.DescriptionItems = labels;
+			Speedtrap.UseSchedules = Settings.UseRadarsSchedules;
+
+			// The POI types and alert profiles saved before, or on the first start those of the
+			// region, saved at once.
+			AlertsManager = new AlertsManager() { RegionSystem = RegionSystem };
+			AlertsManager.LoadPOITypes();
+			AlertsManager.LoadAlertsList();
+
+			DetectionSystem = new DetectionSystem() { AlertsManager = AlertsManager };
+
+			CommunicationSystem = new CommunicationSystem();
+
+			RadarSourcesManager = new RadarSourcesManager(Settings.ServerUrl);
+			RadarSourcesManager.RealtimeSource.QueryParams.Region = RegionSystem.Region;
+			RadarSourcesManager.RadarsDataReady += DetectionSystem.OnRadarsDataReady;
+			CommunicationSystem.CommunicationIdle += RadarSourcesManager.OnCommunicationIdle;
+
+			RoadNetworkManager = new RoadNetworkManager<RoadNetworkFileBase>();
+			RoadNetworkManager.DataReady += DetectionSystem.OnRoadNetworkDataReady;
+			CommunicationSystem.CommunicationIdle += RoadNetworkManager.OnCommunicationIdle;
+
+			// Realtime reports are loaded along the way (LoadDynamicDataStatus 1) when the settings
+			// ask for them.
+			TrackingSystem = new TrackingSystem() { CommSystem = CommunicationSystem };
+			if (Settings.UseRealtimeAlerts)
+			{
+				TrackingSystem.RealtimeSource = RadarSourcesManager.RealtimeSource;
+				TrackingSystem.LoadDynamicDataStatus = 1;
+			}
+			RadarSourcesManager.RealtimeSource.CommunicationCompleted += TrackingSystem.OnRealtimeSourceCommunicationCompleted;
+
+			// The active camera databases are read from their binary files; those due for an
+			// update are downloaded instead.
+			DateTime today = DateTime.Now;
+			RadarSourcesManager.LoadSourcesList();
+			var active = RadarSourcesManager.Sources.Where(s => s.Active).ToArray();
+			RadarSourcesManager.LoadFromBinaryFiles(active.Where(s => !s.NeedsUpdate(today)).ToArray());
+			foreach (var source in active.Where(s => s.NeedsUpdate(today)))
+				CommunicationSystem.AddClient(source);
+
+			RoadNetworkManager.LoadRoadNetworksList();
+			RoadNetworkManager.LoadFromBinaryFiles(RoadNetworkManager.Files.Where(f => f.Active));
+		}
+
+		/// <summary>
+		/// Starts the location service in the foreground and binds to it; once bound, its events go
+		/// to the tracking system.
+		/// </summary>
+		public void StartLocationService(LaunchMethod launchMethod)
+		{
+			var intent = new Intent(this, typeof(SpeedtrapAlertLocationService));
+			intent.SetAction(SpeedtrapAlertLocationService.ACTION_STARTFOREGROUND);
+			StartService(intent);
+
+			if (_ServiceConnection == null)
+			{
+				_ServiceConnection = new LocationServiceConnection();
+				_ServiceConnection.ServiceConnected += OnServiceConnected;
+				BindService(new Intent(this, typeof(SpeedtrapAlertLocationService)), _ServiceConnection, Bind.AutoCreate);
+			}
+		}
+
+		/// <summary>
+		/// Stops the location service the way its notification's stop action does.
+		/// </summary>
+		public void StopLocationService()
+		{
+			var intent = new Intent(this, typeof(SpeedtrapAlertLocationService));
+			intent.SetAction(SpeedtrapAlertLocationService.ACTION_STOPFOREGROUND);
+			StartService(intent);
+		}
+
+		protected void OnServiceConnected(object sender, ServiceConnectedEventArgs e)
+		{
+			var service = (e.Binder as LocationServiceBinder).Service;
+
+			_Service = service;
+			service.MainActivityType = typeof(MainActivity);
+			service.LocManager = TrackingSystem.LocManager;
+			service.LocationChanged += TrackingSystem.OnLocationChanged;
+			service.GpsStatusChanged += TrackingSystem.OnGpsStatusChanged;
+			service.ProviderDisabled += TrackingSystem.OnProviderDisabled;
+			service.ServiceStopped += OnServiceStopped;
+
+			TrackingSystem.ResetState();
+			service.StartLocationUpdates();
+			service.StartTimerUpdates(TrackingSystem.OnNextTimerInterval);
+
+			ServiceIsRunning = true;
+		}
+
+		protected void OnServiceStopped(object sender, EventArgs e)
+		{
+			var service = _Service;
+
+			if (service != null)
+			{
+				service.StopTimerUpdates(TrackingSystem.OnNextTimerInterval);
+				service.LocationChanged -= TrackingSystem.OnLocationChanged;
+				service.GpsStatusChanged -= TrackingSystem.OnGpsStatusChanged;
+				service.ProviderDisabled -= TrackingSystem.OnProviderDisabled;
+				service.ServiceStopped -= OnServiceStopped;
+				_Service = null;
+			}
+
+			if (_ServiceConnection != null)
+			{
+				_ServiceConnection.ServiceConnected -= OnServiceConnected;
+				UnbindService(_ServiceConnection);
+				_ServiceConnection = null;
+			}
+
+			ServiceIsRunning = false;
+
+			LocationServiceStopped?.Invoke(this, EventArgs.Empty);
+		}
+	}
+
+	/// <summary>
+	/// Hands the location service's binder on once the service is bound.
+	/// </summary>
+	public class LocationServiceConnection : Java.Lang.Object, IServiceConnection
+	{
+		public event EventHandler<ServiceConnectedEventArgs> ServiceConnected;
+
+		public void OnServiceConnected(ComponentName name, IBinder service)
+		{
+			ServiceConnected?.Invoke(this, new ServiceConnectedEventArgs() { Binder = service });
+		}
+
+		public void OnServiceDisconnected(ComponentName name)
+		{
+		}
+	}
+}
