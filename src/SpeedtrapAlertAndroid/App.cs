@@ -54,6 +54,7 @@ namespace SpeedtrapAlertAndroid
 			base.OnCreate();
 
 			Current = this;
+			ServiceIsRunning = false;
 
 			Settings = new AppSettings(this);
 
