@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
+using Android.Graphics;
+using Android.StandIn;
+using Android.Views;
+using BraveRia.SpeedtrapAlert.RadarSources;
+using SpeedtrapAlertAndroid;
+using Xunit;
+
+namespace SpeedtrapAlert.Tests
+{
+	[Collection("Device")]
+	public class MapTileTests
+	{
+		// within 2 of each ARGB byte (the PNG's premultiplied rounding)
+		static bool Near(int pixel, uint argb) => Enumerable.Range(0, 4).All(i => Math.Abs((pixel >> 8 * i & 255) - (int)(argb >> 8 * i & 255)) <= 2);
+
+		[Fact]
+		public void TheMapsTileOverCamerasHasADotOfEachCamerasColourWhereItStands_AndATileElsewhereNone()
+		{
+			// a red-light camera and a risk of mobile cameras, each in its profile's colour,
+			// both in tile 16597/11272 at zoom 15: at 512 px a tile, pixels (229, 334) and (136, 476)
+			string db = Path.Combine(Directory.CreateTempSubdirectory().FullName, "cams.txt");
+			File.WriteAllText(db, "X,Y,TYPE,SPEED,DIRTYPE,DIRECTION\n2.345,48.86,3,50,0,0\n2.343,48.858,5,0,0,0\n");
+			try
+			{
+				Device.Launch(typeof(App).Assembly);
+				var source = new RadarSource() { Url = new Uri(db).AbsoluteUri, SourceType = RadarSourceType.Online };
+				App.Current.RadarSourcesManager.AddSource(source);
+				App.Current.CommunicationSystem.AddClient(source);
+				for (int i = 0; i < 200 && App.Current.DetectionSystem.Speedtraps.Count < 2; i++)
+					Device.Pump(50);
+				Device.SelectMenuItem("nav_mapmode");
+				Device.RunPending();
+
+				var map = ((MapView)((ViewGroup)Device.FindView("map_frame")).GetChildAt(0)).Map;
+				map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new LatLng(48.859, 2.345), 15, 0, 0)));
+				Device.RunPending();
+				var tile = map.TileOverlays.Single().GetTile(16597, 11272, 15);
+				var image = BitmapFactory.DecodeStream(new MemoryStream(tile.Data));
+
+				Assert.True(Near(image.GetPixel(229, 334), 0xD0B71C1C), image.GetPixel(229, 334).ToString("X8"));
+				Assert.True(Near(image.GetPixel(136, 476), 0xD0304FFE), image.GetPixel(136, 476).ToString("X8"));
+				Assert.Equal(0, image.GetPixel(300, 200));
+				Assert.Same(TileProvider.NoTile, map.TileOverlays.Single().GetTile(16597, 11270, 15));
+			}
+			finally
+			{
+				Device.Stop();
+			}
+		}
+	}
+}
