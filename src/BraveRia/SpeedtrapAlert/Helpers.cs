@@ -593,7 +593,7 @@ namespace BraveRia.SpeedtrapAlert
 			}
 	}
 
-    public class MultilanguageTexts
+    public partial class MultilanguageTexts
     {
         public const int Attention = 1, SpeedLimit = 2, SpeedLimitShort = 3, Distance = 4, InDistance = 5, VoiceTest = 6, 
         NoGPSSignal = 7, NoGPSData = 8, GPSSignalDetected = 9, AverageIsAboveLimit = 10, MovingTooFast = 11,
