@@ -235,7 +235,7 @@ namespace SpeedtrapAlertAndroid.Warning
 				w.VoiceWarningDone = 1;
 				Warn(alert, alert != null ? alert.FirstWarningSound : null, FirstWarningText(w, distance));
 			}
-			else if (w.VoiceWarningDone == 1 && distance <= Alert.ContWarningDistanceMetric(alert, units))
+			else if (w.VoiceWarningDone == 1 && Alert.ContWarningDistanceMetric(alert, units) > 0 && distance <= Alert.ContWarningDistanceMetric(alert, units))
 			{
 				w.VoiceWarningDone = 2;
 				if (alert != null && alert.ContWarningVocal)
@@ -251,7 +251,7 @@ namespace SpeedtrapAlertAndroid.Warning
 				? w.OverspeedAlert == AlertLevel.High
 				: alert != null && alert.BeeperSpeed > 0 && speed >= alert.BeeperSpeedMetric;
 			double beeperDistance = alert != null ? alert.BeeperDistance : 0;
-			w.Beeper = speeding && distance <= beeperDistance ? (distance <= beeperDistance / 2 ? 2 : 1) : 0;
+			w.Beeper = speeding && beeperDistance > 0 && distance <= beeperDistance ? (distance <= beeperDistance / 2 ? 2 : 1) : 0;
 			w.BeeperInterval = BEEPER_INTERVAL;
 		}
 
