@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -13,10 +14,12 @@ using BraveRia.SpeedtrapAlert.RoadNetwork;
 using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
 using BraveRia.SpeedtrapAlert.Speedtraps;
 using SpeedtrapAlertAndroid.Activities;
+using SpeedtrapAlertAndroid.Audio;
 using SpeedtrapAlertAndroid.Communication;
 using SpeedtrapAlertAndroid.LocationTrackingSystem;
 using SpeedtrapAlertAndroid.Services;
 using SpeedtrapAlertAndroid.Settings;
+using SpeedtrapAlertAndroid.Warning;
 
 namespace SpeedtrapAlertAndroid
 {
@@ -40,6 +43,8 @@ namespace SpeedtrapAlertAndroid
 		public RadarSourcesManager RadarSourcesManager { get; protected set; }
 		public RoadNetworkManager<RoadNetworkFileBase> RoadNetworkManager { get; protected set; }
 		public TrackingSystem TrackingSystem { get; protected set; }
+		public AudioSystem AudioSystem { get; protected set; }
+		public WarningSystem WarningSystem { get; protected set; }
 
 		protected LocationServiceConnection _ServiceConnection;
 		protected SpeedtrapAlertLocationService _Service;
@@ -108,6 +113,16 @@ namespace SpeedtrapAlertAndroid
 				TrackingSystem.LoadDynamicDataStatus = 1;
 			}
 			RadarSourcesManager.RealtimeSource.CommunicationCompleted += TrackingSystem.OnRealtimeSourceCommunicationCompleted;
+
+			// The profiles' sounds are loaded at once; the warnings speak on the media channel.
+			AudioSystem = new AudioSystem(this)
+			{
+				SoundEffectsInTTS = new HashSet<string>(),
+				SoundEffectsInPool = new HashSet<string>((AlertsManager.Alerts ?? new List<Alert>()).SelectMany(a => new[] { a.FirstWarningSound, a.ContWarningSound }).Where(s => !string.IsNullOrEmpty(s) && s != Alert.SOUND_NONE))
+			};
+			AudioSystem.Initialize(2, 2, false, false);
+			WarningSystem = new WarningSystem(this, TrackingSystem, DetectionSystem, AudioSystem, RegionSystem);
+			WarningSystem.SetMegacityMode(Settings.UseMegacityMode);
 
 			// The active camera databases are read from their binary files; those due for an
 			// update are downloaded instead.
@@ -191,6 +206,7 @@ namespace SpeedtrapAlertAndroid
 			}
 
 			ServiceIsRunning = false;
+			WarningSystem.Shutdown();
 
 			LocationServiceStopped?.Invoke(this, EventArgs.Empty);
 		}

@@ -230,12 +230,14 @@ namespace SpeedtrapAlertAndroid.Warning
 			// least the limit).
 			w.VoiceWarningRequired = sp.AlwaysSpeakAlert ||
 				(sp.FirstAudibleAlertRequired2_(speed, false) && !(MegacityMode && w.SpeedLimit > 0 && speed < w.SpeedLimit));
+			// A first warning given within the continuous warning's distance stands for both.
+			double contDistance = Alert.ContWarningDistanceMetric(alert, units);
 			if (w.VoiceWarningRequired && w.VoiceWarningDone == 0)
 			{
-				w.VoiceWarningDone = 1;
+				w.VoiceWarningDone = distance <= contDistance ? 2 : 1;
 				Warn(alert, alert != null ? alert.FirstWarningSound : null, FirstWarningText(w, distance));
 			}
-			else if (w.VoiceWarningDone == 1 && Alert.ContWarningDistanceMetric(alert, units) > 0 && distance <= Alert.ContWarningDistanceMetric(alert, units))
+			else if (w.VoiceWarningDone == 1 && contDistance > 0 && distance <= contDistance)
 			{
 				w.VoiceWarningDone = 2;
 				if (alert != null && alert.ContWarningVocal)
