@@ -37,6 +37,7 @@ namespace SpeedtrapAlert.Tests
 			var region = new RegionSystemBase() { Region = "FR", Language = "en", Units = UnitsType.Metric, Labels = "m,km,km/h,ft,mi,mph,yd,mi,mph" };
 			var audio = Audio();
 			var warnings = new WarningSystem(null, tracking, Detection(new List<Alert> { alert }, camera), audio, region);
+			warnings.Visualization += (s, e) => Device.Record("shown", e.Warnings.Count.ToString());
 
 			int logged = Device.Log.Count;
 			long time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -72,6 +73,9 @@ namespace SpeedtrapAlert.Tests
 			Assert.Equal(beeper, beeps.Any());
 			Assert.All(beeps, m => Assert.InRange(m, -400, 0));
 			Assert.Equal(3, log.Count(l => l.StartsWith("played: ") || l.StartsWith("spoken: ")));
+			int shown = log.FindLastIndex(l => l == "shown: 1");
+			Assert.InRange(Metres(log, shown), -speed / 3.6, 0);
+			Assert.Equal("shown: 0", log.Skip(shown + 1).First(l => l.StartsWith("shown: ")));
 		}
 
 		[Fact]
