@@ -128,6 +128,8 @@ namespace SpeedtrapAlertAndroid
 			// update are downloaded instead.
 			DateTime today = DateTime.Now;
 			RadarSourcesManager.LoadSourcesList();
+			foreach (var file in RadarSourcesManager.Sources.OfType<SpeedtrapAlertAndroid.FileRadarSource.FileSourceBase>())
+				file.Context = this;
 			var active = RadarSourcesManager.Sources.Where(s => s.Active).ToArray();
 			RadarSourcesManager.LoadFromBinaryFiles(active.Where(s => !s.NeedsUpdate(today)).ToArray());
 			foreach (var source in active.Where(s => s.NeedsUpdate(today)))
