@@ -72,6 +72,18 @@ namespace SpeedtrapAlertAndroid.UIHelpers
             return vh;
         }
 
+        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
+        {
+            ColorItemViewHolder vh = holder as ColorItemViewHolder;
+            uint color = ViewModel[position];
+
+            vh.Index = position;
+            vh.ColorItem.SetBackgroundColor(new Color((int)color));
+            // Zero is a palette's transparent filler: it shows nothing and cannot be picked.
+            vh.ColorItem.Enabled = color != 0;
+            vh.ColorItem.Selected = position == Selected;
+        }
+
         private void OnClick(object sender, int index)
         {
             RaiseClickEvent(index);

@@ -82,6 +82,16 @@ namespace SpeedtrapAlertAndroid.UIHelpers
             return vh;
         }
 
+        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
+        {
+            IconItemViewHolder vh = holder as IconItemViewHolder;
+
+            vh.Index = position;
+            vh.Icon.SetImageBitmap(ViewModel[position].Icon);
+            vh.IconFrame.SetBackgroundColor(new Color((int)IconBackgroundColor));
+            vh.Container.Selected = position == Selected;
+        }
+
         private void OnClick(object sender, int index)
         {
             RaiseClickEvent(index);
