@@ -226,6 +226,22 @@ namespace Android.StandIn
 		public static IMenu MenuOf(Activity activity) => activity.OptionsMenu;
 		public static IReadOnlyList<RecyclerView.ViewHolder> Rows(RecyclerView list) { list.LayoutRows(); return list.Holders.ToList(); }
 
+		/// <summary>Drags a row of a list to another place with its touch helper, one row a step as a finger does, then drops it; false when the list does not let it move.</summary>
+		public static bool Drag(RecyclerView list, int from, int to)
+		{
+			var callback = list.TouchHelper?.TouchCallback ?? throw new InvalidOperationException("The list has no touch helper");
+			var rows = Rows(list);
+			if (callback.GetMovementFlags(list, rows[from]) >> 16 == 0)
+				return false;
+			for (int i = from, step = Math.Sign(to - from); i != to; i += step)
+			{
+				callback.OnMove(list, rows[i], rows[i + step]);
+				rows = Rows(list);
+			}
+			callback.ClearView(list, rows[to]);
+			return true;
+		}
+
 		/// <summary>Finds a view of the top dialog, else of the top activity, by id name (or preference key); with a row, inside that row of a list.</summary>
 		public static View FindView(string name, int row = -1)
 		{

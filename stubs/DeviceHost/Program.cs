@@ -68,6 +68,7 @@ static class Program
 			case "screen": Settle(); PrintScreen(); return;
 			case "tap": Tap(View(Arg(1), Row(2))); break;
 			case "check": Tap(View(Arg(1), Row(2)) as CompoundButton ?? throw new ArgumentException(words[1] + " is not checkable")); break;
+			case "drag": if (!Device.Drag(View(Arg(1)) as RecyclerView ?? throw new ArgumentException(words[1] + " is not a list"), int.Parse(Arg(2)), int.Parse(Arg(3)))) Console.WriteLine("  (nothing happens)"); break;
 			case "longtap": if (!View(Arg(1), Row(2)).PerformLongClick()) Console.WriteLine("  (nothing happens)"); break;
 			case "type": ((View(Arg(1)) as TextView) ?? throw new ArgumentException(words[1] + " holds no text")).Text = line.Split(' ', 3).ElementAtOrDefault(2) ?? ""; break;
 			case "menu": if (!Device.SelectMenuItem(Arg(1))) Console.WriteLine("  (nothing happens)"); break;

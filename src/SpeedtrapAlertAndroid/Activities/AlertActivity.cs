@@ -62,7 +62,7 @@ namespace SpeedtrapAlertAndroid.Activities {
 
             } else {
 
-                Edited = new Alert(null, App.Current.RegionSystem.Units);
+                Edited = new Alert(String.Empty, App.Current.RegionSystem.Units);
                 SupportActionBar.Title = Resources.GetString(Resource.String.alert_new);
             }
 
