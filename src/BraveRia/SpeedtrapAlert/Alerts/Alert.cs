@@ -468,7 +468,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                 if (inner != null)
                 {
                     var s = inner.Value.Trim();
-                    if (Int32.TryParse(s, out int result) && result >= (int)AlertPriority.None && result <= (int)AlertPriority.High)
+                    if (Int32.TryParse(s, out int result) && result >= (int)AlertPriority.None && result <= (int)AlertPriority.Maximum)
                         _Priority = (AlertPriority)result;
                 }
                 inner = l.FirstOrDefault(x => String.Compare(x.Name.LocalName, "FirstWarningSound") == 0);
