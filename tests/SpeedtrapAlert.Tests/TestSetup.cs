@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 
+// The app and the device are one per process, as on a phone: tests run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SpeedtrapAlert.Tests
 {
 	internal static class TestSetup

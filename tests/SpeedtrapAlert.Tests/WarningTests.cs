@@ -65,7 +65,7 @@ namespace SpeedtrapAlert.Tests
 
 			int spoken = log.FindIndex(l => l.StartsWith("spoken: Speed camera, speed limit 50, in 500 m"));
 			Assert.InRange(Metres(log, spoken), -500, -500 + speed / 3.6);
-			Assert.Contains("played: haydensashi", log[spoken - 1]);
+			Assert.Equal(Metres(log, spoken), Metres(log, log.FindIndex(l => l.Contains("played: haydensashi")) + 1));
 			int cont = log.FindIndex(l => l.StartsWith("played: ") && l.Contains("jobro"));
 			Assert.InRange(Metres(log, cont), -200, -200 + speed / 3.6);
 
