@@ -125,6 +125,8 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int action_reset_avg = 2131493375;
 			
+			public const int action_roadnetworks = 2131493430;
+			
 			public const int action_status_share = 2131493393;
 			
 			public const int action_text = 2131493201;
