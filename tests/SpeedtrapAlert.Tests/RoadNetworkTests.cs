@@ -13,6 +13,7 @@ using BraveRia.SpeedtrapAlert.Communication;
 using BraveRia.SpeedtrapAlert.Detection;
 using BraveRia.SpeedtrapAlert.RoadNetwork;
 using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
+using SpeedtrapAlert.Server;
 using Xunit;
 
 public class RoadNetworkTests
@@ -131,31 +132,17 @@ public class RoadNetworkTests
 	[Fact]
 	public async Task CatalogueFileDownloadsUnzipsAndLoads()
 	{
+		var data = Directory.CreateTempSubdirectory().FullName;
+		File.Copy(Data("road-networks.xml"), Path.Combine(data, "road-networks.xml"));
+		using (var archive = ZipFile.Open(Path.Combine(data, "roads.zip"), ZipArchiveMode.Create))
+			archive.CreateEntryFromFile(Data("roads.osm"), "roads.osm");
 		var tcp = new TcpListener(IPAddress.Loopback, 0);
 		tcp.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
+		int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
 		tcp.Stop();
+		LocalServer.Start(port, data);
 
-		var zip = new MemoryStream();
-		using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-			archive.CreateEntryFromFile(Data("roads.osm"), "roads.osm");
-		string catalogue = File.ReadAllText(Data("road-networks.xml")).Replace("http://127.0.0.1:PORT/", url);
-
-		using var http = new HttpListener();
-		http.Prefixes.Add(url);
-		http.Start();
-		_ = Task.Run(async () =>
-		{
-			while (http.IsListening)
-			{
-				var context = await http.GetContextAsync();
-				byte[] body = context.Request.Url.AbsolutePath == "/list.xml" ? System.Text.Encoding.UTF8.GetBytes(catalogue) : zip.ToArray();
-				context.Response.OutputStream.Write(body);
-				context.Response.Close();
-			}
-		});
-
-		var client = new RoadNetworkFileListClient(url + "list.xml");
+		var client = new RoadNetworkFileListClient(LocalServer.BaseUrl + "road-networks.xml");
 		var listed = new TaskCompletionSource<CommunicationStatus>();
 		client.CommunicationCompleted += (s, e) => listed.SetResult(e.Status);
 		Assert.True(client.StartCommunication());
@@ -172,5 +159,6 @@ public class RoadNetworkTests
 		Assert.True(args.Success && args.Online);
 		Assert.Equal(RoadNetworkFileLoadState.Loaded, file.LoadState);
 		Assert.NotNull(args.RoadNetworks.Single().Query(Fix(50.00005, 10.002, East), East, -1).RoutePolyline);
+		LocalServer.Stop();
 	}
 }
