@@ -129,6 +129,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork
 					{
 						response.EnsureSuccessStatusCode();
 						BytesToDownload = response.Content.Headers.ContentLength ?? BytesToDownload;
+						UpdateViewModels(ModelPropertyChanged.PROP_STATE_CHANGED, this);
 
 						using (var input = await response.Content.ReadAsStreamAsync(token))
 						using (var output = store.OpenFile(zipName, FileMode.Create, FileAccess.Write))
