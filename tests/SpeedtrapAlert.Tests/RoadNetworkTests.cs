@@ -1,19 +1,13 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 using BraveRia.RoadNetwork;
 using BraveRia.SpeedtrapAlert;
-using BraveRia.SpeedtrapAlert.Communication;
 using BraveRia.SpeedtrapAlert.Detection;
 using BraveRia.SpeedtrapAlert.RoadNetwork;
 using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
-using SpeedtrapAlert.Server;
 using Xunit;
 
 public class RoadNetworkTests
@@ -127,38 +121,5 @@ public class RoadNetworkTests
 		manager.LoadRoadNetworksList(xml);
 		Assert.True(manager.CheckUpdates(RoadNetworkManager<RoadNetworkFileBase>.GetDownloadList(xml.Replace(">1.0<", ">1.1<"))));
 		Assert.Equal(new[] { true, false }, manager.Files.Select(f => f.UpdateRequired));
-	}
-
-	[Fact]
-	public async Task CatalogueFileDownloadsUnzipsAndLoads()
-	{
-		var data = Directory.CreateTempSubdirectory().FullName;
-		File.Copy(Data("road-networks.xml"), Path.Combine(data, "road-networks.xml"));
-		using (var archive = ZipFile.Open(Path.Combine(data, "roads.zip"), ZipArchiveMode.Create))
-			archive.CreateEntryFromFile(Data("roads.osm"), "roads.osm");
-		var tcp = new TcpListener(IPAddress.Loopback, 0);
-		tcp.Start();
-		int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-		tcp.Stop();
-		LocalServer.Start(port, data);
-
-		var client = new RoadNetworkFileListClient(LocalServer.BaseUrl + "road-networks.xml");
-		var listed = new TaskCompletionSource<CommunicationStatus>();
-		client.CommunicationCompleted += (s, e) => listed.SetResult(e.Status);
-		Assert.True(client.StartCommunication());
-		Assert.Equal(CommunicationStatus.Success, await listed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
-
-		var manager = new RoadNetworkManager<RoadNetworkFileBase>();
-		manager.LoadRoadNetworksList(client.Result);
-		var ready = new TaskCompletionSource<RoadNetworkDataReadyEventArgs>();
-		manager.DataReady += (s, e) => ready.SetResult(e);
-		var file = manager.Files.Single(f => f.Url.EndsWith("roads.zip"));
-		Assert.True(file.StartCommunication());
-
-		var args = await ready.Task.WaitAsync(TimeSpan.FromSeconds(10));
-		Assert.True(args.Success && args.Online);
-		Assert.Equal(RoadNetworkFileLoadState.Loaded, file.LoadState);
-		Assert.NotNull(args.RoadNetworks.Single().Query(Fix(50.00005, 10.002, East), East, -1).RoutePolyline);
-		LocalServer.Stop();
 	}
 }

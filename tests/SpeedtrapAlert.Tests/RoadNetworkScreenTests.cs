@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Android.App;
+using Android.Preferences;
+using Android.StandIn;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Widget;
+using BraveRia.SpeedtrapAlert;
+using SpeedtrapAlert.Server;
+using SpeedtrapAlertAndroid;
+using SpeedtrapAlertAndroid.Activities;
+using SpeedtrapAlertAndroid.Settings;
+using Xunit;
+
+namespace SpeedtrapAlert.Tests
+{
+	[Collection("Device")]
+	public class RoadNetworkScreenTests
+	{
+		static string Data(string name) => Path.Combine(AppContext.BaseDirectory, "Data", name);
+
+		static void Until(Func<bool> done)
+		{
+			for (int i = 0; i < 200 && !done(); i++)
+				Device.Pump(50);
+			Assert.True(done());
+		}
+
+		static RoadNetworksActivity OpenScreen()
+		{
+			Assert.True(Device.SelectMenuItem("action_roadnetworks"));
+			var list = (RecyclerView)Device.FindView("rnlist_recycler");
+			Until(() => Device.Rows(list).Count == 2);
+			return Assert.IsType<RoadNetworksActivity>(Device.TopActivity);
+		}
+
+		// The catalogue lists "Alps" and "Test/Roads" (row 1), whose zip holds roads.osm.
+		[Fact]
+		public void ChosenFileDownloadsIntoDetectionOffersItsUpdateAndStaysRemoved()
+		{
+			var data = Directory.CreateTempSubdirectory().FullName;
+			string catalogue = Path.Combine(data, RoadNetworksActivity.CATALOGUE_PATH);
+			File.Copy(Data("road-networks.xml"), catalogue);
+			using (var archive = ZipFile.Open(Path.Combine(data, "roads.zip"), ZipArchiveMode.Create))
+				archive.CreateEntryFromFile(Data("roads.osm"), "roads.osm");
+			var tcp = new TcpListener(IPAddress.Loopback, 0);
+			tcp.Start();
+			int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+			tcp.Stop();
+			LocalServer.Start(port, data);
+			PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().PutString(AppSettings.KEY_SERVER_URL, LocalServer.BaseUrl).Commit();
+			try
+			{
+				Device.Launch(typeof(App).Assembly);
+				OpenScreen();
+				Device.FindView("rn_update", 1).PerformClick();
+				var detection = App.Current.DetectionSystem;
+				Until(() => detection.RoadNetworks?.Count == 1);
+				var location = new AleLocation(50.00005, 10.002, 5, LocationProviderType.Satellite) { Heading = Math.PI / 2, KalmanSpeed = 15 };
+				Assert.NotNull(detection.RoadNetworks[0].Query(location, Math.PI / 2, -1).RoutePolyline);
+				Until(() => ((CompoundButton)Device.FindView("rn_is_active", 1)).Checked);
+				Assert.Equal(ViewStates.Gone, Device.FindView("rn_update", 1).Visibility);
+
+				File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace(">2.5<", ">2.6<"));
+				Device.Back();
+				Device.RunPending();
+				OpenScreen();
+				Until(() => Device.FindView("rn_update", 1).Visibility == ViewStates.Visible);
+
+				Device.FindView("rn_ctx_menu", 1).PerformClick();
+				Assert.True(Device.SelectMenuItem("ctx_mnu_remove"));
+				Device.Stop();
+				Device.Launch();
+				Assert.Empty(App.Current.DetectionSystem.RoadNetworks);
+				Assert.Equal(new[] { "Alps" }, App.Current.RoadNetworkManager.Files.Select(f => f.Name));
+			}
+			finally
+			{
+				Device.Stop();
+				LocalServer.Stop();
+				PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().Remove(AppSettings.KEY_SERVER_URL).Commit();
+			}
+		}
+	}
+}
