@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using BraveRia.Spherical.Grid;
+using BraveRia.SpeedtrapAlert;
+using BraveRia.SpeedtrapAlert.Alerts;
+using BraveRia.SpeedtrapAlert.Detection;
+using BraveRia.SpeedtrapAlert.LocationTracking;
+using BraveRia.SpeedtrapAlert.POI;
+using BraveRia.SpeedtrapAlert.RadarSources;
+using BraveRia.SpeedtrapAlert.RadarSources.Manager;
+using BraveRia.SpeedtrapAlert.Speedtraps;
+using Xunit;
+
+namespace SpeedtrapAlert.Tests
+{
+	public class DetectionTests
+	{
+		// At latitude 48 one metre east is this many degrees of longitude.
+		public const double Lat = 48.0, Lon = 2.0, DegPerMetre = 1 / 74403.0;
+
+		public static Speedtrap Camera(double metresEast, double direction, int type = 1, double limit = 50)
+		{
+			var sp = new Speedtrap() { Id = Guid.NewGuid(), SpeedtrapType = type, Latitude = Lat, Longitude = Lon + metresEast * DegPerMetre,
+				Direction = direction, DirType = 1, SpeedLimit = limit, Source = new RadarSource() };
+			sp.QuadKey = SphereGridHelper.BuildQuadKey(sp, Speedtrap.QUADKEY_DEPTH);
+			return sp;
+		}
+
+		public static DetectionSystem Detection(List<Alert> alerts, params Speedtrap[] cameras)
+		{
+			var detection = new DetectionSystem() { AlertsManager = new AlertsManager() { POITypes = new Dictionary<int, POIType>(), Alerts = alerts } };
+			detection.OnRadarsDataReady(null, new RadarsDataReadyEventArgs() { LoadedSpeedtraps = new List<Speedtrap>(cameras), Online = false });
+			return detection;
+		}
+
+		[Fact]
+		public void DetectSpeedtrapsFindsTheCameraAheadOnTheHeadingOnly()
+		{
+			var ahead = Camera(500, 90);
+			var behind = Camera(-500, 90);
+			var facingWest = Camera(300, 270);
+			var detection = Detection(new List<Alert>(), ahead, behind, facingWest);
+
+			var location = new AleLocation(Lat, Lon, 5, LocationProviderType.Satellite) { Heading = Math.PI / 2, KalmanSpeed = 50 };
+			var found = detection.DetectSpeedtraps(location, 2000, out _);
+
+			Assert.Equal(new[] { ahead }, found);
+			Assert.InRange(ahead.Distance, 495, 505);
+		}
+
+		class Tracking : TrackingSystemBase { }
+
+		[Fact]
+		public void TrackingGivesTheSpeedOfFixesThatCarryNone()
+		{
+			var tracking = new Tracking();
+			var start = DateTime.UtcNow;
+			for (int i = 0; i < 6; i++)
+				tracking.NewLocation(new AleLocation(Lat, Lon + i * 20 * DegPerMetre, 5, LocationProviderType.Satellite) { Timestamp = start.AddSeconds(i) });
+
+			Assert.InRange(tracking.Speed, 71, 73);
+			Assert.InRange(tracking.Heading, Math.PI / 2 - 0.01, Math.PI / 2 + 0.01);
+		}
+	}
+}
