@@ -75,6 +75,8 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int action_alert_save_apply = 2131493358;
 			
+			public const int action_alerts = 2131493440;
+			
 			public const int aletslist_add = 2131493360;
 			
 			public const int aletslist_megacity_options = 2131493361;
@@ -126,6 +128,8 @@ namespace SpeedtrapAlertAndroid {
 			public const int action_quick_test = 2131493377;
 			
 			public const int action_reset_avg = 2131493375;
+			
+			public const int action_roadnetworks = 2131493430;
 			
 			public const int action_status_share = 2131493393;
 			
