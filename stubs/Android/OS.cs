@@ -8,10 +8,18 @@ using Android.StandIn;
 namespace Android.OS
 {
 	public interface IParcelable : IJavaObject { }
-	public interface IBinder : IJavaObject { }
+	public interface IBinder : IJavaObject { IInterface QueryLocalInterface(string descriptor); }
 	public interface IInterface : IJavaObject { IBinder AsBinder(); }
 
-	public class Binder : Java.Lang.Object, IBinder { public Binder() { } }
+	/// <summary>A binder of this process: it hands its interface to whoever asks with the descriptor it was attached under.</summary>
+	public class Binder : Java.Lang.Object, IBinder
+	{
+		IInterface _Owner;
+		string _Descriptor;
+		public Binder() { }
+		public void AttachInterface(IInterface owner, string descriptor) { _Owner = owner; _Descriptor = descriptor; }
+		public IInterface QueryLocalInterface(string descriptor) => descriptor == _Descriptor ? _Owner : null;
+	}
 
 	public class CancellationSignal : Java.Lang.Object { }
 

@@ -30,6 +30,7 @@ static class Program
 		Directory.CreateDirectory(data);
 		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.GetFullPath(data));
 		Device.AppAssembly = typeof(SpeedtrapAlertAndroid.Resource).Assembly;
+		SpeedtrapAlert.Billing.StoreBillingService.Install(new SpeedtrapAlert.Billing.StoreProduct(SpeedtrapAlertAndroid.Billing.BSystem.IAP_ID, "inapp", "Speedtrap Alert Pro", "All the features of Speedtrap Alert", 2990000, "EUR"));
 
 		var lines = script != null ? File.ReadLines(script) : commands.Count > 0 ? commands : ReadInput();
 		foreach (var line in lines.Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("#")))
