@@ -138,6 +138,7 @@ namespace Android.App
 		public void StartActivityForResult(Intent intent, int requestCode) => Device.StartActivity(this, intent, requestCode);
 		public void StartActivityForResult(Intent intent, int requestCode, Bundle options) => Device.StartActivity(this, intent, requestCode);
 		public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
+		public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags) => intent.Pending.Send();
 		public void SetResult(Result resultCode) => SetResult(resultCode, null);
 		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 		public void Finish() => Device.Finish(this);
@@ -203,6 +204,7 @@ namespace Android.App
 		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Target.Broadcast, intent);
 		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Target.Service, intent);
 		public void Send() => Device.Send(this);
+		public IntentSender IntentSender => new IntentSender(this);
 	}
 }
 
