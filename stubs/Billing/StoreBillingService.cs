@@ -45,11 +45,17 @@ namespace SpeedtrapAlert.Billing
 
 		// This store takes no payment: the buy of a product it lists fails, one it does not list is unavailable.
 		public override Bundle GetBuyIntent(int apiVersion, string packageName, string sku, string type, string developerPayload)
-			=> Answer(Products.Any(p => p.Id == sku && p.Type == type) ? ERROR : ITEM_UNAVAILABLE);
+		{
+			Device.Record("billing", $"buy of {sku} refused");
+			return Answer(Products.Any(p => p.Id == sku && p.Type == type) ? ERROR : ITEM_UNAVAILABLE);
+		}
 
 		// Nothing was ever sold here, so no purchase is owned.
 		public override Bundle GetPurchases(int apiVersion, string packageName, string type, string continuationToken)
-			=> Answer(OK, "INAPP_PURCHASE_DATA_LIST", new List<string>());
+		{
+			Device.Record("billing", $"purchases of {packageName}: none");
+			return Answer(OK, "INAPP_PURCHASE_DATA_LIST", new List<string>());
+		}
 
 		public override int ConsumePurchase(int apiVersion, string packageName, string purchaseToken) => ITEM_NOT_OWNED;
 

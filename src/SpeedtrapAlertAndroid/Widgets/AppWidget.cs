@@ -107,7 +107,7 @@ namespace SpeedtrapAlertAndroid.Widgets
                             Toast.MakeText(App.Context, Resource.String.MSG_LoadTrapsWarning, ToastLength.Long).Show();
                         }
 
-                        App.Current.StartLocationService(BraveRia.SpeedtrapAlert.LaunchMethod.Widget);
+                        App.Current.StartLocationService(LaunchMethod.Widget);
                     }
                     else
                     {
