@@ -85,6 +85,8 @@ static class Program
 				break;
 			case "wait": Device.Pump(int.Parse(Arg(1))); return;
 			case "broadcast": Device.Broadcast(Arg(1), Arg(2)); break;
+			case "grant": Device.Permissions.Add(Arg(1)); break;
+			case "revoke": Device.Permissions.Remove(Arg(1)); break;
 			case "notification":
 				var n = Device.Notifications.TryGetValue(int.Parse(Arg(1)), out var shown) ? shown : throw new ArgumentException("No notification " + words[1]);
 				(words.Length > 2 ? n.Actions[int.Parse(words[2])].Intent : n.ContentIntent).Send();
@@ -119,6 +121,11 @@ static class Program
 
 	static void PrintScreen()
 	{
+		if (Device.Popup is PopupMenu popup)
+		{
+			Console.WriteLine("  popup menu: " + string.Join(", ", Enumerable.Range(0, popup.Menu.Size()).Select(popup.Menu.GetItem).Where(i => i.IsVisible).Select(i => $"{Device.ResourceName(i.ItemId, "Id")} \"{i.Title}\"")));
+			return;
+		}
 		if (Device.TopDialog is Android.Support.V7.App.AlertDialog dialog)
 		{
 			Console.WriteLine($"  dialog \"{dialog.Title}\"" + (dialog.Message != null ? $": {dialog.Message}" : ""));
