@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Appwidget;
@@ -14,11 +15,13 @@ using BraveRia.SpeedtrapAlert.RoadNetwork;
 using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
 using BraveRia.SpeedtrapAlert.Speedtraps;
 using SpeedtrapAlertAndroid.Activities;
+using SpeedtrapAlertAndroid.Audio;
 using SpeedtrapAlertAndroid.Billing;
 using SpeedtrapAlertAndroid.Communication;
 using SpeedtrapAlertAndroid.LocationTrackingSystem;
 using SpeedtrapAlertAndroid.Services;
 using SpeedtrapAlertAndroid.Settings;
+using SpeedtrapAlertAndroid.Warning;
 using SpeedtrapAlertAndroid.Widgets;
 
 namespace SpeedtrapAlertAndroid
@@ -44,6 +47,8 @@ namespace SpeedtrapAlertAndroid
 		public RoadNetworkManager<RoadNetworkFileBase> RoadNetworkManager { get; protected set; }
 		public TrackingSystem TrackingSystem { get; protected set; }
 		public BSystem BSystem { get; protected set; }
+		public AudioSystem AudioSystem { get; protected set; }
+		public WarningSystem WarningSystem { get; protected set; }
 
 		protected LocationServiceConnection _ServiceConnection;
 		protected SpeedtrapAlertLocationService _Service;
@@ -112,6 +117,16 @@ namespace SpeedtrapAlertAndroid
 				TrackingSystem.LoadDynamicDataStatus = 1;
 			}
 			RadarSourcesManager.RealtimeSource.CommunicationCompleted += TrackingSystem.OnRealtimeSourceCommunicationCompleted;
+
+			// The profiles' sounds are loaded at once; the warnings speak on the media channel.
+			AudioSystem = new AudioSystem(this)
+			{
+				SoundEffectsInTTS = new HashSet<string>(),
+				SoundEffectsInPool = new HashSet<string>((AlertsManager.Alerts ?? new List<Alert>()).SelectMany(a => new[] { a.FirstWarningSound, a.ContWarningSound }).Where(s => !string.IsNullOrEmpty(s) && s != Alert.SOUND_NONE))
+			};
+			AudioSystem.Initialize(2, 2, false, false);
+			WarningSystem = new WarningSystem(this, TrackingSystem, DetectionSystem, AudioSystem, RegionSystem);
+			WarningSystem.SetMegacityMode(Settings.UseMegacityMode);
 
 			// The active camera databases are read from their binary files; those due for an
 			// update are downloaded instead.
@@ -204,6 +219,7 @@ namespace SpeedtrapAlertAndroid
 
 			ServiceIsRunning = false;
 			UpdateWidget();
+			WarningSystem.Shutdown();
 
 			LocationServiceStopped?.Invoke(this, EventArgs.Empty);
 		}

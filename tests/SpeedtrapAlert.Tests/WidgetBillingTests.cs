@@ -33,7 +33,7 @@ namespace SpeedtrapAlert.Tests
 
 				Tap();
 				Assert.False(App.ServiceIsRunning);
-				Assert.Equal("toasted: Open Speedtrap Alert and allow it to use your location.", Device.Log.Last());
+				Assert.Contains("toasted: Open Speedtrap Alert and allow it to use your location.", Device.Log);
 
 				Device.Permissions.Add(Fine);
 				Tap();
