@@ -32,6 +32,7 @@ static class Program
 		Directory.CreateDirectory(data);
 		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.GetFullPath(data));
 		Device.AppAssembly = typeof(SpeedtrapAlertAndroid.Resource).Assembly;
+		SpeedtrapAlert.Billing.StoreBillingService.Install(new SpeedtrapAlert.Billing.StoreProduct(SpeedtrapAlertAndroid.Billing.BSystem.IAP_ID, "inapp", "Speedtrap Alert Pro", "All the features of Speedtrap Alert", 2990000, "EUR"));
 
 		var lines = script != null ? File.ReadLines(script) : commands.Count > 0 ? commands : ReadInput();
 		foreach (var line in lines.Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("#")))
@@ -70,6 +71,7 @@ static class Program
 			case "screen": Settle(); PrintScreen(); return;
 			case "tap": Tap(View(Arg(1), Row(2))); break;
 			case "check": Tap(View(Arg(1), Row(2)) as CompoundButton ?? throw new ArgumentException(words[1] + " is not checkable")); break;
+			case "drag": if (!Device.Drag(View(Arg(1)) as RecyclerView ?? throw new ArgumentException(words[1] + " is not a list"), int.Parse(Arg(2)), int.Parse(Arg(3)))) Console.WriteLine("  (nothing happens)"); break;
 			case "longtap": if (!View(Arg(1), Row(2)).PerformLongClick()) Console.WriteLine("  (nothing happens)"); break;
 			case "type": ((View(Arg(1)) as TextView) ?? throw new ArgumentException(words[1] + " holds no text")).Text = line.Split(' ', 3).ElementAtOrDefault(2) ?? ""; break;
 			case "menu": if (!Device.SelectMenuItem(Arg(1))) Console.WriteLine("  (nothing happens)"); break;
@@ -87,6 +89,8 @@ static class Program
 			case "wait": Device.Pump(int.Parse(Arg(1))); return;
 			case "tile": WriteTile(int.Parse(Arg(1)), int.Parse(Arg(2)), int.Parse(Arg(3)), Arg(4)); return;
 			case "broadcast": Device.Broadcast(Arg(1), Arg(2)); break;
+			case "grant": Device.Permissions.Add(Arg(1)); break;
+			case "revoke": Device.Permissions.Remove(Arg(1)); break;
 			case "notification":
 				var n = Device.Notifications.TryGetValue(int.Parse(Arg(1)), out var shown) ? shown : throw new ArgumentException("No notification " + words[1]);
 				(words.Length > 2 ? n.Actions[int.Parse(words[2])].Intent : n.ContentIntent).Send();

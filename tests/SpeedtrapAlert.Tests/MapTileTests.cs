@@ -21,10 +21,10 @@ namespace SpeedtrapAlert.Tests
 		[Fact]
 		public void TheMapsTileOverCamerasHasADotOfEachCamerasColourWhereItStands_AndATileElsewhereNone()
 		{
-			// a red-light camera and a risk of mobile cameras, each in its profile's colour,
+			// a red-light camera (its profile's colour) and a POI type no profile takes (the type's colour),
 			// both in tile 16597/11272 at zoom 15: at 512 px a tile, pixels (229, 334) and (136, 476)
 			string db = Path.Combine(Directory.CreateTempSubdirectory().FullName, "cams.txt");
-			File.WriteAllText(db, "X,Y,TYPE,SPEED,DIRTYPE,DIRECTION\n2.345,48.86,3,50,0,0\n2.343,48.858,5,0,0,0\n");
+			File.WriteAllText(db, "X,Y,TYPE,SPEED,DIRTYPE,DIRECTION\n2.345,48.86,3,50,0,0\n2.343,48.858,100200,0,0,0\n");
 			try
 			{
 				Device.Launch(typeof(App).Assembly);
@@ -43,7 +43,7 @@ namespace SpeedtrapAlert.Tests
 				var image = BitmapFactory.DecodeStream(new MemoryStream(tile.Data));
 
 				Assert.True(Near(image.GetPixel(229, 334), 0xD0B71C1C), image.GetPixel(229, 334).ToString("X8"));
-				Assert.True(Near(image.GetPixel(136, 476), 0xD0304FFE), image.GetPixel(136, 476).ToString("X8"));
+				Assert.True(Near(image.GetPixel(136, 476), 0xD000ACC1), image.GetPixel(136, 476).ToString("X8"));
 				Assert.Equal(0, image.GetPixel(300, 200));
 				Assert.Same(TileProvider.NoTile, map.TileOverlays.Single().GetTile(16597, 11270, 15));
 			}
