@@ -31,7 +31,7 @@ namespace SpeedtrapAlert.Tests
 				var source = new RadarSource() { Url = new Uri(db).AbsoluteUri, SourceType = RadarSourceType.Online };
 				App.Current.RadarSourcesManager.AddSource(source);
 				App.Current.CommunicationSystem.AddClient(source);
-				for (int i = 0; i < 200 && App.Current.DetectionSystem.Speedtraps.Count < 2; i++)
+				for (int i = 0; i < 200 && App.Current.DetectionSystem.Speedtraps.Count(sp => sp.Source == source) < 2; i++)
 					Device.Pump(50);
 				Device.SelectMenuItem("nav_mapmode");
 				Device.RunPending();
