@@ -738,6 +738,9 @@ namespace SpeedtrapAlertAndroid {
 			// aapt resource value: 0x7f090057
 			public const int mainmenu_quick_test=2131296343;
 			
+			// aapt resource value: 0x7f090300
+			public const int mainmenu_report=2131297024;
+			
 			// aapt resource value: 0x7f090055
 			public const int mainmenu_reset_avg=2131296341;
 			

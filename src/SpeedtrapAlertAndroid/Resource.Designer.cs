@@ -123,6 +123,8 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int action_quick_test = 2131493377;
 			
+			public const int action_report = 2131493632;
+			
 			public const int action_reset_avg = 2131493375;
 			
 			public const int action_status_share = 2131493393;

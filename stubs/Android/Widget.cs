@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget: text views, buttons, checkable buttons, images, progress bars, layouts, remote views and toasts.
+// Stand-in for Android.Widget: text views, buttons, checkable and radio buttons, images, progress bars, layouts, remote views and toasts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,6 +102,27 @@ namespace Android.Widget
 	{
 		public Switch(Context context) : base(context) { }
 		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	/// <summary>A tap checks it and never unchecks it; once checked, the other buttons of its RadioGroup are unchecked.</summary>
+	public class RadioButton : CompoundButton
+	{
+		public RadioButton(Context context) : base(context) { CheckedChange += OnCheckedChange; }
+		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { CheckedChange += OnCheckedChange; }
+		public override bool PerformClick() => Checked || base.PerformClick();
+		void OnCheckedChange(object sender, CheckedChangeEventArgs e)
+		{
+			if (e.IsChecked && Parent is RadioGroup group)
+				for (int i = 0; i < group.ChildCount; i++)
+					if (group.GetChildAt(i) is RadioButton other && other != this)
+						other.Checked = false;
+		}
+	}
+
+	public class RadioGroup : LinearLayout
+	{
+		public RadioGroup(Context context) : base(context) { }
+		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class ImageView : View
