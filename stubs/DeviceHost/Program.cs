@@ -30,6 +30,7 @@ static class Program
 		Directory.CreateDirectory(data);
 		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.GetFullPath(data));
 		Device.AppAssembly = typeof(SpeedtrapAlertAndroid.Resource).Assembly;
+		SpeedtrapAlert.Billing.StoreBillingService.Install(new SpeedtrapAlert.Billing.StoreProduct(SpeedtrapAlertAndroid.Billing.BSystem.IAP_ID, "inapp", "Speedtrap Alert Pro", "All the features of Speedtrap Alert", 2990000, "EUR"));
 
 		var lines = script != null ? File.ReadLines(script) : commands.Count > 0 ? commands : ReadInput();
 		foreach (var line in lines.Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("#")))
@@ -84,6 +85,8 @@ static class Program
 				break;
 			case "wait": Device.Pump(int.Parse(Arg(1))); return;
 			case "broadcast": Device.Broadcast(Arg(1), Arg(2)); break;
+			case "grant": Device.Permissions.Add(Arg(1)); break;
+			case "revoke": Device.Permissions.Remove(Arg(1)); break;
 			case "notification":
 				var n = Device.Notifications.TryGetValue(int.Parse(Arg(1)), out var shown) ? shown : throw new ArgumentException("No notification " + words[1]);
 				(words.Length > 2 ? n.Actions[int.Parse(words[2])].Intent : n.ContentIntent).Send();
