@@ -18,6 +18,7 @@ using SpeedtrapAlertAndroid.Activities;
 using SpeedtrapAlertAndroid.Audio;
 using SpeedtrapAlertAndroid.Billing;
 using SpeedtrapAlertAndroid.Communication;
+using SpeedtrapAlertAndroid.Graphics;
 using SpeedtrapAlertAndroid.LocationTrackingSystem;
 using SpeedtrapAlertAndroid.Services;
 using SpeedtrapAlertAndroid.Settings;
@@ -49,6 +50,7 @@ namespace SpeedtrapAlertAndroid
 		public BSystem BSystem { get; protected set; }
 		public AudioSystem AudioSystem { get; protected set; }
 		public WarningSystem WarningSystem { get; protected set; }
+		public GraphicSystem GraphicSystem { get; protected set; }
 
 		protected LocationServiceConnection _ServiceConnection;
 		protected SpeedtrapAlertLocationService _Service;
@@ -96,6 +98,8 @@ namespace SpeedtrapAlertAndroid
 			AlertsManager.LoadAlertsList();
 
 			DetectionSystem = new DetectionSystem() { AlertsManager = AlertsManager };
+
+			GraphicSystem = new GraphicSystem(this, AlertsManager);
 
 			CommunicationSystem = new CommunicationSystem();
 

@@ -75,6 +75,8 @@ namespace SpeedtrapAlertAndroid {
 			
 			public const int action_alert_save_apply = 2131493358;
 			
+			public const int action_alerts = 2131493440;
+			
 			public const int aletslist_add = 2131493360;
 			
 			public const int aletslist_megacity_options = 2131493361;
