@@ -68,8 +68,8 @@ namespace SpeedtrapAlertAndroid
 				Resource.String.units_time_s }.Select(Resources.GetString).ToArray();
 			RegionSystem = new RegionSystemBase()
 			{
-				Region = RegionSystemBase.SafeRegionCode(locale.Country),
-				Language = RegionSystemBase.SafeLanguageCode(locale.Language),
+				Region = Settings.GetStringValue(AppSettings.KEY_REGION, RegionSystemBase.SafeRegionCode(locale.Country)),
+				Language = Settings.GetStringValue(AppSettings.KEY_LANGUAGE, RegionSystemBase.SafeLanguageCode(locale.Language)),
 				Labels = string.Join(",", labels)
 			};
 			RegionSystem.Units = Settings.GetUnits(RegionSystem.Region);
@@ -122,6 +122,55 @@ namespace SpeedtrapAlertAndroid
 
 			RoadNetworkManager.LoadRoadNetworksList();
 			RoadNetworkManager.LoadFromBinaryFiles(RoadNetworkManager.Files.Where(f => f.Active));
+		}
+
+		/// <summary>
+		/// A preference's stored value as its summary shows it: the label of a list preference's
+		/// value, the text of another.
+		/// </summary>
+		public string FormatDialogValue(string key)
+		{
+			string value = Settings.GetStringValue(key, null);
+			return Settings.DialogValues.ContainsKey(key) ? Settings.FormatDialogValue(key, value) : value;
+		}
+
+		/// <summary>
+		/// Hands a stored preference on to the system that uses it. The server address is read at
+		/// the next start.
+		/// </summary>
+		public void ApplyNewSettings(string key, Android.Support.V7.Preferences.Preference pref)
+		{
+			switch (key)
+			{
+				case AppSettings.KEY_REGION:
+					RegionSystem.Region = RadarSourcesManager.RealtimeSource.QueryParams.Region = Settings.GetStringValue(key, RegionSystem.Region);
+					// With no units chosen, they follow the region.
+					goto case AppSettings.KEY_UNITS;
+				case AppSettings.KEY_UNITS:
+					RegionSystem.Units = Settings.GetUnits(RegionSystem.Region);
+					AlertsManager.Alerts.ForEach(a => a.Units = RegionSystem.Units);
+					AlertsManager.SaveAlertsList();
+					break;
+				case AppSettings.KEY_LANGUAGE:
+					RegionSystem.Language = Settings.GetStringValue(key, RegionSystem.Language);
+					break;
+				case AppSettings.KEY_USE_RADARS_SCHEDULES:
+					Speedtrap.UseSchedules = Settings.UseRadarsSchedules;
+					break;
+				case AppSettings.KEY_USE_REALTIME_ALERTS:
+					bool realtime = Settings.UseRealtimeAlerts;
+					TrackingSystem.RealtimeSource = realtime ? RadarSourcesManager.RealtimeSource : null;
+					TrackingSystem.LoadDynamicDataStatus = realtime ? 1 : 0;
+					if (!realtime)
+					{
+						DetectionSystem.RemoveSpeedtraps(new[] { RadarSourcesManager.RealtimeSource });
+						DetectionSystem.RealtimeSpeedtrapsIds.Clear();
+					}
+					break;
+				case AppSettings.KEY_SERVER_URL:
+					pref.Summary = FormatDialogValue(key);
+					break;
+			}
 		}
 
 		/// <summary>

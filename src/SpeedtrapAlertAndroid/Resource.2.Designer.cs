@@ -1398,6 +1398,9 @@ namespace SpeedtrapAlertAndroid {
 			// aapt resource value: 0x7f090079
 			public const int settings_tolerance_title=2131296377;
 			
+			// aapt resource value: 0x7f090284
+			public const int settings_tolerance_usages=2131296900;
+			
 			// aapt resource value: 0x7f090077
 			public const int settings_units_imperial1=2131296375;
 			

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Android.Content;
 using Android.Preferences;
 using BraveRia.SpeedtrapAlert;
@@ -17,6 +20,9 @@ namespace SpeedtrapAlertAndroid.Settings
 		public const string KEY_USE_REALTIME_ALERTS = "UseRealtimeAlerts";
 		public const string KEY_TPEND = "TPEnd";
 		public const string KEY_SERVER_URL = "ServerUrl";
+		public const string KEY_REGION = "Region";
+		public const string KEY_LANGUAGE = "Language";
+		public const string KEY_TOLERANCE = "Tolerance";
 
 		public const string DEFAULT_SERVER_URL = "http://127.0.0.1:8085/";
 
@@ -25,7 +31,23 @@ namespace SpeedtrapAlertAndroid.Settings
 		public AppSettings(Context context)
 		{
 			_Preferences = PreferenceManager.GetDefaultSharedPreferences(context);
+
+			// The regions with defaults of their own and the languages the app speaks.
+			string[] units = new int[] { Resource.String.settings_units_metric, Resource.String.settings_units_imperial1, Resource.String.settings_units_imperial2 }.Select(context.Resources.GetString).ToArray();
+			DialogValues = new Dictionary<string, IList<ValueLabelPair>>()
+			{
+				{ KEY_UNITS, units.Select((label, i) => new ValueLabelPair(i.ToString(), label)).ToList() },
+				{ KEY_REGION, new[] { "BE", "BR", "BY", "ES", "FR", "GB", "IL", "IT", "KZ", "RU", "US" }.Select(r => new ValueLabelPair(r, new RegionInfo(r).EnglishName)).ToList() },
+				{ KEY_LANGUAGE, new[] { "en", "fr", "ru" }.Select(l => new ValueLabelPair(l, new CultureInfo(l).NativeName)).ToList() },
+				{ KEY_TOLERANCE, context.Resources.GetString(Resource.String.settings_tolerance_usages).Split(',').Select((label, i) => new ValueLabelPair(i.ToString(), label)).ToList() }
+			};
 		}
+
+		/// <summary>
+		/// The values a list preference offers, with their labels, by preference key. They are
+		/// stored as strings.
+		/// </summary>
+		public Dictionary<string, IList<ValueLabelPair>> DialogValues { get; protected set; }
 
 		public bool UseMegacityMode
 		{
@@ -60,6 +82,38 @@ namespace SpeedtrapAlertAndroid.Settings
 		public string ServerUrl
 		{
 			get { return GetStringValue(KEY_SERVER_URL, DEFAULT_SERVER_URL); }
+		}
+
+		/// <summary>
+		/// Where the speeding tolerance applies besides road speed limits; everywhere with nothing
+		/// stored.
+		/// </summary>
+		public Tolerance.Usage ToleranceUsage
+		{
+			get { return (Tolerance.Usage)int.Parse(GetStringValue(KEY_TOLERANCE, ((int)Tolerance.Usage.Everything).ToString())); }
+		}
+
+		/// <summary>
+		/// Stores a list preference's value and returns its label.
+		/// </summary>
+		public string SetDialogValueAndFormat(string key, string value)
+		{
+			_Preferences.Edit().PutString(key, value).Commit();
+			return FormatDialogValue(key, value);
+		}
+
+		public string FormatDialogValue(string key, string value)
+		{
+			var pair = DialogValues[key].FirstOrDefault(v => v.Value == value);
+			return pair != null ? pair.Label : value;
+		}
+
+		/// <summary>
+		/// The other settings are read from the preferences each time they are used, so a stored
+		/// change leaves nothing here to reload.
+		/// </summary>
+		public void UpdateSettingValue(string key)
+		{
 		}
 
 		/// <summary>
