@@ -29,6 +29,8 @@ namespace SpeedtrapAlert.Tests
 				((EditText)Device.FindView("Region")).Text = "GB";
 				Assert.Equal("United Kingdom", Summary("Region"));
 				Assert.Equal(UnitsType.Imperial2, App.Current.RegionSystem.Units);
+				((CheckBox)Device.FindView("UseMegacityMode")).Checked = true;
+				Assert.True(App.Current.WarningSystem.MegacityMode);
 
 				((EditText)Device.FindView("Units")).Text = "0";
 				Assert.Equal("Kilometres and metres", Summary("Units"));
