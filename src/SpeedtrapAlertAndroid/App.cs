@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
+using Android.Appwidget;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -15,11 +16,14 @@ using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
 using BraveRia.SpeedtrapAlert.Speedtraps;
 using SpeedtrapAlertAndroid.Activities;
 using SpeedtrapAlertAndroid.Audio;
+using SpeedtrapAlertAndroid.Billing;
 using SpeedtrapAlertAndroid.Communication;
+using SpeedtrapAlertAndroid.Graphics;
 using SpeedtrapAlertAndroid.LocationTrackingSystem;
 using SpeedtrapAlertAndroid.Services;
 using SpeedtrapAlertAndroid.Settings;
 using SpeedtrapAlertAndroid.Warning;
+using SpeedtrapAlertAndroid.Widgets;
 
 namespace SpeedtrapAlertAndroid
 {
@@ -43,8 +47,10 @@ namespace SpeedtrapAlertAndroid
 		public RadarSourcesManager RadarSourcesManager { get; protected set; }
 		public RoadNetworkManager<RoadNetworkFileBase> RoadNetworkManager { get; protected set; }
 		public TrackingSystem TrackingSystem { get; protected set; }
+		public BSystem BSystem { get; protected set; }
 		public AudioSystem AudioSystem { get; protected set; }
 		public WarningSystem WarningSystem { get; protected set; }
+		public GraphicSystem GraphicSystem { get; protected set; }
 
 		protected LocationServiceConnection _ServiceConnection;
 		protected SpeedtrapAlertLocationService _Service;
@@ -93,6 +99,8 @@ namespace SpeedtrapAlertAndroid
 
 			DetectionSystem = new DetectionSystem() { AlertsManager = AlertsManager };
 
+			GraphicSystem = new GraphicSystem(this, AlertsManager);
+
 			CommunicationSystem = new CommunicationSystem();
 
 			RadarSourcesManager = new RadarSourcesManager(Settings.ServerUrl);
@@ -138,6 +146,11 @@ namespace SpeedtrapAlertAndroid
 
 			RoadNetworkManager.LoadRoadNetworksList();
 			RoadNetworkManager.LoadFromBinaryFiles(RoadNetworkManager.Files.Where(f => f.Active));
+
+			// The store is asked at each start whether the Pro product is bought; BSystem keeps the
+			// answer for its verification listeners.
+			BSystem = new BSystem() { Context = this };
+			BSystem.VerifyOnStart();
 		}
 
 		/// <summary>
@@ -240,6 +253,7 @@ namespace SpeedtrapAlertAndroid
 			service.StartTimerUpdates(TrackingSystem.OnNextTimerInterval);
 
 			ServiceIsRunning = true;
+			UpdateWidget();
 		}
 
 		protected void OnServiceStopped(object sender, EventArgs e)
@@ -264,9 +278,19 @@ namespace SpeedtrapAlertAndroid
 			}
 
 			ServiceIsRunning = false;
+			UpdateWidget();
 			WarningSystem.Shutdown();
 
 			LocationServiceStopped?.Invoke(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// The home-screen widget shows whether the service runs: its icon dimmed while stopped.
+		/// </summary>
+		protected void UpdateWidget()
+		{
+			var widget = new ComponentName(this, Java.Lang.Class.FromType(typeof(AppWidget)).Name);
+			AppWidgetManager.GetInstance(this).UpdateAppWidget(widget, AppWidget.BuildRemoteViews(this, new int[0], ServiceIsRunning ? 255 : 128));
 		}
 	}
 
