@@ -747,6 +747,9 @@ namespace SpeedtrapAlertAndroid {
 			// aapt resource value: 0x7f090057
 			public const int mainmenu_quick_test=2131296343;
 			
+			// aapt resource value: 0x7f090300
+			public const int mainmenu_report=2131297024;
+			
 			// aapt resource value: 0x7f090055
 			public const int mainmenu_reset_avg=2131296341;
 			
@@ -1397,6 +1400,9 @@ namespace SpeedtrapAlertAndroid {
 			
 			// aapt resource value: 0x7f090079
 			public const int settings_tolerance_title=2131296377;
+			
+			// aapt resource value: 0x7f090284
+			public const int settings_tolerance_usages=2131296900;
 			
 			// aapt resource value: 0x7f090077
 			public const int settings_units_imperial1=2131296375;
