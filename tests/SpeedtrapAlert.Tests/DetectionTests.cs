@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Android.Locations;
 using BraveRia.Spherical.Grid;
 using BraveRia.SpeedtrapAlert;
 using BraveRia.SpeedtrapAlert.Alerts;
@@ -9,6 +10,7 @@ using BraveRia.SpeedtrapAlert.POI;
 using BraveRia.SpeedtrapAlert.RadarSources;
 using BraveRia.SpeedtrapAlert.RadarSources.Manager;
 using BraveRia.SpeedtrapAlert.Speedtraps;
+using SpeedtrapAlertAndroid.LocationTrackingSystem;
 using Xunit;
 
 namespace SpeedtrapAlert.Tests
@@ -60,6 +62,21 @@ namespace SpeedtrapAlert.Tests
 
 			Assert.InRange(tracking.Speed, 71, 73);
 			Assert.InRange(tracking.Heading, Math.PI / 2 - 0.01, Math.PI / 2 + 0.01);
+		}
+
+		[Fact]
+		public void TrackingHeadsAlongTheRoadFromTheSecondFix()
+		{
+			// At 130 km/h east, the first heading is no turn from north to be corrected away.
+			var tracking = new TrackingSystem();
+			long time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			for (int i = 0; i < 4; i++, time += 1000)
+			{
+				var fix = new Location(LocationManager.GpsProvider) { Latitude = Lat, Longitude = Lon + i * 36.1 * DegPerMetre, Time = time, Accuracy = 5, Speed = 36.1f, Bearing = 90 };
+				tracking.OnLocationChanged(null, new LocationChangedEventArgs(fix));
+				if (i > 0)
+					Assert.Equal((90.0, 0, 130), (Math.Round(tracking.Heading * 180 / Math.PI, 1), tracking.HeadingCorrection, Math.Round(tracking.Speed)));
+			}
 		}
 	}
 }

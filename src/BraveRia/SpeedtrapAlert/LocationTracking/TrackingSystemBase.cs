@@ -505,6 +505,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 							_Locations[0].KalmanSpeed = newLocation.MeasuredSpeed;
 							_Locations[0].MeasuredSpeed = newLocation.MeasuredSpeed;
 							Speed = newLocation.MeasuredSpeed;
+							Heading = heading;
 						}
 
 						// If the previous fix was rejected, heading correction is measured from
