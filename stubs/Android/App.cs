@@ -88,7 +88,6 @@ namespace Android.App
 		/// <summary>The application context of the running app.</summary>
 		public static Context Context => Device.AppContext;
 		public virtual void OnCreate() { }
-		public virtual void OnTerminate() { }
 	}
 
 	public class Activity : ContextWrapper
@@ -122,7 +121,6 @@ namespace Android.App
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 		public virtual void OnBackPressed() => Finish();
-		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
 		internal virtual void DispatchResume() { OnResume(); Resumed = true; }
 		internal virtual void DispatchPause() { Resumed = false; OnPause(); }
@@ -132,7 +130,6 @@ namespace Android.App
 		public void SetContentView(View view) { Content.RemoveAllViews(); Content.AddView(view); }
 		public View FindViewById(int id) => Content.FindViewById(id);
 		public T FindViewById<T>(int id) where T : View => Content.FindViewById<T>(id);
-		public void InvalidateOptionsMenu() => Device.BuildMenu(this);
 
 		public override void StartActivity(Intent intent) => Device.StartActivity(this, intent, -1);
 		public void StartActivityForResult(Intent intent, int requestCode) => Device.StartActivity(this, intent, requestCode);

@@ -19,9 +19,7 @@ namespace Android.Content
 	[Flags]
 	public enum Bind { None = 0, AutoCreate = 1 }
 
-	public enum FileCreationMode { Private = 0 }
-
-	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+	public enum DialogButtonType { Positive = -1, Negative = -2 }
 
 	public class DialogClickEventArgs : EventArgs
 	{
@@ -56,7 +54,6 @@ namespace Android.Content
 		public Context ApplicationContext => Android.App.Application.Context;
 		public virtual Java.Lang.Object GetSystemService(string name) => Device.GetSystemService(name);
 		public string GetString(int resId) => Resources.GetString(resId);
-		public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => Device.SharedPreferences(name);
 		public virtual void StartActivity(Intent intent) => Device.StartActivity(this, intent, -1);
 		public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 		public ComponentName StartService(Intent service) => Device.StartService(service);
@@ -118,10 +115,8 @@ namespace Android.Content
 		public Intent PutExtra(string name, bool value) => Put(name, value);
 		public Intent PutExtra(string name, int[] value) => Put(name, value);
 		public Intent PutStringArrayListExtra(string name, IList<string> value) => Put(name, value?.ToList());
-		public bool HasExtra(string name) => Extras.ContainsKey(name);
 		public string GetStringExtra(string name) => Extras.GetString(name);
 		public int GetIntExtra(string name, int defaultValue) => Extras.GetInt(name, defaultValue);
-		public long GetLongExtra(string name, long defaultValue) => Extras.Get(name) is long l ? l : defaultValue;
 		public bool GetBooleanExtra(string name, bool defaultValue) => Extras.GetBoolean(name, defaultValue);
 		public int[] GetIntArrayExtra(string name) => Extras.GetIntArray(name);
 		public IList<string> GetStringArrayListExtra(string name) => Extras.GetStringArrayList(name);
@@ -340,22 +335,5 @@ namespace Android.Preferences
 	{
 		public static ISharedPreferences GetDefaultSharedPreferences(Context context) => Device.SharedPreferences(Device.PackageName + "_preferences");
 
-		/// <summary>Stores the android:defaultValue of each preference in the XML file that has no value yet.</summary>
-		public static void SetDefaultValues(Context context, int resId, bool readAgain)
-		{
-			var prefs = GetDefaultSharedPreferences(context);
-			var editor = prefs.Edit();
-			foreach (var e in Device.LoadXml(resId, "Xml").Descendants())
-			{
-				string key = Device.Attr(e, "key"), def = Device.Attr(e, "defaultValue");
-				if (key == null || def == null || prefs.Contains(key))
-					continue;
-				if (e.Name.LocalName.Contains("CheckBox") || e.Name.LocalName.Contains("Switch"))
-					editor.PutBoolean(key, bool.Parse(def));
-				else
-					editor.PutString(key, def);
-			}
-			editor.Commit();
-		}
 	}
 }

@@ -63,13 +63,11 @@ namespace Android.StandIn
 		internal static Context AppContext => Application ?? (_DefaultContext ??= new Application());
 		public static IReadOnlyList<Activity> Activities => _Stack.ToList();
 		public static Activity TopActivity => _Stack.LastOrDefault();
-		public static IReadOnlyList<AlertDialog> Dialogs => _Dialogs.ToList();
 		public static AlertDialog TopDialog => _Dialogs.LastOrDefault();
 		public static PopupMenu Popup { get; internal set; }
 		public static IEnumerable<Service> Services { get { lock (_Services) return _Services.Values.Select(r => r.Service).ToList(); } }
 		public static Dictionary<int, Notification> Notifications { get; } = new Dictionary<int, Notification>();
 		public static Dictionary<string, RemoteViews> Widgets { get; } = new Dictionary<string, RemoteViews>();
-		public static bool DocumentRequested => _DocumentRequest != null;
 		/// <summary>Permissions granted: at first those the manifest declares, as granted at install.</summary>
 		public static HashSet<string> Permissions => _Permissions ??= new HashSet<string>(Manifest.Root.Elements("uses-permission").Select(e => Attr(e, "name")));
 		internal static List<Voice> Voices => _Voices ??= VoiceLocales.Select(l => l.Split('-')).Select(p => new Voice($"{p[0]}-{p[1]}-x-local".ToLowerInvariant(), new Java.Util.Locale(p[0], p[1]), VoiceQuality.High, false)).ToList();
@@ -215,8 +213,7 @@ namespace Android.StandIn
 			}
 			if (TopDialog is AlertDialog dialog)
 			{
-				if (dialog.Cancelable)
-					dialog.Dismiss();
+				dialog.Dismiss();
 				return;
 			}
 			if (TopActivity is Activity a)
@@ -281,15 +278,6 @@ namespace Android.StandIn
 
 		internal static void ShowDialog(AlertDialog dialog) { if (!_Dialogs.Contains(dialog)) _Dialogs.Add(dialog); }
 		internal static void HideDialog(AlertDialog dialog) => _Dialogs.Remove(dialog);
-
-		internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
-		{
-			var declared = Manifest.Root.Elements("uses-permission").Select(e => Attr(e, "name")).ToList();
-			foreach (var p in permissions.Where(declared.Contains))
-				Permissions.Add(p);
-			var results = permissions.Select(p => Permissions.Contains(p) ? Permission.Granted : Permission.Denied).ToArray();
-			Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
-		}
 
 		// ---- The document picker.
 
@@ -539,18 +527,6 @@ namespace Android.StandIn
 			});
 		}
 
-		/// <summary>Turns a location provider on or off in the device's settings, telling its listeners.</summary>
-		public static void SetProviderEnabled(string provider, bool enabled)
-		{
-			var gps = Gps;
-			if (!(enabled ? gps.Enabled.Add(provider) : gps.Enabled.Remove(provider)))
-				return;
-			(string Provider, ILocationListener Listener)[] listeners;
-			lock (gps.Listeners) listeners = gps.Listeners.Where(l => l.Provider == provider).ToArray();
-			foreach (var l in listeners)
-				if (enabled) l.Listener.OnProviderEnabled(provider); else l.Listener.OnProviderDisabled(provider);
-		}
-
 		static void SatelliteStatus()
 		{
 			var gps = Gps;
@@ -563,17 +539,6 @@ namespace Android.StandIn
 			lock (gps.GpsListeners) listeners = gps.GpsListeners.ToArray();
 			foreach (var l in listeners)
 				l.OnGpsStatusChanged(GpsEvent.SatelliteStatus);
-		}
-
-		/// <summary>A phone call starts or ends.</summary>
-		public static void SetCallState(CallState state)
-		{
-			var phone = (TelephonyManager)GetSystemService(Context.TelephonyService);
-			phone.State = state;
-			PhoneStateListener[] listeners;
-			lock (phone.Listeners) listeners = phone.Listeners.ToArray();
-			foreach (var l in listeners)
-				l.OnCallStateChanged(state, "");
 		}
 
 		internal static void FillMetrics(Android.Util.DisplayMetrics m)

@@ -21,7 +21,6 @@ namespace Android.Graphics
 		public static Color Rgb(int red, int green, int blue) => Argb(255, red, green, blue);
 		public static Color White => new Color(-1);
 		public static Color Black => Rgb(0, 0, 0);
-		public static Color Transparent => new Color(0);
 		/// <summary>#RRGGBB or #AARRGGBB.</summary>
 		public static Color ParseColor(string colorString)
 		{
@@ -98,7 +97,6 @@ namespace Android.Graphics
 		public void DrawRect(RectF rect, Paint paint) => _Canvas.DrawRect(SKRect.Create(rect.Left, rect.Top, rect.Right - rect.Left, rect.Bottom - rect.Top), paint.Skia);
 		public void DrawRect(Rect rect, Paint paint) => _Canvas.DrawRect(SKRect.Create(rect.Left, rect.Top, rect.Right - rect.Left, rect.Bottom - rect.Top), paint.Skia);
 		public void DrawCircle(float cx, float cy, float radius, Paint paint) => _Canvas.DrawCircle(cx, cy, radius, paint.Skia);
-		public void DrawColor(Color color) => _Canvas.Clear(new SKColor((uint)color.ToArgb()));
 		public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) => _Canvas.DrawBitmap(bitmap.Pixels, left, top, paint?.Skia);
 		protected override void Dispose(bool disposing) { _Canvas.Dispose(); base.Dispose(disposing); }
 	}

@@ -27,7 +27,6 @@ namespace Android.OS
 	{
 		internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 		public Bundle() { }
-		public ICollection<string> KeySet() => Values.Keys;
 		public bool ContainsKey(string key) => Values.ContainsKey(key);
 		public object Get(string key) => Values.TryGetValue(key, out var v) ? v : null;
 		T Get<T>(string key, T def) => Values.TryGetValue(key, out var v) && v is T t ? t : def;
@@ -39,11 +38,9 @@ namespace Android.OS
 		public float GetFloat(string key) => Get(key, 0f);
 		public void PutBoolean(string key, bool value) => Values[key] = value;
 		public bool GetBoolean(string key, bool defaultValue = false) => Get(key, defaultValue);
-		public void PutIntArray(string key, int[] value) => Values[key] = value;
 		public int[] GetIntArray(string key) => Get<int[]>(key, null);
 		public void PutStringArrayList(string key, IList<string> value) => Values[key] = value?.ToList();
 		public IList<string> GetStringArrayList(string key) => Get<IList<string>>(key, null);
-		public void PutParcelable(string key, IParcelable value) => Values[key] = value;
 		public IParcelable GetParcelable(string key) => Get<IParcelable>(key, null);
 	}
 
@@ -93,7 +90,6 @@ namespace Android.Net
 		string _Text;
 		public static Uri Parse(string uriString) => new StringUri { _Text = uriString };
 		public string Scheme { get { int i = _Text.IndexOf(':'); return i > 0 ? _Text.Substring(0, i) : null; } }
-		public string LastPathSegment => System.Uri.UnescapeDataString(_Text.TrimEnd('/').Split('/').Last());
 		public override string ToString() => _Text;
 		public override bool Equals(object obj) => obj is Uri u && u._Text == _Text;
 		public override int GetHashCode() => _Text.GetHashCode();
