@@ -49,7 +49,6 @@ namespace SpeedtrapAlert.Tests
 				Assert.Equal((1, 0), (comm.WebRequests, comm.WebRequestFails));
 
 				var sp = ReadBack();
-				Assert.Contains(sp.Id.ToString(), report.Answer);
 				Assert.True(sp.IsRealtime);
 				Assert.Equal((100400, 52.52, 13.40, 270.0, 1, 50.0), (sp.SpeedtrapType, sp.Latitude, sp.Longitude, Math.Round(sp.Direction, 6), sp.DirType, sp.SpeedLimit));
 
