@@ -37,6 +37,7 @@ namespace SpeedtrapAlertAndroid
 		public static App Current { get; protected set; }
 		public static bool ServiceIsRunning { get; protected set; }
 
+		public event EventHandler LocationServiceStarted;
 		public event EventHandler LocationServiceStopped;
 
 		public AppSettings Settings { get; protected set; }
@@ -106,6 +107,7 @@ namespace SpeedtrapAlertAndroid
 			RadarSourcesManager = new RadarSourcesManager(Settings.ServerUrl);
 			RadarSourcesManager.RealtimeSource.QueryParams.Region = RegionSystem.Region;
 			RadarSourcesManager.RadarsDataReady += DetectionSystem.OnRadarsDataReady;
+			DetectionSystem.RequestSpeedtrapsStats += OnRequestSpeedtrapsStats;
 			CommunicationSystem.CommunicationIdle += RadarSourcesManager.OnCommunicationIdle;
 
 			RoadNetworkManager = new RoadNetworkManager<RoadNetworkFileBase>();
@@ -125,6 +127,7 @@ namespace SpeedtrapAlertAndroid
 			// The profiles' sounds are loaded at once; the warnings speak on the media channel.
 			AudioSystem = new AudioSystem(this)
 			{
+				PreferredLanguage = Settings.GetStringValue(AppSettings.KEY_LANGUAGE, null),
 				SoundEffectsInTTS = new HashSet<string>(),
 				SoundEffectsInPool = new HashSet<string>((AlertsManager.Alerts ?? new List<Alert>()).SelectMany(a => new[] { a.FirstWarningSound, a.ContWarningSound }).Where(s => !string.IsNullOrEmpty(s) && s != Alert.SOUND_NONE))
 			};
@@ -181,7 +184,11 @@ namespace SpeedtrapAlertAndroid
 					AlertsManager.SaveAlertsList();
 					break;
 				case AppSettings.KEY_LANGUAGE:
-					RegionSystem.Language = Settings.GetStringValue(key, RegionSystem.Language);
+					RegionSystem.Language = AudioSystem.PreferredLanguage = Settings.GetStringValue(key, RegionSystem.Language);
+					// The voice speaks it at once when the engine is ready; else it picks it when it is.
+					var voice = AudioSystem.GetVoices(null, RegionSystem.Language).FirstOrDefault();
+					if (voice != null)
+						AudioSystem.Synthesizer.SetVoice(voice);
 					break;
 				case AppSettings.KEY_TOLERANCE:
 					WarningSystem.Tolerance.AppliesTo = Settings.ToleranceUsage;
@@ -206,6 +213,15 @@ namespace SpeedtrapAlertAndroid
 					pref.Summary = FormatDialogValue(key);
 					break;
 			}
+		}
+
+		/// <summary>
+		/// Realtime cameras coming into detection get their likes, dislikes and reliability from the
+		/// server.
+		/// </summary>
+		protected void OnRequestSpeedtrapsStats(object sender, RequestSpeedtrapsStatsEventArgs e)
+		{
+			CommunicationSystem.AddClient(new SpeedtrapsStatsClient(RadarSourcesManager.ServerUrl, e.Speedtraps, DetectionSystem));
 		}
 
 		/// <summary>
@@ -254,6 +270,8 @@ namespace SpeedtrapAlertAndroid
 
 			ServiceIsRunning = true;
 			UpdateWidget();
+
+			LocationServiceStarted?.Invoke(this, EventArgs.Empty);
 		}
 
 		protected void OnServiceStopped(object sender, EventArgs e)

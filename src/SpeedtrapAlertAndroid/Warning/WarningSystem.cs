@@ -162,6 +162,15 @@ namespace SpeedtrapAlertAndroid.Warning
 			var query = DetectionSystem.GetRoute(location, out _);
 			DetectionSystem.DetectSpeedtrapsOnRoute(query, location);
 			var detected = DetectionSystem.DetectSpeedtraps(location, MAX_DETECTION_RANGE, out _);
+			// The closest camera on the route ahead is warned of at its distance along the route, also
+			// where the straight line does not find it (shortly after a bend); it stays one warning.
+			var onRoute = DetectionSystem.ClosestSpeedtrapOnRoute(0);
+			if (onRoute != null && onRoute.Speedtrap.Distance >= 0)
+			{
+				onRoute.Speedtrap.Distance = query.CurrentDistanceToEnd - query.RoutePolyline[onRoute.Node].DistanceFromEnd + onRoute.DistanceFromNode;
+				if (!detected.Contains(onRoute.Speedtrap))
+					detected.Add(onRoute.Speedtrap);
+			}
 
 			var seen = new HashSet<Speedtrap>();
 			foreach (var sp in detected)
