@@ -112,6 +112,8 @@ namespace SpeedtrapAlertAndroid
 
 			RoadNetworkManager = new RoadNetworkManager<RoadNetworkFileBase>();
 			RoadNetworkManager.DataReady += DetectionSystem.OnRoadNetworkDataReady;
+			DetectionSystem.BadRoadNetworkDetected += RoadNetworkManager.OnBadRoadNetworkDetected;
+			RoadNetworkFileBase.InvalidFormatMessage = Resources.GetString(Resource.String.msg_rn_invalid_format);
 			CommunicationSystem.CommunicationIdle += RoadNetworkManager.OnCommunicationIdle;
 
 			// Realtime reports are loaded along the way (LoadDynamicDataStatus 1) when the settings

@@ -856,6 +856,10 @@ namespace BraveRia.SpeedtrapAlert.Detection
             if (changed)
             {
                 RoadNetworkQuery = null;
+                WayName = null;
+                WayMaxSpeed = 0;
+                WayMaxSpeedDecreased = false;
+                UpdateViewModels(3, null);
                 RaiseOSMRouteChangedEvent(null);
             }
         }
@@ -963,7 +967,8 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
         public void OnRoadNetworkDataReady(object sender, RoadNetworkDataReadyEventArgs e)
         {
-            if (e.Success)
+            // A failed load still hands on the networks that did load.
+            if (e.RoadNetworks != null)
             {
                 lock (_LockObjectRN)
                 {

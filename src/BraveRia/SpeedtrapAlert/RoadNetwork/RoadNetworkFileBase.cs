@@ -67,6 +67,14 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork
 			UpdateViewModels(ModelPropertyChanged.PROP_STATE_CHANGED, this);
 		}
 
+		// a file that does not load is switched off with its error message
+		public void SetLoadFailed()
+		{
+			LastError = InvalidFormatMessage;
+			Active = false;
+			UpdateViewModels(ModelPropertyChanged.PROP_STATE_CHANGED, this);
+		}
+
 		public string ToXml()
 		{
 			return new XElement("File", new XAttribute("Id", Id),

@@ -252,7 +252,8 @@ namespace BraveRia.SpeedtrapAlert.RadarSources.Manager
 		}
 
 		/// <summary>
-		/// A download of a source of the list is written to its binary file before it is handed on.
+		/// A download of a source of the list is written to its binary file before it is handed on;
+		/// the cameras of a source switched off are not.
 		/// </summary>
 		protected void OnSourceDataReady(object sender, RadarsDataReadyEventArgs e)
 		{
@@ -275,7 +276,8 @@ namespace BraveRia.SpeedtrapAlert.RadarSources.Manager
 				_PendingChanges = true;
 			}
 
-			RaiseRadarsDataReady(e);
+			if (source.Active)
+				RaiseRadarsDataReady(e);
 		}
 
 		/// <summary>

@@ -666,7 +666,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 					}
 					else
 					{
-						file.LastError = RoadNetworkFileBase.InvalidFormatMessage;
+						file.SetLoadFailed();
 						// loaded is false in this branch, so this always clears the update flag.
 						file.UpdateRequired = loaded;
 					}
@@ -676,6 +676,9 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 					success &= loaded;
 				}
 			}
+
+			if (!success)
+				SaveRoadNetworksList();
 
 			RaiseDataReadyEvent(list, success, false);
 
@@ -710,6 +713,12 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 					});
 				}
 
+				if (!success)
+				{
+					file.SetLoadFailed();
+					SaveRoadNetworksList();
+				}
+
 				// and fire another event; calling gets true only if GeoData objects loaded successfully
 				RaiseDataReadyEvent((success ? new OSMRoadNetwork[] { roadnetwork } : null), success, true);
 			}
@@ -719,6 +728,18 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 			}
 		}
 
+
+		// a network that detection finds bad during a drive: its file is switched off with its error
+		public void OnBadRoadNetworkDetected(Object sender, Guid id)
+		{
+			var file = Files?.FirstOrDefault(f => f.Id == id);
+
+			if (file != null)
+			{
+				file.SetLoadFailed();
+				SaveRoadNetworksList();
+			}
+		}
 
 		// saves pending changes in another thread when communication is idle
 		public async void OnCommunicationIdle(Object sender, EventArgs e)
