@@ -200,6 +200,7 @@ namespace SpeedtrapAlertAndroid
 					break;
 				case AppSettings.KEY_USE_RADARS_SCHEDULES:
 					Speedtrap.UseSchedules = Settings.UseRadarsSchedules;
+					DetectionSystem.ForceSpeedtrapsUpdate();
 					break;
 				case AppSettings.KEY_USE_REALTIME_ALERTS:
 					bool realtime = Settings.UseRealtimeAlerts;

@@ -104,12 +104,6 @@ namespace SpeedtrapAlertAndroid.Activities {
 
             switch (item.ItemId) {
 
-                case Android.Resource.Id.Home:
-
-                    Finish();
-
-                    return true;
-
                 case Resource.Id.action_alert_save:
 
                     Save(null, false);
@@ -187,6 +181,8 @@ namespace SpeedtrapAlertAndroid.Activities {
             Edited.ContWarningDistance = Alert.ToMetricDistance(ReadNumber(Resource.Id.alert_cont_distance, Edited.FromMetricDistance(Edited.ContWarningDistance)), Edited.Units);
             Edited.BeeperDistance = Alert.ToMetricDistance(ReadNumber(Resource.Id.alert_beeper_distance, Edited.FromMetricDistance(Edited.BeeperDistance)), Edited.Units);
             Edited.BeeperSpeed = ReadNumber(Resource.Id.alert_beeper_speed, Edited.BeeperSpeed);
+            // The distances as the list gives them at the next start: on markers, none beyond the first warning.
+            Edited.SetFriendlyDistanceValues();
 
             return true;
         }
