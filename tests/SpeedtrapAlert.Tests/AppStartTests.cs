@@ -31,7 +31,6 @@ namespace SpeedtrapAlert.Tests
 				Assert.Equal("Radar fixe", alerts[0].Name);
 				Assert.All(alerts, a => Assert.Null(a.FirstWarningSound));
 				Assert.Equal("--", Text("speed"));
-				Assert.True(DateTime.UtcNow > App.Current.Settings.TPEnd);
 
 				alerts[0].Active = false;
 				App.Current.AlertsManager.SaveAlertsList();

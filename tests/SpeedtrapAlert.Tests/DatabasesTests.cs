@@ -55,6 +55,14 @@ namespace SpeedtrapAlert.Tests
 				var camera = Assert.Single(Cameras("cams.zip"));
 				Assert.Equal((48.85, 30.0, "igo/SpeedCam.txt"), (Math.Round(camera.Latitude, 2), camera.SpeedLimit, ((ZipFileSource)camera.Source).Path));
 
+				// Switched off, its update reads the entry again and leaves detection as it was.
+				Device.FindView("db_is_active", 2).PerformClick();
+				int count = App.Current.DetectionSystem.Speedtraps.Count, requests = App.Current.CommunicationSystem.WebRequests;
+				Device.FindView("db_ctx_menu", 2).PerformClick();
+				Assert.True(Device.SelectMenuItem("ctx_mnu_update"));
+				PumpUntil(() => App.Current.CommunicationSystem.WebRequests > requests && App.Current.CommunicationSystem.CurrentClient == null);
+				Assert.Equal((count, 1), (App.Current.DetectionSystem.Speedtraps.Count, camera.Source.TotalSpeedtraps));
+
 				Device.SelectMenuItem("action_add_file");
 				Device.AnswerDocument(jpg);
 				PumpUntil(() => Device.Log.Any(l => l.StartsWith("toasted: photo.jpg")));

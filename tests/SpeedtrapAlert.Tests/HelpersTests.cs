@@ -21,17 +21,25 @@ namespace SpeedtrapAlert.Tests
 		[Fact]
 		public void RegionSystemFormatsInItsUnits()
 		{
+			var culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-			var region = new RegionSystemBase { Labels = "m,km,km/h,ft,mi,mph,yd,mi,mph" };
-			Assert.Equal("1.5 km", region.ConvertAndFormatDistance(1500, true));
-			Assert.Equal("800 m", region.ConvertAndFormatDistance(800, true));
-			region.Units = UnitsType.Imperial1;
-			Assert.Equal("1.0 mi", region.ConvertAndFormatDistance(1609.344, true));
-			Assert.Equal("984 ft", region.ConvertAndFormatDistance(300, true));
-			Assert.Equal("62 mph", region.ConvertAndFormatSpeed(100));
-			region.Units = UnitsType.Imperial2;
-			Assert.Equal("547 yd", region.ConvertAndFormatDistance(500, false));
-			Assert.Equal("--- mi", region.FormatDistance(null, double.PositiveInfinity, true, true));
+			try
+			{
+				var region = new RegionSystemBase { Labels = "m,km,km/h,ft,mi,mph,yd,mi,mph" };
+				Assert.Equal("1.5 km", region.ConvertAndFormatDistance(1500, true));
+				Assert.Equal("800 m", region.ConvertAndFormatDistance(800, true));
+				region.Units = UnitsType.Imperial1;
+				Assert.Equal("1.0 mi", region.ConvertAndFormatDistance(1609.344, true));
+				Assert.Equal("984 ft", region.ConvertAndFormatDistance(300, true));
+				Assert.Equal("62 mph", region.ConvertAndFormatSpeed(100));
+				region.Units = UnitsType.Imperial2;
+				Assert.Equal("547 yd", region.ConvertAndFormatDistance(500, false));
+				Assert.Equal("--- mi", region.FormatDistance(null, double.PositiveInfinity, true, true));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }

@@ -6,7 +6,9 @@ using Android.Gms.Maps.Model;
 using Android.Graphics;
 using Android.StandIn;
 using Android.Views;
+using BraveRia.Spherical.Grid;
 using BraveRia.SpeedtrapAlert.RadarSources;
+using BraveRia.SpeedtrapAlert.Speedtraps;
 using SpeedtrapAlertAndroid;
 using Xunit;
 
@@ -50,6 +52,42 @@ namespace SpeedtrapAlert.Tests
 			finally
 			{
 				Device.Stop();
+			}
+		}
+
+		[Fact]
+		public void TheMapsRouteTakesTheNextLimitAtTheJunction_AndTheCameraBeingWarnedOfStandsOnItWhileItIs()
+		{
+			// roads.osm: Main Street (50 km/h, 31 mph) up to the junction at 10.01, Country Road (70 km/h,
+			// 43 mph) after it, with a camera at 10.015.
+			var camera = new Speedtrap() { Id = Guid.NewGuid(), SpeedtrapType = 1, Latitude = 50.0, Longitude = 10.015, Direction = 90, DirType = 1, SpeedLimit = 70, Source = new RadarSource() };
+			camera.QuadKey = SphereGridHelper.BuildQuadKey(camera, Speedtrap.QUADKEY_DEPTH);
+			WarningTests.Start(camera);
+			try
+			{
+				Assert.True(App.Current.RoadNetworkManager.LoadFromBinaryFiles(new[] { RoadNetworkTests.StoreFile("roads.osm") }));
+				bool warned = false, passed = false;
+				App.Current.WarningSystem.Visualization += (s, e) => warned = e.Warnings.Any(w => w.Speedtrap == camera);
+				Device.SelectMenuItem("nav_mapmode");
+				Device.RunPending();
+				var map = ((MapView)((ViewGroup)Device.FindView("map_frame")).GetChildAt(0)).Map;
+
+				for (double lon = 10.002; lon < 10.018; lon += 0.0003, Device.Pump(20))
+				{
+					Device.Fix(50.00005, lon, 80, 90);
+					Device.RunPending();
+					var marker = map.Shapes.OfType<Marker>().SingleOrDefault(m => m.Icon != null);
+					Assert.Equal(warned, marker != null);
+					if (marker != null)
+						Assert.Equal((50.0, 10.015), (marker.Position.Latitude, marker.Position.Longitude));
+					passed |= warned;
+				}
+				Assert.True(passed);
+				Assert.Equal(10.01, map.Shapes.OfType<Marker>().Single(m => m.Title == "43").Position.Longitude, 6);
+			}
+			finally
+			{
+				WarningTests.Stop();
 			}
 		}
 	}

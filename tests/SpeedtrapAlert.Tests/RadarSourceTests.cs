@@ -68,17 +68,18 @@ namespace SpeedtrapAlert.Tests
 		{
 			var first = new RadarSourcesManager("http://127.0.0.1:8085/");
 			first.LoadSourcesList();
-			first.PersonalSource.Account = "driver";
+			first.Sources.OfType<UserRadarSource>().Single().Account = "driver";
 			var updated = new DateTime(2026, 5, 1, 10, 30, 0);
 			first.AddSource(new RadarSource() { Name = "Feed", Description = "a <b> & c", Url = "http://127.0.0.1:8085/db.csv?a=1&b=2", SourceType = RadarSourceType.FranceIgo8ExVer1,
 				DBFormat = RadarSourceFormat.GarminCSV, Schedule = RadarSourceUpdate.Weekly, LastUpdated = updated, TotalSpeedtraps = 12, DefaultRadarType = 4, DefaultSpeedLimit = 80, Active = false });
 			Assert.True(first.SaveSourcesList());
 
-			var second = new RadarSourcesManager("http://10.0.2.2:9000");
+			var second = new RadarSourcesManager("http://127.0.0.1:9000");
 			second.LoadSourcesList();
 			Assert.Equal(first.Sources.Count, second.Sources.Count);
-			Assert.Equal("driver", second.PersonalSource.Account);
-			Assert.Equal("http://10.0.2.2:9000/" + RadarSourcesManager.PERSONAL_PATH, second.PersonalSource.Url);
+			var personal = second.Sources.OfType<UserRadarSource>().Single();
+			Assert.Equal("driver", personal.Account);
+			Assert.Equal("http://127.0.0.1:9000/" + RadarSourcesManager.PERSONAL_PATH, personal.Url);
 			var feed = second.Sources.Last();
 			Assert.Equal(typeof(RadarSource), feed.GetType());
 			Assert.Equal(second.Sources.Count - 1, feed.Order);

@@ -3,64 +3,111 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
-using System.Threading;
-using BraveRia.SpeedtrapAlert;
-using BraveRia.SpeedtrapAlert.Communication;
-using BraveRia.SpeedtrapAlert.RadarSources.Realtime;
-using BraveRia.SpeedtrapAlert.Speedtraps;
+using System.Text.Json;
+using System.Xml.Linq;
+using Android.App;
+using Android.Preferences;
+using Android.StandIn;
+using Android.Widget;
 using SpeedtrapAlert.Server;
-using SpeedtrapAlertAndroid.Communication;
-using SpeedtrapAlertAndroid.UIHelpers;
+using SpeedtrapAlertAndroid;
+using SpeedtrapAlertAndroid.Activities;
+using SpeedtrapAlertAndroid.Settings;
 using Xunit;
+using static SpeedtrapAlert.Tests.DetectionTests;
+using static SpeedtrapAlert.Tests.WarningTests;
 
 namespace SpeedtrapAlert.Tests
 {
-	public class RealtimeReportTests
+	[Collection("Device")]
+	public class RealtimeReportTests : IDisposable
 	{
-		[Fact]
-		public void Report_IsReadBackByTheRealtimeSourceNearby_AndADislikeIsCountedForIt()
+		// A mobile camera on the drive's line facing east, reported by other drivers: 3 likes, 1 dislike.
+		static readonly Guid Mobile = Guid.NewGuid();
+		static readonly HttpClient Http = new HttpClient();
+
+		public RealtimeReportTests()
 		{
-			var port = new TcpListener(IPAddress.Loopback, 0);
-			port.Start();
-			int number = ((IPEndPoint)port.LocalEndpoint).Port;
-			port.Stop();
-			LocalServer.Start(number, Path.GetTempPath());
-			try
-			{
-				string url = LocalServer.BaseUrl;
-				var comm = new CommunicationSystem();
-				var idle = new AutoResetEvent(false);
-				comm.CommunicationIdle += (s, e) => idle.Set();
-				var source = new RealtimeSource() { Url = url + "realtime" };
-				source.QueryParams.Latitude = 52.53;
-				source.QueryParams.Longitude = 13.41;
-				source.QueryParams.Range = "small";
-				source.QueryParams.Region = "DE";
-				List<Speedtrap> read = null;
-				source.DataReady += (s, e) => read = e.LoadedSpeedtraps.ToList();
-				Speedtrap ReadBack() { comm.AddClient(source); Assert.True(idle.WaitOne(10000)); return Assert.Single(read); }
+			string seed = Path.GetTempFileName();
+			File.WriteAllText(seed, FormattableString.Invariant($"[{{\"Id\":\"{Mobile}\",\"Type\":5,\"Lat\":{Lat},\"Lon\":{Lon},\"Dir\":90.0,\"DirType\":1,\"Speed\":50.0,\"Likes\":3,\"Dislikes\":1}}]"));
+			var tcp = new TcpListener(IPAddress.Loopback, 0);
+			tcp.Start();
+			int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+			tcp.Stop();
+			LocalServer.Start(port, Path.GetTempPath(), seed);
+			PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().PutString(AppSettings.KEY_SERVER_URL, LocalServer.BaseUrl).Commit();
+		}
 
-				// Heading east, reported for the opposite direction.
-				var location = new AleLocation(52.52, 13.40, 5, LocationProviderType.Satellite) { Heading = Math.PI / 2 };
-				var report = new RealtimeReportClient(url, new RealtimeReportPostEventArgs() { POITypeCode = 100400, DirectionType = 1, Location = location, SpeedLimit = 50 });
-				comm.AddClient(report);
-				Assert.True(idle.WaitOne(10000));
-				Assert.Equal((1, 0), (comm.WebRequests, comm.WebRequestFails));
+		public void Dispose()
+		{
+			Stop();
+			LocalServer.Stop();
+			PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().Remove(AppSettings.KEY_SERVER_URL).Commit();
+		}
 
-				var sp = ReadBack();
-				Assert.True(sp.IsRealtime);
-				Assert.Equal((100400, 52.52, 13.40, 270.0, 1, 50.0), (sp.SpeedtrapType, sp.Latitude, sp.Longitude, Math.Round(sp.Direction, 6), sp.DirType, sp.SpeedLimit));
+		static void Until(Func<bool> done)
+		{
+			for (int i = 0; i < 200 && !done(); i++)
+				Device.Pump(50);
+			Assert.True(done());
+		}
 
-				comm.AddClient(new POIFeedbackClient(url, sp, SpeedtrapFeedbackType.NotHere));
-				Assert.True(idle.WaitOne(10000));
-				Assert.Equal((0, 1), (ReadBack().Likes, read[0].Dislikes));
-				Assert.Equal(0, comm.WebRequestFails);
-			}
-			finally
-			{
-				LocalServer.Stop();
-			}
+		// Likes, dislikes and reliability of the camera as the server counts them.
+		static (int, int, double) ServerStats(Guid id)
+		{
+			var poi = XDocument.Parse(Http.GetStringAsync(LocalServer.BaseUrl + "stats?ids=" + id).Result).Root.Element("Poi");
+			return ((int)poi.Element("Likes"), (int)poi.Element("Dislikes"), Math.Round((double)poi.Element("Reliability"), 6));
+		}
+
+		[Fact]
+		public void TheReportWindowSendsAReportTheServerThenHolds()
+		{
+			Start();
+			Drive(-40, 0, 50);
+			Assert.True(Device.SelectMenuItem("action_report"));
+			Device.FindView("poi_items_recycler", 1).PerformClick();
+			string name = ((TextView)Device.FindView("poi_name")).Text;
+			Device.FindView("poi_send").PerformClick();
+			Until(() => Device.TopActivity is MainActivity);
+
+			var held = JsonSerializer.Deserialize<JsonElement[]>(Http.GetStringAsync(LocalServer.BaseUrl + FormattableString.Invariant($"realtime?lonlat={Lon},{Lat}&distance=small")).Result);
+			var report = Assert.Single(held, r => r.GetProperty("Id").GetString() != Mobile.ToString());
+			Assert.Equal(name, App.Current.AlertsManager.POITypes[report.GetProperty("Type").GetInt32()].Name);
+			Assert.InRange(report.GetProperty("Lon").GetDouble(), Lon - 20 * DegPerMetre, Lon + 1 * DegPerMetre);
+		}
+
+		[Fact]
+		public void ARealtimeCameraComingIntoDetectionTakesTheServersStatistics()
+		{
+			Start();
+			Drive(-6003, -5950, 130);
+			Until(() => App.Current.DetectionSystem.Speedtraps.Any(sp => sp.Id == Mobile));
+			var camera = App.Current.DetectionSystem.Speedtraps.Single(sp => sp.Id == Mobile);
+			Assert.Equal((3, 1), (camera.Likes, camera.Dislikes));
+
+			// Two more drivers confirm it before it comes into detection.
+			for (int i = 0; i < 2; i++)
+				Http.PostAsync(LocalServer.BaseUrl + "vote", new FormUrlEncodedContent(new Dictionary<string, string>() { ["id"] = Mobile.ToString(), ["vote"] = "like" })).Result.EnsureSuccessStatusCode();
+			Drive(-5950, -500, 130);
+
+			Until(() => camera.Likes == 5);
+			Assert.Equal(ServerStats(Mobile), (camera.Likes, camera.Dislikes, Math.Round(camera.Reliability, 6)));
+		}
+
+		[Fact]
+		public void TheVoteWindowOfAPassedRealtimeCameraSendsALike()
+		{
+			Start();
+			Drive(-1003, -950, 80);
+			Until(() => App.Current.DetectionSystem.Speedtraps.Any(sp => sp.Id == Mobile));
+			Drive(-950, 100, 80);
+
+			Assert.NotNull(Device.TopDialog);
+			Device.FindView("button_like").PerformClick();
+			Until(() => ServerStats(Mobile).Item1 == 4);
+			Assert.Null(Device.TopDialog);
 		}
 	}
 }

@@ -39,15 +39,18 @@ namespace SpeedtrapAlert.Tests
 			return Assert.IsType<RoadNetworksActivity>(Device.TopActivity);
 		}
 
-		// The catalogue lists "Alps" and "Test/Roads" (row 1), whose zip holds roads.osm.
+		// The catalogue lists "Alps" (row 0), whose zip holds no road network, and "Test/Roads" (row 1), whose
+		// zip holds roads.osm.
 		[Fact]
-		public void ChosenFileDownloadsIntoDetectionOffersItsUpdateAndStaysRemoved()
+		public void ChosenFileDownloadsIntoDetectionOffersItsUpdateAndStaysRemoved_AndAZipWithoutARoadNetworkIsRefused()
 		{
 			var data = Directory.CreateTempSubdirectory().FullName;
 			string catalogue = Path.Combine(data, RoadNetworksActivity.CATALOGUE_PATH);
 			File.Copy(Data("road-networks.xml"), catalogue);
 			using (var archive = ZipFile.Open(Path.Combine(data, "roads.zip"), ZipArchiveMode.Create))
 				archive.CreateEntryFromFile(Data("roads.osm"), "roads.osm");
+			using (var archive = ZipFile.Open(Path.Combine(data, "alps.zip"), ZipArchiveMode.Create))
+				archive.CreateEntryFromFile(Data("radars-igo8.txt"), "readme.txt");
 			var tcp = new TcpListener(IPAddress.Loopback, 0);
 			tcp.Start();
 			int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
@@ -65,6 +68,19 @@ namespace SpeedtrapAlert.Tests
 				Assert.NotNull(detection.RoadNetworks[0].Query(location, Math.PI / 2, -1).RoutePolyline);
 				Until(() => ((CompoundButton)Device.FindView("rn_is_active", 1)).Checked);
 				Assert.Equal(ViewStates.Gone, Device.FindView("rn_update", 1).Visibility);
+
+				Device.FindView("rn_update", 0).PerformClick();
+				Until(() => ((TextView)Device.FindView("rn_last_error", 0)).Text == Application.Context.GetString(Resource.String.msg_rn_invalid_format));
+				Assert.False(((CompoundButton)Device.FindView("rn_is_active", 0)).Checked);
+				Device.Stop();
+				Device.Launch();
+				Device.FindView("trackme").PerformClick();
+				Device.RunPending();
+				for (int i = 0; i < 100 && App.Current.DetectionSystem.WayMaxSpeed == 0; i++, Device.Pump(20))
+					Device.Fix(50.00005, 10.001 + i * 0.0001, 30, 90);
+				Assert.Equal(50, App.Current.DetectionSystem.WayMaxSpeed);
+				OpenScreen();
+				Assert.False(((CompoundButton)Device.FindView("rn_is_active", 0)).Checked);
 
 				File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace(">2.5<", ">2.6<"));
 				Device.Back();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BraveRia.SpeedtrapAlert.Detection;
 using BraveRia.SpeedtrapAlert.Speedtraps;
 using BraveRia.Spherical;
 using BraveRia.Spherical.Grid;
@@ -10,10 +11,12 @@ namespace SpeedtrapAlert.Tests
 {
 	public class SphericalTests
 	{
-		// DetectionSystem.MASK_QUADKEY_DETECTION and LEVEL_QUADKEY_DETECTION (protected, and DetectionSystem.cs waits on
-		// issue 5): the values are copied from that file.
-		const long MASK_QUADKEY_DETECTION = 0x7FFFFFFF00000000;
-		const int LEVEL_QUADKEY_DETECTION = 14;
+		// DetectionSystem's own (protected) detection mask and level
+		class Detection : DetectionSystem
+		{
+			public const long Mask = MASK_QUADKEY_DETECTION;
+			public const int Level = LEVEL_QUADKEY_DETECTION;
+		}
 
 		static readonly GeoCoordinate[] Points =
 		{
@@ -26,20 +29,20 @@ namespace SpeedtrapAlert.Tests
 		{
 			foreach (var p in Points)
 			{
-				long key = SphereGridHelper.BuildQuadKey(p, Speedtrap.QUADKEY_DEPTH) & MASK_QUADKEY_DETECTION;
-				Assert.Equal(SphereGridHelper.BuildQuadKey(p, LEVEL_QUADKEY_DETECTION), key);
-				Assert.NotEqual(key, SphereGridHelper.BuildQuadKey(p.PointTo(3000, 1), Speedtrap.QUADKEY_DEPTH) & MASK_QUADKEY_DETECTION);
+				long key = SphereGridHelper.BuildQuadKey(p, Speedtrap.QUADKEY_DEPTH) & Detection.Mask;
+				Assert.Equal(SphereGridHelper.BuildQuadKey(p, Detection.Level), key);
+				Assert.NotEqual(key, SphereGridHelper.BuildQuadKey(p.PointTo(3000, 1), Speedtrap.QUADKEY_DEPTH) & Detection.Mask);
 
 				// as DetectionSystem.GetAreaAheadQuadkeys: a circle of 1000 m centred 900 m ahead of a vehicle 500 m away
 				var vehicle = p.PointTo(500, 2.0);
 				double heading = vehicle.AzimuthTo(p);
-				var ahead = SphereGridTile.CoverCircleByTiles(new Cartesian(vehicle.PointTo(900, heading)), 1000 / Geomath.EarthRadius, LEVEL_QUADKEY_DETECTION);
+				var ahead = SphereGridTile.CoverCircleByTiles(new Cartesian(vehicle.PointTo(900, heading)), 1000 / Geomath.EarthRadius, Detection.Level);
 				Assert.Contains(key, ahead.Select(t => t.QuadKey));
-				var behind = SphereGridTile.CoverCircleByTiles(new Cartesian(vehicle.PointTo(-1500, heading)), 1000 / Geomath.EarthRadius, LEVEL_QUADKEY_DETECTION);
+				var behind = SphereGridTile.CoverCircleByTiles(new Cartesian(vehicle.PointTo(-1500, heading)), 1000 / Geomath.EarthRadius, Detection.Level);
 				Assert.DoesNotContain(key, behind.Select(t => t.QuadKey));
 
 				var route = new List<ICartesian> { vehicle.PointTo(-200, heading), vehicle, p.PointTo(40, heading + Math.PI / 2) };
-				Assert.Contains(key, SphereGridTile.CoverPolylineByTiles(route, LEVEL_QUADKEY_DETECTION, 60 / Geomath.EarthRadius).Select(t => t.QuadKey));
+				Assert.Contains(key, SphereGridTile.CoverPolylineByTiles(route, Detection.Level, 60 / Geomath.EarthRadius).Select(t => t.QuadKey));
 			}
 		}
 

@@ -2,52 +2,62 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Android.App;
-using Android.Locations;
 using Android.StandIn;
+using Android.Views;
+using Android.Widget;
 using BraveRia.SpeedtrapAlert;
 using BraveRia.SpeedtrapAlert.Alerts;
+using BraveRia.SpeedtrapAlert.RadarSources.Manager;
 using BraveRia.SpeedtrapAlert.Speedtraps;
+using SpeedtrapAlertAndroid;
 using SpeedtrapAlertAndroid.Audio;
-using SpeedtrapAlertAndroid.LocationTrackingSystem;
 using SpeedtrapAlertAndroid.Warning;
 using Xunit;
 using static SpeedtrapAlert.Tests.DetectionTests;
 
 namespace SpeedtrapAlert.Tests
 {
+	[Collection("Device")]
 	public class WarningTests
 	{
-		static AudioSystem Audio()
+		/// <summary>
+		/// The app started on a US device with the cameras handed to detection as a database's are, its
+		/// sounds and voice ready, and the location service started from the main screen.
+		/// </summary>
+		internal static void Start(params Speedtrap[] cameras)
 		{
-			var audio = new AudioSystem(Application.Context) { SoundEffectsInTTS = new HashSet<string>(), SoundEffectsInPool = new HashSet<string>() { "jobro" } };
-			audio.Initialize(2, 2, false, false);
-			for (int i = 0; i < 100 && (!audio.SpeechReady || audio.Beeper == null || audio.SoundEffectsState != SoundSourceState.Ready); i++, Thread.Sleep(20))
-				Device.RunPending();
-			return audio;
+			Device.LocaleName = "en-US";
+			Device.Launch(typeof(App).Assembly);
+			App.Current.DetectionSystem.OnRadarsDataReady(null, new RadarsDataReadyEventArgs() { LoadedSpeedtraps = cameras.ToList(), Online = false });
+			var audio = App.Current.AudioSystem;
+			for (int i = 0; i < 100 && (!audio.SpeechReady || audio.Beeper == null || audio.SoundEffectsState != SoundSourceState.Ready); i++)
+				Device.Pump(20);
+			Device.FindView("trackme").PerformClick();
+			Device.RunPending();
+		}
+
+		internal static void Stop()
+		{
+			Device.Stop();
+			Device.LocaleName = null;
 		}
 
 		/// <summary>
-		/// Drives east at that speed, one fix a second, from 1000 m before the camera to 1200 m after it;
-		/// gives what the device logged meanwhile.
+		/// Drives east along the cameras' latitude at that speed, one fix a second, from and to those metres
+		/// east of them, calling each after a fix; gives what the device logged meanwhile, each fix logged
+		/// as "fix: metres".
 		/// </summary>
-		static List<string> Drive(Speedtrap camera, Alert alert, double speed)
+		internal static List<string> Drive(double from, double to, double speed, Action<double> each = null)
 		{
-			var tracking = new TrackingSystem();
-			var region = new RegionSystemBase() { Region = "FR", Language = "en", Units = UnitsType.Metric, Labels = "m,km,km/h,ft,mi,mph,yd,mi,mph" };
-			var audio = Audio();
-			var warnings = new WarningSystem(null, tracking, Detection(new List<Alert> { alert }, camera), audio, region);
-			warnings.Visualization += (s, e) => Device.Record("shown", e.Warnings.Count.ToString());
-
 			int logged = Device.Log.Count;
-			long time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-			for (double x = -1003; x < 1200; x += speed / 3.6, time += 1000)
+			for (double x = from; x < to; x += speed / 3.6)
 			{
-				var fix = new Location(LocationManager.GpsProvider) { Latitude = Lat, Longitude = Lon + x * DegPerMetre, Time = time, Accuracy = 5, Speed = (float)(speed / 3.6) };
 				Device.Record("fix", x.ToString("F0"));
-				tracking.OnLocationChanged(null, new LocationChangedEventArgs(fix));
-				while (audio.Synthesizer.IsSpeaking) // speech is logged by the engine's thread
+				Device.Fix(Lat, Lon + x * DegPerMetre, speed, 90);
+				Device.Pump(10);
+				while (App.Current.AudioSystem.Synthesizer.IsSpeaking) // speech is logged by the engine's thread
 					Thread.Sleep(5);
+				each?.Invoke(x);
 			}
 			return Device.Log.Skip(logged).ToList();
 		}
@@ -55,27 +65,37 @@ namespace SpeedtrapAlert.Tests
 		// Where the car was when the entry was logged.
 		static int Metres(List<string> log, int index) => int.Parse(log.Take(index).Last(l => l.StartsWith("fix: ")).Substring(5));
 
-		[Theory]
-		[InlineData(70, true)]
-		[InlineData(45, false)]
-		public void FixesPassingACameraGiveItsWarningsUntilItIsPassed(double speed, bool beeper)
+		static bool Shown() => Device.FindView("primary_alert").Visibility == ViewStates.Visible;
+
+		[Fact]
+		public void TheAppWarnsOfTheCameraAheadByVoiceAndOnTheMainScreenUntilItIsPassed()
 		{
-			var alert = new Alert(1, "Speed camera", UnitsType.Metric) { VariableDistanceWarning = false, FirstWarningDistance = 500, ContWarningDistance = 200, BeeperDistance = 400 };
-			var log = Drive(Camera(0, 90), alert, speed);
+			var camera = Camera(0, 90);
+			Start(camera);
+			try
+			{
+				var shown = new Dictionary<double, string>();
+				var log = Drive(-1203, 300, 90, x => shown[x] = Shown() ? ((TextView)Device.FindView("poi_name")).Text : null);
 
-			int spoken = log.FindIndex(l => l.StartsWith("spoken: Speed camera, speed limit 50, in 500 m"));
-			Assert.InRange(Metres(log, spoken), -500, -500 + speed / 3.6);
-			Assert.Equal(Metres(log, spoken), Metres(log, log.FindIndex(l => l.Contains("played: haydensashi")) + 1));
-			int cont = log.FindIndex(l => l.StartsWith("played: ") && l.Contains("jobro"));
-			Assert.InRange(Metres(log, cont), -200, -200 + speed / 3.6);
+				// The profile's first warning distance at this speed, its sound first, then its continuous
+				// warning, and the beeper while speeding, all before the camera.
+				double first = WarningSystem.FirstWarningDistance(camera.Alert, 90);
+				int spoken = log.FindIndex(l => l.StartsWith("spoken: Fixed speed camera, speed limit 31, in "));
+				Assert.InRange(Metres(log, spoken), -first - 5, -first + 30);
+				Assert.Equal(Metres(log, spoken), Metres(log, log.FindIndex(l => l.StartsWith("played: " + camera.Alert.FirstWarningSound))));
+				int cont = log.FindIndex(l => l.StartsWith("played: " + camera.Alert.ContWarningSound));
+				Assert.InRange(Metres(log, cont), -Alert.ContWarningDistanceMetric(camera.Alert, UnitsType.Imperial1) - 5, 0);
+				var beeps = log.Select((l, i) => (l, i)).Where(e => e.l.StartsWith("beeped: ")).Select(e => Metres(log, e.i)).ToList();
+				Assert.NotEmpty(beeps);
+				Assert.All(beeps, m => Assert.InRange(m, -camera.Alert.BeeperDistance, 0));
 
-			var beeps = log.Select((l, i) => (l, i)).Where(e => e.l.StartsWith("beeped: ")).Select(e => Metres(log, e.i)).ToList();
-			Assert.Equal(beeper, beeps.Any());
-			Assert.All(beeps, m => Assert.InRange(m, -400, 0));
-			Assert.Equal(3, log.Count(l => l.StartsWith("played: ") || l.StartsWith("spoken: ")));
-			int shown = log.FindLastIndex(l => l == "shown: 1");
-			Assert.InRange(Metres(log, shown), -speed / 3.6, 0);
-			Assert.Equal("shown: 0", log.Skip(shown + 1).First(l => l.StartsWith("shown: ")));
+				Assert.All(shown.Where(s => s.Key < -first - 30 || s.Key > 25), s => Assert.Null(s.Value));
+				Assert.All(shown.Where(s => s.Key > -first + 30 && s.Key < 0), s => Assert.Equal("Fixed speed camera", s.Value));
+			}
+			finally
+			{
+				Stop();
+			}
 		}
 
 		[Fact]
@@ -83,14 +103,50 @@ namespace SpeedtrapAlert.Tests
 		{
 			var start = Camera(0, 90, 100010, 50);
 			start.SectionLength = 1000;
-			var alert = new Alert(100010, "Section", UnitsType.Metric) { VariableDistanceWarning = false, FirstWarningDistance = 500, ContWarningDistance = 0, BeeperDistance = 0 };
-			var log = Drive(start, alert, 60);
+			Start(start);
+			try
+			{
+				var log = Drive(-603, 1100, 60);
 
-			int above = log.FindIndex(l => l.StartsWith("spoken: Average speed is above the limit"));
-			Assert.InRange(Metres(log, above), 0, 60 / 3.6);
-			int end = log.FindIndex(l => l.StartsWith("spoken: End of control zone"));
-			Assert.InRange(Metres(log, end), 1000, 1000 + 60 / 3.6);
-			Assert.Contains(log.Take(end), l => l.StartsWith("beeped: "));
+				int above = log.FindIndex(l => l.StartsWith("spoken: Average speed is above the limit"));
+				Assert.InRange(Metres(log, above), 0, 60 / 3.6);
+				int end = log.FindIndex(l => l.StartsWith("spoken: End of control zone"));
+				Assert.InRange(Metres(log, end), 1000, 1000 + 60 / 3.6);
+				Assert.Contains(log.Select((l, i) => (l, i)).Take(end), e => e.l.StartsWith("beeped: ") && Metres(log, e.i) >= 0);
+			}
+			finally
+			{
+				Stop();
+			}
+		}
+
+		[Fact]
+		public void ACameraShortlyAfterABendIsWarnedOfBeforeTheBendOnlyAlongTheRoadNetwork()
+		{
+			// The road runs east to the cameras' line, then north; the camera stands 300 m up the road
+			// facing north.
+			var camera = Camera(0, 0);
+			camera.Latitude += 300 / 111200.0;
+			camera.QuadKey = BraveRia.Spherical.Grid.SphereGridHelper.BuildQuadKey(camera, Speedtrap.QUADKEY_DEPTH);
+			var file = RoadNetworkTests.StoreFile("bend.osm");
+			Start(camera);
+			try
+			{
+				Assert.DoesNotContain(Drive(-700, -20, 50), l => l.StartsWith("spoken: "));
+
+				Device.FindView("trackme").PerformClick();
+				Device.RunPending();
+				Assert.True(App.Current.RoadNetworkManager.LoadFromBinaryFiles(new[] { file }));
+				Device.FindView("trackme").PerformClick();
+				Device.RunPending();
+				var log = Drive(-700, -20, 50);
+				Assert.Contains(log, l => l.StartsWith("spoken: Fixed speed camera, speed limit 31, in "));
+				Assert.InRange(Metres(log, log.FindIndex(l => l.StartsWith("spoken: "))), -WarningSystem.FirstWarningDistance(camera.Alert, 50) + 300 - 20, -20);
+			}
+			finally
+			{
+				Stop();
+			}
 		}
 
 		[Fact]

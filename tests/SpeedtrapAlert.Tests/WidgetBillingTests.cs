@@ -1,5 +1,8 @@
 using System.Linq;
+using Android.App;
 using Android.StandIn;
+using Android.Views;
+using Android.Widget;
 using SpeedtrapAlert.Billing;
 using SpeedtrapAlertAndroid;
 using SpeedtrapAlertAndroid.Billing;
@@ -65,6 +68,31 @@ namespace SpeedtrapAlert.Tests
 				for (int i = 0; i < 50 && status == null; i++)
 					Device.Pump(100);
 				Assert.Equal(BSystem.VerificationStatus.NotConfirmed, status);
+			}
+			finally
+			{
+				Device.Stop();
+				Device.ExternalServices.Remove(StoreBillingService.BindAction);
+			}
+		}
+
+		[Fact]
+		public void ThePurchaseScreenShowsTheStoresPrice_AndTellsOfARefusedBuy()
+		{
+			StoreBillingService.Install(new StoreProduct(BSystem.IAP_ID, "inapp", "Pro", "All features", 2990000, "EUR"));
+			try
+			{
+				Device.Launch(typeof(App).Assembly);
+				Assert.True(Device.SelectMenuItem("nav_buy"));
+				for (int i = 0; i < 50 && ((TextView)Device.FindView("purchase_price")).Text != "2.99 EUR"; i++)
+					Device.Pump(100);
+				Assert.Equal("2.99 EUR", ((TextView)Device.FindView("purchase_price")).Text);
+
+				Device.FindView("purchase_go").PerformClick();
+				Device.RunPending();
+				Assert.Contains($"billing: buy of {BSystem.IAP_ID} refused", Device.Log);
+				Assert.Equal("toasted: " + Application.Context.GetString(Resource.String.msg_billing_connection_failed), Device.Log.Last());
+				Assert.Equal(ViewStates.Gone, Device.FindView("purchase_thanks").Visibility);
 			}
 			finally
 			{

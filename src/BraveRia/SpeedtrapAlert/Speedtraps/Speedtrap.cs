@@ -497,7 +497,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
         {
             get
             {
-                // Type -2 and any non-Ok status are never active, regardless of schedule.
+                // Type -2 and any Status other than Enabled are never active, regardless of schedule.
                 if (SpeedtrapType == -2 || (Status != SpeedtrapStatus.Enabled)) return false;
                 if (BikeMode && !ForBikes) return false;
                 // Realtime reports need at least 0.5 reliability to alert.

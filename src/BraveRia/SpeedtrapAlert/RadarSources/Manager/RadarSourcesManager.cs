@@ -32,7 +32,6 @@ namespace BraveRia.SpeedtrapAlert.RadarSources.Manager
 
 		public List<RadarSource> Sources { get; protected set; } = new List<RadarSource>();
 		public RealtimeSource RealtimeSource { get; protected set; }
-		public UserRadarSource PersonalSource => Sources.OfType<UserRadarSource>().FirstOrDefault();
 		public string ServerUrl { get; protected set; }
 
 		public RadarSourcesManager(string serverUrl)
