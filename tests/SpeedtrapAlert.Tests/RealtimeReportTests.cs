@@ -54,10 +54,15 @@ namespace SpeedtrapAlert.Tests
 			Assert.True(done());
 		}
 
+		static string Get(string path) => Http.GetStringAsync(LocalServer.BaseUrl + path).Result;
+
+		// another driver's like, as the server takes it
+		static void Like(Guid id) => Http.PostAsync(LocalServer.BaseUrl + "vote", new FormUrlEncodedContent(new Dictionary<string, string>() { ["id"] = id.ToString(), ["vote"] = "like" })).Result.EnsureSuccessStatusCode();
+
 		// Likes, dislikes and reliability of the camera as the server counts them.
 		static (int, int, double) ServerStats(Guid id)
 		{
-			var poi = XDocument.Parse(Http.GetStringAsync(LocalServer.BaseUrl + "stats?ids=" + id).Result).Root.Element("Poi");
+			var poi = XDocument.Parse(Get("stats?ids=" + id)).Root.Element("Poi");
 			return ((int)poi.Element("Likes"), (int)poi.Element("Dislikes"), Math.Round((double)poi.Element("Reliability"), 6));
 		}
 
@@ -72,7 +77,7 @@ namespace SpeedtrapAlert.Tests
 			Device.FindView("poi_send").PerformClick();
 			Until(() => Device.TopActivity is MainActivity);
 
-			var held = JsonSerializer.Deserialize<JsonElement[]>(Http.GetStringAsync(LocalServer.BaseUrl + FormattableString.Invariant($"realtime?lonlat={Lon},{Lat}&distance=small")).Result);
+			var held = JsonSerializer.Deserialize<JsonElement[]>(Get(FormattableString.Invariant($"realtime?lonlat={Lon},{Lat}&distance=small")));
 			var report = Assert.Single(held, r => r.GetProperty("Id").GetString() != Mobile.ToString());
 			Assert.Equal(name, App.Current.AlertsManager.POITypes[report.GetProperty("Type").GetInt32()].Name);
 			Assert.InRange(report.GetProperty("Lon").GetDouble(), Lon - 20 * DegPerMetre, Lon + 1 * DegPerMetre);
@@ -88,8 +93,8 @@ namespace SpeedtrapAlert.Tests
 			Assert.Equal((3, 1), (camera.Likes, camera.Dislikes));
 
 			// Two more drivers confirm it before it comes into detection.
-			for (int i = 0; i < 2; i++)
-				Http.PostAsync(LocalServer.BaseUrl + "vote", new FormUrlEncodedContent(new Dictionary<string, string>() { ["id"] = Mobile.ToString(), ["vote"] = "like" })).Result.EnsureSuccessStatusCode();
+			Like(Mobile);
+			Like(Mobile);
 			Drive(-5950, -500, 130);
 
 			Until(() => camera.Likes == 5);
