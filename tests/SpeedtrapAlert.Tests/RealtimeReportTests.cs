@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Xml.Linq;
-using Android.App;
-using Android.Preferences;
 using Android.StandIn;
 using Android.Widget;
 using SpeedtrapAlert.Server;
 using SpeedtrapAlertAndroid;
 using SpeedtrapAlertAndroid.Activities;
-using SpeedtrapAlertAndroid.Settings;
 using Xunit;
 using static SpeedtrapAlert.Tests.DetectionTests;
 using static SpeedtrapAlert.Tests.WarningTests;
@@ -32,19 +27,13 @@ namespace SpeedtrapAlert.Tests
 		{
 			string seed = Path.GetTempFileName();
 			File.WriteAllText(seed, FormattableString.Invariant($"[{{\"Id\":\"{Mobile}\",\"Type\":5,\"Lat\":{Lat},\"Lon\":{Lon},\"Dir\":90.0,\"DirType\":1,\"Speed\":50.0,\"Likes\":3,\"Dislikes\":1}}]"));
-			var tcp = new TcpListener(IPAddress.Loopback, 0);
-			tcp.Start();
-			int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-			tcp.Stop();
-			LocalServer.Start(port, Path.GetTempPath(), seed);
-			PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().PutString(AppSettings.KEY_SERVER_URL, LocalServer.BaseUrl).Commit();
+			TestSetup.StartServer(Path.GetTempPath(), seed);
 		}
 
 		public void Dispose()
 		{
 			Stop();
-			LocalServer.Stop();
-			PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().Remove(AppSettings.KEY_SERVER_URL).Commit();
+			TestSetup.StopServer();
 		}
 
 		static void Until(Func<bool> done)

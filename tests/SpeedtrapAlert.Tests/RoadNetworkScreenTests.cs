@@ -2,19 +2,14 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Android.App;
-using Android.Preferences;
 using Android.StandIn;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BraveRia.SpeedtrapAlert;
-using SpeedtrapAlert.Server;
 using SpeedtrapAlertAndroid;
 using SpeedtrapAlertAndroid.Activities;
-using SpeedtrapAlertAndroid.Settings;
 using Xunit;
 
 namespace SpeedtrapAlert.Tests
@@ -51,12 +46,7 @@ namespace SpeedtrapAlert.Tests
 				archive.CreateEntryFromFile(Data("roads.osm"), "roads.osm");
 			using (var archive = ZipFile.Open(Path.Combine(data, "alps.zip"), ZipArchiveMode.Create))
 				archive.CreateEntryFromFile(Data("radars-igo8.txt"), "readme.txt");
-			var tcp = new TcpListener(IPAddress.Loopback, 0);
-			tcp.Start();
-			int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-			tcp.Stop();
-			LocalServer.Start(port, data);
-			PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().PutString(AppSettings.KEY_SERVER_URL, LocalServer.BaseUrl).Commit();
+			TestSetup.StartServer(data);
 			try
 			{
 				Device.Launch(typeof(App).Assembly);
@@ -98,8 +88,7 @@ namespace SpeedtrapAlert.Tests
 			finally
 			{
 				Device.Stop();
-				LocalServer.Stop();
-				PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit().Remove(AppSettings.KEY_SERVER_URL).Commit();
+				TestSetup.StopServer();
 			}
 		}
 	}

@@ -139,7 +139,8 @@ namespace SpeedtrapAlert.Tests
 				Assert.True(App.Current.RoadNetworkManager.LoadFromBinaryFiles(new[] { file }));
 				Device.FindView("trackme").PerformClick();
 				Device.RunPending();
-				var log = Drive(-700, -20, 50);
+				// a second between fixes, as on a device, lets the route be built in the background
+				var log = Drive(-700, -20, 50, x => { for (int i = 0; i < 50 && App.Current.DetectionSystem.RoadNetworkQuery == null; i++) Device.Pump(10); });
 				Assert.Contains(log, l => l.StartsWith("spoken: Fixed speed camera, speed limit 31, in "));
 				Assert.InRange(Metres(log, log.FindIndex(l => l.StartsWith("spoken: "))), -WarningSystem.FirstWarningDistance(camera.Alert, 50) + 300 - 20, -20);
 			}

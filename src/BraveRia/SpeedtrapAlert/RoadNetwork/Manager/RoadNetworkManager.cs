@@ -685,8 +685,9 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 			return success;
 		}
 
-		// triggers when file is downloaded (asynchronously)
-		protected async void OnCommunicationCompleted(Object sender, CommunicationCompletedEventArgs e)
+		// triggers when file is downloaded, on the download's thread; the network is loaded there
+		// before the handlers after this one (the screen's) hear of the download
+		protected void OnCommunicationCompleted(Object sender, CommunicationCompletedEventArgs e)
 		{
 			// check result
 			if (e.Status == CommunicationStatus.Success)
@@ -695,7 +696,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 				var file = sender as T;
 				bool success;
 
-				// run download and parse in another thread and wait for result
+				// parse the download on its own thread
 				var roadnetwork = new OSMRoadNetwork()
 				{
 					Id = file.Id,
@@ -704,20 +705,10 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 				};
 
 				using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
-				{
-					// The file is loaded on a worker thread while isoStore stays open, because the
-					// using block waits for the await to finish.
-					success = await Task<bool>.Run(() =>
-					{
-						return roadnetwork.Load(isoStore);
-					});
-				}
+					success = roadnetwork.Load(isoStore);
 
 				if (!success)
-				{
-					file.SetLoadFailed();
-					SaveRoadNetworksList();
-				}
+					OnBadRoadNetworkDetected(this, file.Id);
 
 				// and fire another event; calling gets true only if GeoData objects loaded successfully
 				RaiseDataReadyEvent((success ? new OSMRoadNetwork[] { roadnetwork } : null), success, true);
@@ -729,7 +720,8 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 		}
 
 
-		// a network that detection finds bad during a drive: its file is switched off with its error
+		// a network that does not load after its download, or that detection finds bad during a drive:
+		// its file is switched off with its error
 		public void OnBadRoadNetworkDetected(Object sender, Guid id)
 		{
 			var file = Files?.FirstOrDefault(f => f.Id == id);
