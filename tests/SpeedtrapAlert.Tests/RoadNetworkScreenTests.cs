@@ -66,9 +66,11 @@ namespace SpeedtrapAlert.Tests
 				Device.Launch();
 				Device.FindView("trackme").PerformClick();
 				Device.RunPending();
-				for (int i = 0; i < 100 && App.Current.DetectionSystem.WayMaxSpeed == 0; i++, Device.Pump(20))
-					Device.Fix(50.00005, 10.001 + i * 0.0001, 30, 90);
-				Assert.Equal(50, App.Current.DetectionSystem.WayMaxSpeed);
+				detection = App.Current.DetectionSystem;
+				int fix = 0;
+				for (; fix < 100 && detection.WayMaxSpeed == 0; fix++, Device.Pump(20))
+					Device.Fix(50.00005, 10.001 + fix * 0.0001, 30, 90);
+				Assert.Equal(50, detection.WayMaxSpeed);
 				OpenScreen();
 				Assert.False(((CompoundButton)Device.FindView("rn_is_active", 0)).Checked);
 
@@ -77,6 +79,18 @@ namespace SpeedtrapAlert.Tests
 				Device.RunPending();
 				OpenScreen();
 				Until(() => Device.FindView("rn_update", 1).Visibility == ViewStates.Visible);
+
+				// The new version, updated while the car is on its road, gives its limit at the next fixes.
+				File.Delete(Path.Combine(data, "roads.zip"));
+				using (var archive = ZipFile.Open(Path.Combine(data, "roads.zip"), ZipArchiveMode.Create))
+				using (var writer = new StreamWriter(archive.CreateEntry("roads.osm").Open()))
+					writer.Write(File.ReadAllText(Data("roads.osm")).Replace("v=\"50\"", "v=\"40\""));
+				var old = detection.RoadNetworks[0];
+				Device.FindView("rn_update", 1).PerformClick();
+				Until(() => detection.RoadNetworks[0] != old);
+				for (; fix < 100 && detection.WayMaxSpeed == 50; fix++, Device.Pump(20))
+					Device.Fix(50.00005, 10.001 + fix * 0.0001, 30, 90);
+				Assert.Equal(40, detection.WayMaxSpeed);
 
 				Device.FindView("rn_ctx_menu", 1).PerformClick();
 				Assert.True(Device.SelectMenuItem("ctx_mnu_remove"));

@@ -974,8 +974,10 @@ namespace BraveRia.SpeedtrapAlert.Detection
                 {
                     if (RoadNetworks != null) 
                     {
-                        // Networks with matching Ids are replaced rather than duplicated.
-                        RoadNetworks.RemoveAll(rn => e.RoadNetworks.Any(r => r.Id == rn.Id));
+                        // Networks with matching Ids are replaced rather than duplicated, and the
+                        // route leaves a replaced one, so the next fix builds it on the new one.
+                        if (RoadNetworks.RemoveAll(rn => e.RoadNetworks.Any(r => r.Id == rn.Id)) != 0)
+                            RoadNetworkQuery = null;
                         RoadNetworks.AddRange(e.RoadNetworks);
                     }
                     else
