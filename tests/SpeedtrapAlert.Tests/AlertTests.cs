@@ -21,5 +21,12 @@ namespace SpeedtrapAlert.Tests
 			// 700 ft is pulled onto the eighth of a mile
 			Assert.Equal(660, Alert.StickDistanceToMarkerMetric(700 / RegionSystemBase.METERS_TO_FEET, UnitsType.Imperial1, false) * RegionSystemBase.METERS_TO_FEET, 6);
 		}
+
+		[Fact]
+		public void AProfileWithoutTheAskedCodesHasDangerousParameters()
+		{
+			Assert.True(new Alert("camera", UnitsType.Metric).CheckDangerousParameters(false, new[] { 1 }));
+			Assert.False(new Alert(1, "camera", UnitsType.Metric).CheckDangerousParameters(false, new[] { 1 }));
+		}
 	}
 }

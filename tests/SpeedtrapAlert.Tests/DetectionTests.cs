@@ -48,6 +48,35 @@ namespace SpeedtrapAlert.Tests
 
 			Assert.Equal(new[] { ahead }, found);
 			Assert.InRange(ahead.Distance, 495, 505);
+
+			detection.ResetState();
+			Assert.Empty(detection.DetectSpeedtraps(location, 2000, out _));
+		}
+
+		[Fact]
+		public void SectionCamerasPairedWithEachOtherAreDetectedAsOneChain()
+		{
+			var start = Camera(500, 90, 100010);
+			var end = Camera(1500, 90, 100010);
+			start.ExtraInfo = new SpeedtrapExtra() { PairSpeedtrap = end.Id };
+			end.ExtraInfo = new SpeedtrapExtra() { PairSpeedtrap = start.Id };
+			var detection = Detection(new List<Alert>(), start, end);
+
+			var location = new AleLocation(Lat, Lon, 5, LocationProviderType.Satellite) { Heading = Math.PI / 2, KalmanSpeed = 50 };
+			Assert.Contains(start, detection.DetectSpeedtraps(location, 2000, out _));
+			Assert.True(start.SectionsChainLength >= 1000);
+		}
+
+		[Fact]
+		public void AWeeklyScheduleOverMidnightCoversTheNextMorningOnly()
+		{
+			// Friday 22:00 for four hours
+			var item = new SpeedtrapScheduleItem() { Period = Periods.Weekly, PropertyCode = PropertyCodes.SpeedLimit, TimeStart = new DateTime(2026, 12, 4, 22, 0, 0), Duration = TimeSpan.FromHours(4), PropertyDoubleValue = 30 };
+			var extra = new SpeedtrapExtra() { Schedule = new List<SpeedtrapScheduleItem>() { item } };
+
+			Assert.Same(item, extra.FindSchedule(new DateTime(2026, 12, 11, 23, 0, 0), PropertyCodes.SpeedLimit));
+			Assert.Same(item, extra.FindSchedule(new DateTime(2026, 12, 12, 1, 0, 0), PropertyCodes.SpeedLimit));
+			Assert.Null(extra.FindSchedule(new DateTime(2026, 12, 12, 23, 0, 0), PropertyCodes.SpeedLimit));
 		}
 
 		class Tracking : TrackingSystemBase { }
@@ -76,6 +105,19 @@ namespace SpeedtrapAlert.Tests
 				tracking.OnLocationChanged(null, new LocationChangedEventArgs(fix));
 				if (i > 0)
 					Assert.Equal((90.0, 0, 130), (Math.Round(tracking.Heading * 180 / Math.PI, 1), tracking.HeadingCorrection, Math.Round(tracking.Speed)));
+			}
+		}
+
+		[Fact]
+		public void DayTimeLastsFromSunriseToSunset()
+		{
+			// Prague in June: sunrise about 4:50, sunset about 21:15; from 17:00 the next sunrise is the nearer
+			var tracking = new TrackingSystem();
+			var prague = new BraveRia.Spherical.GeoCoordinate(50.08, 14.42);
+			foreach (var (hour, day) in new[] { (3, false), (12, true), (17, true), (23, false) })
+			{
+				tracking.GetSunriseSunset(prague, new DateTimeOffset(2024, 6, 21, hour, 0, 0, TimeSpan.FromHours(2)));
+				Assert.Equal(day, tracking.DayTime);
 			}
 		}
 	}

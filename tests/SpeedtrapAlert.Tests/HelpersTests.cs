@@ -1,5 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
+using System.Text;
+using BraveRia.Media;
 using BraveRia.SpeedtrapAlert;
 using Xunit;
 
@@ -16,6 +19,33 @@ namespace SpeedtrapAlert.Tests
 			Assert.Equal(112, section.SafeSpeed(100, start.AddSeconds(200)));
 			Assert.Equal(double.PositiveInfinity, section.SafeSpeed(100, start.AddSeconds(400)));
 			Assert.Equal(double.NegativeInfinity, new AverageSpeedSection().SafeSpeed(100, start));
+
+			// an update in the second of the reset keeps the average
+			section.Reset(start, 50);
+			Assert.Equal(50, section.Update(0, start));
+		}
+
+		[Fact]
+		public void DistanceFromSpeedIsTheWayCoveredInTheInterval()
+		{
+			var location = new AleLocation(48, 2, 5, LocationProviderType.Satellite) { KalmanSpeed = 72, TimeInterval = 2 };
+			Assert.Equal(40, location.DistanceFromSpeed, 9);
+		}
+
+		[Fact]
+		public void WaveFileReadsTheDataChunkAfterALongerFmtChunkAndOtherChunks()
+		{
+			var stream = new MemoryStream();
+			var w = new BinaryWriter(stream, Encoding.ASCII);
+			w.Write("RIFF".ToCharArray()); w.Write(46); w.Write("WAVEfmt ".ToCharArray()); w.Write(18);
+			w.Write((short)1); w.Write((short)2); w.Write(8000); w.Write(32000); w.Write((short)4); w.Write((short)16); w.Write((short)0);
+			w.Write("LIST".ToCharArray()); w.Write(4); w.Write("INFO".ToCharArray());
+			w.Write("data".ToCharArray()); w.Write(8); w.Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+			stream.Position = 0;
+
+			var wav = new WaveFile(new BinaryReader(stream));
+			Assert.Equal((8, 2), (wav.DataSize, wav.Frames));
+			Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, wav.Data);
 		}
 
 		[Fact]

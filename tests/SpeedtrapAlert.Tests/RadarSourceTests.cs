@@ -69,6 +69,7 @@ namespace SpeedtrapAlert.Tests
 			var first = new RadarSourcesManager("http://127.0.0.1:8085/");
 			first.LoadSourcesList();
 			first.Sources.OfType<UserRadarSource>().Single().Account = "driver";
+			first.Sources.OfType<UserRadarSource>().Single().Password = "p<a&ss";
 			var updated = new DateTime(2026, 5, 1, 10, 30, 0);
 			first.AddSource(new RadarSource() { Name = "Feed", Description = "a <b> & c", Url = "http://127.0.0.1:8085/db.csv?a=1&b=2", SourceType = RadarSourceType.FranceIgo8ExVer1,
 				DBFormat = RadarSourceFormat.GarminCSV, Schedule = RadarSourceUpdate.Weekly, LastUpdated = updated, TotalSpeedtraps = 12, DefaultRadarType = 4, DefaultSpeedLimit = 80, Active = false });
@@ -78,7 +79,7 @@ namespace SpeedtrapAlert.Tests
 			second.LoadSourcesList();
 			Assert.Equal(first.Sources.Count, second.Sources.Count);
 			var personal = second.Sources.OfType<UserRadarSource>().Single();
-			Assert.Equal("driver", personal.Account);
+			Assert.Equal(("driver", "p<a&ss"), (personal.Account, personal.Password));
 			Assert.Equal("http://127.0.0.1:9000/" + RadarSourcesManager.PERSONAL_PATH, personal.Url);
 			var feed = second.Sources.Last();
 			Assert.Equal(typeof(RadarSource), feed.GetType());

@@ -168,6 +168,10 @@ namespace SpeedtrapAlert.Tests
 			camera.Alert = new Alert(1, "Camera", UnitsType.Metric) { FirstWarningRelativeSpeed = 5 };
 			Assert.False(camera.FirstAudibleAlertRequired2_(44, false));
 			Assert.True(camera.FirstAudibleAlertRequired2_(45, false));
+			// 3 mph below the 50 km/h limit is 45.2 km/h
+			camera.Alert = new Alert(1, "Camera", UnitsType.Imperial1) { FirstWarningRelativeSpeed = 3 };
+			Assert.False(camera.FirstAudibleAlertRequired2_(45, false));
+			Assert.True(camera.FirstAudibleAlertRequired2_(46, false));
 		}
 
 		[Fact]

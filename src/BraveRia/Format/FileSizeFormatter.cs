@@ -51,6 +51,8 @@ namespace BraveRia.Format
 			    value = (uint) arg;
 			else if (arg is long)
 		        value = (long) arg;
+			else if (arg is ulong)
+			    value = (long) (ulong) arg;
             else
 				return HandleOtherFormats(format, arg);
 

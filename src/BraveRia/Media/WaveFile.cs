@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using System.IO;
 
@@ -18,7 +19,7 @@ namespace BraveRia.Media
 		public short BitDepth { get; protected set; }
 		public int DataID { get; protected set; }
 		public int DataSize { get; protected set; }
-		public int Frames { get { return 8 * DataSize / BitDepth; } }
+		public int Frames { get { return BitDepth * Channels == 0 ? 0 : 8 * DataSize / (BitDepth * Channels); } }
 		public byte[] Data { get; protected set; }
 
 		public WaveFile()
@@ -28,12 +29,14 @@ namespace BraveRia.Media
 		public WaveFile(BinaryReader reader)
 		{
 			int n = Marshal.SizeOf(typeof(WaveFileHeader));	
-			byte[] headerBytes = reader.ReadBytes(n);
-			if (headerBytes.Length < n)
+			byte[] headerBytes = reader.ReadBytes(n - 8);
+			if (headerBytes.Length < n - 8)
 				throw new EndOfStreamException();
+			Array.Resize(ref headerBytes, n);
 			GCHandle pinnedHeader = GCHandle.Alloc(headerBytes, GCHandleType.Pinned);
 			WaveFileHeader header = (WaveFileHeader)Marshal.PtrToStructure(pinnedHeader.AddrOfPinnedObject(), typeof(WaveFileHeader));
 			pinnedHeader.Free();
+			ReadDataChunkHeader(reader, ref header);
 
 			ChunkID = header.ChunkID;
 			FileSize = header.FileSize;
@@ -55,12 +58,14 @@ namespace BraveRia.Media
 		{
 			BinaryReader reader = new BinaryReader(stream);
 			int n = Marshal.SizeOf(typeof(WaveFileHeader));	
-			byte[] headerBytes = reader.ReadBytes(n);
-			if (headerBytes.Length < n)
+			byte[] headerBytes = reader.ReadBytes(n - 8);
+			if (headerBytes.Length < n - 8)
 				throw new EndOfStreamException();
+			Array.Resize(ref headerBytes, n);
 			GCHandle pinnedHeader = GCHandle.Alloc(headerBytes, GCHandleType.Pinned);
 			WaveFileHeader header = (WaveFileHeader)Marshal.PtrToStructure(pinnedHeader.AddrOfPinnedObject(), typeof(WaveFileHeader));
 			pinnedHeader.Free();
+			ReadDataChunkHeader(reader, ref header);
 
 			byte[] data = reader.ReadBytes(header.DataSize);
 			reader.Close();
@@ -82,6 +87,19 @@ namespace BraveRia.Media
 			file.Data = data;
 
 			return file;
+		}
+
+		// The header's first 36 bytes end with a 16-byte fmt chunk; the rest of a longer fmt chunk, and
+		// any chunk before the data chunk, are skipped to the data chunk's id and size.
+		static void ReadDataChunkHeader(BinaryReader reader, ref WaveFileHeader header)
+		{
+			reader.ReadBytes(header.FmtSize - 16 + (header.FmtSize & 1));
+			while ((header.DataID = reader.ReadInt32()) != 0x61746164) // "data"
+			{
+				int size = reader.ReadInt32();
+				reader.ReadBytes(size + (size & 1));
+			}
+			header.DataSize = reader.ReadInt32();
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace BraveRia.Media
 		public short BitDepth;
 
 		/// <summary>
-		/// The data chunk begins right after this header, at byte 44.
+		/// In a canonical file the data chunk begins right after this header, at byte 44.
 		/// </summary>
 		[FieldOffset(36)]
 		public int DataID;

@@ -150,7 +150,7 @@ namespace BraveRia.SpeedtrapAlert
 			IgnorePosition = false;
 			HasSpeed = false;
 			HasHeading = false;
-			Kalman = new KalmanData();
+			Kalman = new KalmanData() { H = 1.0 };
 			// Network or other providers never count as valid positions, however accurate.
 			IsValidPosition = (locProviderType == LocationProviderType.Satellite && accuracy < UNACCEPTABLE_GPS_ACCURACY);
 		}
@@ -164,9 +164,11 @@ namespace BraveRia.SpeedtrapAlert
 				Accuracy = location.Accuracy;
 				DilutionOfPrecision = location.DilutionOfPrecision;
 				Timestamp = location.Timestamp;
+				LocalTimestamp = location.LocalTimestamp;
 				LocationProvider = location.LocationProvider;
 				_MeasuredSpeed = location.MeasuredSpeed;
 				_Heading = location.Heading;
+				_ProposedHeading = location.ProposedHeading;
 				Distance = location.Distance;
 				TimeInterval = location.TimeInterval;
 				KalmanSpeed = location.KalmanSpeed;
@@ -193,9 +195,9 @@ namespace BraveRia.SpeedtrapAlert
 
 		public double DistanceFromSpeed
 		{ 
-			// KalmanSpeed is in km/h; dividing by 3.6 gives m/s. A zero interval returns 0 instead
-			// of dividing by zero.
-			get{ return Math.Abs (TimeInterval) < EPSILON ? 0f : Math.Abs (KalmanSpeed / (3.6 * TimeInterval)); }
+			// KalmanSpeed is in km/h; dividing by 3.6 gives m/s, and the interval's seconds give the
+			// metres. A zero interval returns 0.
+			get{ return Math.Abs (TimeInterval) < EPSILON ? 0f : Math.Abs (KalmanSpeed * TimeInterval / 3.6); }
 		}
 
 		public double AllowedDeviation
@@ -225,8 +227,9 @@ namespace BraveRia.SpeedtrapAlert
 		{
 			DistanceCovered += distanceIncrement;
 			// Metres over seconds times 3.6 gives km/h: 1000 m in 40 s is 90 km/h. At TimeStart
-			// itself the divisor is zero.
-			double newSpeed = 3.6 * DistanceCovered / timestamp.Subtract (TimeStart).TotalSeconds;
+			// itself there is no time to divide by, and the average stays as it was.
+			double seconds = timestamp.Subtract (TimeStart).TotalSeconds;
+			double newSpeed = seconds != 0 ? 3.6 * DistanceCovered / seconds : _AverageSpeedPrecise;
 			if (newSpeed < 0.5)
 				newSpeed = 0;
 

@@ -86,7 +86,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
         protected double _FirstWarningDistance;
         public double FirstWarningDistance { get { return _FirstWarningDistance; } set { if (value != _FirstWarningDistance) { _FirstWarningDistance = value; NotifyPropertyChanged("FirstWarningDistance"); NotifyPropertyChanged("Summary"); } } }
         protected double _FirstWarningRelativeSpeed;
-        public double FirstWarningRelativeSpeed { get { return _FirstWarningRelativeSpeed; } set { if (value != _FirstWarningRelativeSpeed) { _FirstWarningRelativeSpeed = value; NotifyPropertyChanged("FirstWarningRelativeSpeed"); } } }
+        public double FirstWarningRelativeSpeed { get { return _FirstWarningRelativeSpeed; } set { if (value != _FirstWarningRelativeSpeed) { _FirstWarningRelativeSpeed = value; NotifyPropertyChanged("FirstWarningRelativeSpeed"); NotifyPropertyChanged("Summary"); } } }
         protected double _ContWarningDistance;
         public double ContWarningDistance { get { return _ContWarningDistance; } set { if (value != _ContWarningDistance) { _ContWarningDistance = value; NotifyPropertyChanged("ContWarningDistance"); NotifyPropertyChanged("Summary"); } } }
         protected double _BeeperDistance;
@@ -98,7 +98,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
         protected uint _ColorArgb;
         public uint ColorArgb { get { return _ColorArgb; } set { if (value != _ColorArgb) { _ColorArgb = value; NotifyPropertyChanged("ColorArgb"); } } }
         protected bool _HideOnMap;
-        public bool HideOnMap { get { return _HideOnMap; } set { if (value != _HideOnMap) { _HideOnMap = value; NotifyPropertyChanged("HideOnMap"); } } }
+        public bool HideOnMap { get { return _HideOnMap; } set { if (value != _HideOnMap) { _HideOnMap = value; NotifyPropertyChanged("HideOnMap"); NotifyPropertyChanged("Summary"); } } }
         protected int _PopupWindowType;
         public int PopupWindowType { get { return _PopupWindowType; } set { if (value != _PopupWindowType) { _PopupWindowType = value; NotifyPropertyChanged("PopupWindowType"); } } }
         protected long _WindowPositionPortrait;
@@ -872,7 +872,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             // not covered, when the first distance is zero, or when the first warning is silent
             // and there is no usable continuous warning.
             return ((considerActive && !Active) ||
-                (codes != null && codes.Except(Codes).Count() > 0) ||
+                (codes != null && codes.Except(Codes ?? new int[0]).Count() > 0) ||
                 FirstWarningDistance == 0 ||
                 ((String.IsNullOrEmpty(FirstWarningSound) && VoiceAlert == VoiceAlertType.None) &&
                 (ContWarningDistance == 0 || String.IsNullOrEmpty(ContWarningSound))));

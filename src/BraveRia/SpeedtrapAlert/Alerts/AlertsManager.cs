@@ -848,7 +848,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
         }
 
         /// <summary>
-        /// Migration: brings old imperial defaults of 400 and 800 to the newer 425 and 825, and for
+        /// Migration: brings old metric defaults of 400 and 800 m to the newer 425 and 825, and for
         /// RU adds the weigh-in-motion alert if missing. It runs only for metric units or RU, and
         /// any failure leaves the file unchanged.
         /// </summary>
@@ -877,7 +877,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                             a.SetFriendlyDistanceValues();
 
                             // update distances
-                            if (a.Units != UnitsType.Metric && a.VariableDistanceWarning == true)
+                            if (a.Units == UnitsType.Metric && a.VariableDistanceWarning == true)
                             {
                                 // The 1-unit tolerance absorbs rounding from unit conversion.
                                 // Example: 799.6 counts as 800 and becomes 825.
@@ -1129,9 +1129,8 @@ namespace BraveRia.SpeedtrapAlert.Alerts
         }
 
         /// <summary>
-        /// Inserts by priority and returns the position used. FindLastIndex finds the last alert
-        /// whose priority is at least the new one's. If that alert is the last in the list, the new
-        /// alert is appended; otherwise it goes in at that index, before that alert. If no alert
+        /// Inserts by priority. FindLastIndex finds the last alert whose priority is at least the new
+        /// one's, and the new alert goes in right after it; its index is returned. If no alert
         /// qualifies, the new alert goes to the front and 0 is returned.
         /// </summary>
         public int AddAlert(Alert alert)
@@ -1151,7 +1150,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                         Alerts.Add(alert);
                     index = 0;
                 }
-                else if (index == Alerts.Count - 1)
+                else if (++index == Alerts.Count)
                     Alerts.Add(alert);
                 else
                     Alerts.Insert(index, alert);

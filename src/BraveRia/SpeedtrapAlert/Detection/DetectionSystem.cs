@@ -203,10 +203,10 @@ namespace BraveRia.SpeedtrapAlert.Detection
         }
 
         /// <summary>
-        /// Section chains follow PairSpeedtrap links, so a cycle would make the walk endless. A
-        /// pair of type 100011 or 100016 is treated as a single section. Each chain member gets
-        /// SectionsChainLength equal to the total minus the lengths of earlier members. Example:
-        /// sections of 2000 m and 3000 m give 5000 m and 3000 m.
+        /// Section chains follow PairSpeedtrap links until a camera already in the chain, so a
+        /// cycle ends the walk. A pair of type 100011 or 100016 is treated as a single section.
+        /// Each chain member gets SectionsChainLength equal to the total minus the lengths of
+        /// earlier members. Example: sections of 2000 m and 3000 m give 5000 m and 3000 m.
         /// </summary>
         public IList<GeoCoordinate> BuildFullSectionRoute(Speedtrap speedtrap, out double length)
         {
@@ -269,7 +269,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
                     next = Speedtraps.FirstOrDefault(s => s.Id == pair);
                 }
-                while (next != null);
+                while (next != null && !chain.Contains(next));
 
 
                 double total = 0;
@@ -383,7 +383,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
                     next = Speedtraps.FirstOrDefault(s => s.Id == pair);
                 }
-                while (next != null);
+                while (next != null && !chain.Contains(next));
 
 
                 double total = 0;
@@ -558,9 +558,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
                     Speedtraps.Add(speedtrap);
                     Speedtraps.Sort();
 
-                    TotalSpeedtraps = Speedtraps.Count;
-                    // The total is the list count, plus one more when the added camera is enabled,
-                    // so it differs from what UpdateStats counts.
+                    // The added camera counts only when enabled, as UpdateStats counts.
                     if (speedtrap.Status == SpeedtrapStatus.Enabled)
                     {
                         TotalSpeedtraps++;
@@ -585,7 +583,11 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
         public bool ChangeSpeedtrap(Speedtrap speedtrap)
         {
-            Speedtrap sp = speedtrap == null ? null : Speedtraps.FirstOrDefault(s => s.Id == speedtrap.Id);
+            Speedtrap sp;
+            lock (_LockObject)
+            {
+                sp = speedtrap == null ? null : Speedtraps.FirstOrDefault(s => s.Id == speedtrap.Id);
+            }
 
             bool ret = (sp != null);
             if (sp != null)
@@ -1750,7 +1752,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
                         {
                             lock (_LockObjectRN)
                             {
-                                RoadNetworks.Remove(badRoadNetwork);
+                                RoadNetworks?.Remove(badRoadNetwork);
                             }
 
                             RaiseBadRoadNetworkDetectedEvent(badRoadNetwork.Id);
@@ -1912,11 +1914,16 @@ namespace BraveRia.SpeedtrapAlert.Detection
                     _DetectedSpeedtraps.Clear();
                 Speedtraps.Clear();
                 RealtimeSpeedtrapsIds.Clear();
+                _GroupedSpeedtraps = null;
+                _SpeedtrapsOnRoute = null;
 
-                if (RoadNetworks != null)
+                lock (_LockObjectRN)
                 {
-                    RoadNetworks.Clear();
-                    RoadNetworks = null;
+                    if (RoadNetworks != null)
+                    {
+                        RoadNetworks.Clear();
+                        RoadNetworks = null;
+                    }
                 }
                 RoadNetworkQuery = null;
             }

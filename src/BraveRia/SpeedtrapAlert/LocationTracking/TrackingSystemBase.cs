@@ -286,9 +286,9 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 			double timeInterval, out int correction)
 		{
 			correction = 0;
-			// Speeds below 9 km/h are 2.5 m/s. At that point, or with no distance or time, the
-			// previous heading is returned and correction stays 0.
-			if (Math.Abs(distance) < EPSILON || timeInterval < EPSILON || (location.HasSpeed && location.MeasuredSpeed < 9.0 / 3.6)) return heading; // stay put or (much) too slow to update the heading
+			// Below 9 km/h, or with no distance or time, the previous heading is returned and
+			// correction stays 0.
+			if (Math.Abs(distance) < EPSILON || timeInterval < EPSILON || (location.HasSpeed && location.MeasuredSpeed < 9.0)) return heading; // stay put or (much) too slow to update the heading
 			double headingDiff = Math.Abs(newHeading.HeadingsDiff(heading));
 			if (headingDiff < Math.PI / 180.0) return newHeading;               // no significance
 			if (distance < location.Accuracy)									// compare distance to location accuracy
@@ -360,13 +360,12 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 			var cDate = date.DateTime;
 			bool oldDayTime = DayTime;
 			// DayTime compares the offset's DateTime part directly with the returned Sunrise and
-			// Sunset values.
-			DayTime = cDate > Sunrise && cDate < Sunset;
+			// Sunset values. When sunset comes before sunrise (a window that wraps past midnight)
+			// the test uses OR instead of AND.
+			DayTime = Sunset >= Sunrise ? cDate > Sunrise && cDate < Sunset : cDate > Sunrise || cDate < Sunset;
 			if (Sunrise != DateTime.MaxValue && Sunrise != DateTime.MinValue)
 			{
-				// IncreasedDayTime widens daytime by one hour on each side. When sunset comes
-				// before sunrise (a window that wraps past midnight) the test uses OR instead of
-				// AND.
+				// IncreasedDayTime widens daytime by one hour on each side, wrapping the same way.
 				if (Sunset >= Sunrise) IncreasedDayTime = cDate > Sunrise.AddHours(-1) && cDate < Sunset.AddHours(1);
 				else IncreasedDayTime = cDate > Sunrise.AddHours(-1) || cDate < Sunset.AddHours(1);
 			}

@@ -434,11 +434,10 @@ namespace BraveRia.SpeedtrapAlert.POI
 				}
 				else
 				{
-					// An exact match with an empty name falls back to "en", and throws if "en" is
-					// absent.
+					// An exact match with an empty name falls back to "en", then to "".
 					name = names[lang];
-					if (String.IsNullOrEmpty(name))
-						name = names["en"];
+					if (String.IsNullOrEmpty(name) && !names.TryGetValue("en", out name))
+						name = "";
 				}
 				return name;
 			}

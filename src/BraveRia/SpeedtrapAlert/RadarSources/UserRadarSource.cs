@@ -73,8 +73,8 @@ namespace BraveRia.SpeedtrapAlert.RadarSources
         protected override string BuildCompleteUrl()
         {
             // OnlyMyPoints is formatted with bool.ToString, giving "True" or "False" in the query;
-            // Account is inserted as is, without URL escaping.
-            string urlData = string.Format(QueryParamsFormat, OnlyMyPoints, Account);
+            // Account is URL-encoded.
+            string urlData = string.Format(QueryParamsFormat, OnlyMyPoints, WebUtility.UrlEncode(Account));
             return SourceUrl + urlData;
         }
 
@@ -126,7 +126,7 @@ namespace BraveRia.SpeedtrapAlert.RadarSources
                 typeName = typeName.Substring (0, pos);
             // Free-text fields go into CDATA sections while short fields are escaped; the element
             // order and names must match what the XElement constructor reads back.
-            return $"\t<{typeName} Id=\"{Id}\">\r\n\t\t<Active>{Active}</Active>\r\n\t\t<Name>{Name.Escape()}</Name>\r\n\t\t<Description><![CDATA[{Description}]]></Description>\r\n\t\t<Credits><![CDATA[{Credits}]]></Credits>\r\n\t\t<Url>{Url.Escape()}</Url>\r\n\t\t<SourceType>{(int)SourceType}</SourceType>\r\n\t\t<DBFormat>{(int)DBFormat}</DBFormat>\r\n\t\t<LastUpdated>{LastUpdated:s}</LastUpdated>\r\n\t\t<TotalSpeedtraps>{TotalSpeedtraps}</TotalSpeedtraps>\r\n\t\t<Schedule>{(int)Schedule}</Schedule>\r\n\t\t<Login>{Login.Escape()}</Login>\r\n\t\t<Password>{Password}</Password>\r\n\t\t<BinaryFileVersion>{BinaryFileVersion}</BinaryFileVersion>\r\n\t\t<DefaultRadarType>{DefaultRadarType}</DefaultRadarType>\r\n\t\t<DefaultSpeedLimit>{DefaultSpeedLimit}</DefaultSpeedLimit>\r\n\t\t<Language>{Language}</Language>\r\n\t\t<ShowProgress>{ShowProgress}</ShowProgress>\r\n\t\t<QueryParamsFormat>{QueryParamsFormat.Escape()}</QueryParamsFormat>\r\n\t\t<Account>{Account.Escape()}</Account>\r\n\t\t<OnlyMyPoints>{OnlyMyPoints}</OnlyMyPoints>\r\n\t\t<Regions>{Regions.Escape()}</Regions>\r\n\t</{typeName}>";
+            return $"\t<{typeName} Id=\"{Id}\">\r\n\t\t<Active>{Active}</Active>\r\n\t\t<Name>{Name.Escape()}</Name>\r\n\t\t<Description><![CDATA[{Description}]]></Description>\r\n\t\t<Credits><![CDATA[{Credits}]]></Credits>\r\n\t\t<Url>{Url.Escape()}</Url>\r\n\t\t<SourceType>{(int)SourceType}</SourceType>\r\n\t\t<DBFormat>{(int)DBFormat}</DBFormat>\r\n\t\t<LastUpdated>{LastUpdated:s}</LastUpdated>\r\n\t\t<TotalSpeedtraps>{TotalSpeedtraps}</TotalSpeedtraps>\r\n\t\t<Schedule>{(int)Schedule}</Schedule>\r\n\t\t<Login>{Login.Escape()}</Login>\r\n\t\t<Password>{Password.Escape()}</Password>\r\n\t\t<BinaryFileVersion>{BinaryFileVersion}</BinaryFileVersion>\r\n\t\t<DefaultRadarType>{DefaultRadarType}</DefaultRadarType>\r\n\t\t<DefaultSpeedLimit>{DefaultSpeedLimit}</DefaultSpeedLimit>\r\n\t\t<Language>{Language}</Language>\r\n\t\t<ShowProgress>{ShowProgress}</ShowProgress>\r\n\t\t<QueryParamsFormat>{QueryParamsFormat.Escape()}</QueryParamsFormat>\r\n\t\t<Account>{Account.Escape()}</Account>\r\n\t\t<OnlyMyPoints>{OnlyMyPoints}</OnlyMyPoints>\r\n\t\t<Regions>{Regions.Escape()}</Regions>\r\n\t</{typeName}>";
         }
     }
 }

@@ -1108,13 +1108,13 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
         {
             double sl = GetSpeedLimit(truckmode);
             // No bound alert means the first alert is always required. Otherwise a voice or sound
-            // must be enabled, and the speed must reach the limit minus the relative margin in
-            // alert units. An unknown limit or a negative margin removes the speed test, e.g.
-            // limit 60 with margin 10 requires 50 converted to metric.
+            // must be enabled, and the speed must reach the metric limit minus the relative margin,
+            // which is in alert units. An unknown limit or a negative margin removes the speed
+            // test, e.g. limit 60 with margin 10 mph requires 60 - 16.1 = 43.9.
             return ((Alert == null) || 
                 (((Alert.VoiceAlert != VoiceAlertType.None) || (Alert.FirstWarningSound != "_")) &&
                 ((sl <= 0.0) || (Alert.FirstWarningRelativeSpeed < 0.0) ||
-                 (speed >= Alert.ToMetricSpeed(sl - Alert.FirstWarningRelativeSpeed, Alert.Units)))));
+                 (speed >= sl - Alert.ToMetricSpeed(Alert.FirstWarningRelativeSpeed, Alert.Units)))));
         }
 
         /// <summary>

@@ -282,9 +282,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
                                 SecondaryTrack = Convert.ToInt32(kvp.Value);
                                 break;
                             case "Osm":
-                                // The value is converted through Int32, so an id above Int32 range
-                                // throws and OSMWayId stays 0.
-                                OSMWayId = Convert.ToInt32(kvp.Value);
+                                OSMWayId = Convert.ToInt64(kvp.Value);
                                 break;
                             case "DeviceId":
                                 DeviceId = Convert.ToInt32(kvp.Value);
@@ -347,11 +345,11 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
                                 t = Schedule[i].TimeStart;
                                 // A weekly item matches only if the query day equals the weekday
                                 // of TimeStart or of TimeStart + Duration; the time window is then
-                                // checked against the query date.
+                                // checked from TimeStart's weekday in the query's week.
                                 if (t.DayOfWeek != dow)
                                     if (t.Add(Schedule[i].Duration).DayOfWeek != dow)
                                         break;
-                                t = time.Date;
+                                t = time.Date.AddDays(-(((int)dow - (int)t.DayOfWeek + 7) % 7));
                                 t += Schedule[i].TimeStart.TimeOfDay;
 
                                 if ((time >= t) & (time < t.Add(Schedule[i].Duration)))

@@ -26,8 +26,9 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
       }
       public override void OnDataContextChange(int changedValues, IModelDataContext value)
       {
-         // An initial value or a whole collection change throws the old list away and rebuilds it
-         // from the manager, so any existing item view models are replaced, not updated.
+         // An initial value or a whole collection change empties the list and refills it from the
+         // manager, so any existing item view models are replaced, not updated. The list itself
+         // stays, as the view holds it.
          if (changedValues == ModelPropertyChanged.CONTEXT_INITIAL_VALUE || changedValues == ModelPropertyChanged.CHILDREN_COLLECTION_CHANGED)
          {
             RadarSourceViewModel vm;
@@ -35,7 +36,10 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
             // Assumes the data context is a RadarSourcesManager; any other context makes mgr null
             // and the iterate call throws.
             RadarSourcesManager mgr = DataContext as RadarSourcesManager;
-            Items = new ObservableCollection<RadarSourceViewModel>();
+            if (Items == null)
+               Items = new ObservableCollection<RadarSourceViewModel>();
+            else
+               Items.Clear();
             mgr.IterateSources(delegate (RadarSource src)
             {
                vm = new RadarSourceViewModel();

@@ -172,9 +172,10 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
             {
                _LoadState = value;
                NotifyPropertyChanged("LoadState");
-               // The progress text is null outside loading or updating, so a state change must
-               // refresh it.
+               // The progress texts are null outside loading or updating, so a state change must
+               // refresh them.
                NotifyPropertyChanged("BytesReceivingProgress");
+               NotifyPropertyChanged("BytesUnzippingProgress");
             }
          }
       }

@@ -414,7 +414,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 		{
 			get
 			{
-				return _AltitudeFormatted + " " + RegionSystem.SmallDistanceUnits;
+				return string.IsNullOrEmpty(_AltitudeFormatted) ? null : _AltitudeFormatted + " " + RegionSystem.SmallDistanceUnits;
 			}
 		}
 
@@ -446,7 +446,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 		{
 			get
 			{
-				return _AverageSpeedFormatted + " " + RegionSystem.SpeedUnits;
+				return string.IsNullOrEmpty(_AverageSpeedFormatted) ? null : _AverageSpeedFormatted + " " + RegionSystem.SpeedUnits;
 			}
 		}
 
@@ -504,14 +504,13 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 					default:
 						return _DistanceDeltaFormatted;
 					case UnitsType.Metric:
-						// These thresholds differ from the ones FormatSmallDistance uses to switch
-						// to the large-unit number, so near the boundary the suffix and the number
-						// can disagree.
-						return _DistanceDeltaFormatted + " " + (_DistanceDelta> 1000 ? RegionSystem.LargeDistanceUnits : RegionSystem.SmallDistanceUnits);
+						// The thresholds are the ones FormatSmallDistance uses to switch to the
+						// large-unit number, so the suffix matches the number.
+						return _DistanceDeltaFormatted + " " + (_DistanceDelta >= 1000 ? RegionSystem.LargeDistanceUnits : RegionSystem.SmallDistanceUnits);
 					case UnitsType.Imperial1:
-						return _DistanceDeltaFormatted + " " + (_DistanceDelta * METERS_TO_FEET > 1320 ? RegionSystem.LargeDistanceUnits : RegionSystem.SmallDistanceUnits);
+						return _DistanceDeltaFormatted + " " + (_DistanceDelta * METERS_TO_FEET >= 999 ? RegionSystem.LargeDistanceUnits : RegionSystem.SmallDistanceUnits);
 					case UnitsType.Imperial2:
-						return _DistanceDeltaFormatted + " " + (_DistanceDelta * METERS_TO_YARDS > 880 ? RegionSystem.LargeDistanceUnits : RegionSystem.SmallDistanceUnits);
+						return _DistanceDeltaFormatted + " " + (_DistanceDelta * METERS_TO_YARDS >= 999 ? RegionSystem.LargeDistanceUnits : RegionSystem.SmallDistanceUnits);
 				}
 			}
 		}
@@ -873,6 +872,8 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 			NotifyPropertyChanged("AverageSpeedFullyFormatted");
 			NotifyPropertyChanged("TotalDistanceFormatted");
 			NotifyPropertyChanged("TotalDistanceFullyFormatted");
+			NotifyPropertyChanged("DistanceDeltaFormatted");
+			NotifyPropertyChanged("DistanceDeltaFullyFormatted");
 		}
 
 
@@ -897,6 +898,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 			FormatSpeed(_AverageSpeed, -_AverageSpeed, true, ref _AverageSpeedFormatted);
 			FormatAngle(_Heading, -_Heading, ref _HeadingFormatted);
 			FormatDistance(_TotalDistance, -TotalDistance, ref _TotalDistanceFormatted);
+			FormatSmallDistance(_DistanceDelta, -_DistanceDelta, ref _DistanceDeltaFormatted);
 		}
 
 		public override void OnDataContextChange(int changedValues, IModelDataContext value)

@@ -271,9 +271,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 					// extract file info
 					Guid fileId;
 
-					// A File element without an "id" attribute throws here, and the catch below
-					// then empties the whole list, not just this entry.
-					if (!Guid.TryParse(xRoot.Attribute("id").Value, out fileId))	// invalid id
+					if (!Guid.TryParse(xRoot.Attribute("id")?.Value, out fileId))	// invalid or no id
 						continue;
 
 					var childList = xRoot.Elements();
@@ -486,6 +484,10 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 			lock (_LockObject)
 			{
+				// a load that ran while this one waited for the lock leaves nothing to do
+				if (Files != null)
+					return success;
+
 				using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
 				{
 					IsolatedStorageFileStream fs = null;
@@ -554,6 +556,10 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 			lock (_LockObject)
 			{
+				// a load that ran while this one waited for the lock leaves nothing to do
+				if (Files != null)
+					return success;
+
 				res = RoadNetworkManager<T>.GetDownloadList(webXml);
 
 				// Register for future events
@@ -754,8 +760,10 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 			if (e)
 			{
 				// Only successful updates mark the list dirty; it is written later when
-				// communication goes idle.
-				_PendingChanges = true;
+				// communication goes idle. A save that is running finishes first, so it does not
+				// clear the mark.
+				lock (_LockObject)
+					_PendingChanges = true;
 			}
 		}
 
