@@ -1,11 +1,13 @@
 using System;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using Android.Content;
 using Android.StandIn;
 using Android.Widget;
 using BraveRia.SpeedtrapAlert.Alerts;
 using SpeedtrapAlertAndroid;
 using SpeedtrapAlertAndroid.Activities;
+using SpeedtrapAlertAndroid.Services;
 using Xunit;
 
 namespace SpeedtrapAlert.Tests
@@ -72,6 +74,26 @@ namespace SpeedtrapAlert.Tests
 			{
 				Device.Stop();
 				Device.LocaleName = null;
+			}
+		}
+
+		[Fact]
+		public void TheServiceStoppedBeforeItsUpdatesStartedIsDestroyed()
+		{
+			Device.Start(typeof(App).Assembly);
+			try
+			{
+				App.Current.StartService(new Intent(App.Current, typeof(SpeedtrapAlertLocationService)).SetAction(SpeedtrapAlertLocationService.ACTION_STARTFOREGROUND));
+				Device.RunPending();
+				Device.Services.OfType<SpeedtrapAlertLocationService>().Single().LocManager = App.Current.TrackingSystem.LocManager;
+
+				App.Current.StartService(new Intent(App.Current, typeof(SpeedtrapAlertLocationService)).SetAction(SpeedtrapAlertLocationService.ACTION_STOPFOREGROUND));
+				Device.RunPending();
+				Assert.Empty(Device.Services);
+			}
+			finally
+			{
+				Device.Stop();
 			}
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Android.Speech.Tts;
 using Android.StandIn;
 using Android.Views;
 using Android.Widget;
@@ -146,6 +147,47 @@ namespace SpeedtrapAlert.Tests
 			}
 			finally
 			{
+				Stop();
+			}
+		}
+
+		[Fact]
+		public void ASoundNotLoadedYetIsPlayedForEachOfTwoQuickCalls()
+		{
+			Start();
+			try
+			{
+				var audio = App.Current.AudioSystem;
+				Assert.DoesNotContain("dingding", audio.SoundEffectsInPool);
+				int logged = Device.Log.Count;
+				audio.Play("dingding", 1);
+				audio.Play("dingding", 1);
+				for (int i = 0; i < 100 && Device.Log.Skip(logged).Count(l => l.StartsWith("played: dingding")) < 2; i++)
+					Device.Pump(20);
+				Assert.Equal(2, Device.Log.Skip(logged).Count(l => l.StartsWith("played: dingding")));
+			}
+			finally
+			{
+				Stop();
+			}
+		}
+
+		[Fact]
+		public void TheCultureOfSpeechIsTheVoicesOrItsLanguagesForAVoiceOfALanguageAlone()
+		{
+			Start();
+			var synthesizer = App.Current.AudioSystem.Synthesizer;
+			var german = new Voice("de-x-local", new Java.Util.Locale("de"), VoiceQuality.High, false);
+			synthesizer.Voices.Add(german);
+			try
+			{
+				Assert.Equal("en-US", App.Current.AudioSystem.CultureInfoOfSpeech.Name);
+				Assert.Equal(OperationResult.Success, synthesizer.SetVoice(german));
+				Assert.Equal("de", App.Current.AudioSystem.CultureInfoOfSpeech.Name);
+			}
+			finally
+			{
+				synthesizer.Voices.Remove(german);
 				Stop();
 			}
 		}

@@ -63,6 +63,7 @@ namespace SpeedtrapAlertAndroid.CustomViews
                         Text = _PrimaryText;
                         SetTextSize(ComplexUnitType.Px, _PrimaryTextSize);
                         this.Alpha = 1.0f;
+                        displayingPrimary = true;
                     }
                     else
                     {

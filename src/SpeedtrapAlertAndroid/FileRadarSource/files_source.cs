@@ -135,7 +135,7 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
                         }
                         else if (type == 0x02 || type == 0x03)
                         {
-                            if (length < 16) break;
+                            if (length < 12) break;
 
                             // Size minus 13 (type, size, x and y) leaves the name bytes, including
                             // a trailing terminator byte.
@@ -145,13 +145,13 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
                             // Only 12 is subtracted because the type byte was already counted.
                             length -= 12;
 
-                            // If the name size is out of range, the name is not read, but the
-                            // point is still emitted using a buf value left over from an earlier
-                            // record.
+                            // If the name size is out of range, the name is not read, and the
+                            // point is still emitted, without a name.
                             if (size <= 0 || size > length)
                             {
                                 if (size < 0)
                                     break;
+                                buf = null;
                             }
                             else
                             {

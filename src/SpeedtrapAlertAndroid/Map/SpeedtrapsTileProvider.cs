@@ -128,6 +128,10 @@ namespace SpeedtrapAlertAndroid.Map
             var bArray = new System.IO.MemoryStream();
 
             image.Compress(Bitmap.CompressFormat.Png, 100, bArray);
+            // The tile holds only the PNG bytes, so the drawing objects are released here.
+            paint.Dispose();
+            canvas.Dispose();
+            image.Dispose();
             // GetBuffer returns the whole internal buffer, which can be longer than the PNG data
             // written to it.
             return new Tile(size, size, bArray.GetBuffer());

@@ -46,7 +46,7 @@ namespace SpeedtrapAlertAndroid.Services
 
         /// <summary>
         /// Returns false only when LocManager is not set yet. API 24 and up use the GNSS status
-        /// callback; older versions use the legacy GPS status listener.
+        /// callback, registered once; older versions use the legacy GPS status listener.
         /// </summary>
         bool SetSatellitesStatusHandler()
         {
@@ -56,9 +56,12 @@ namespace SpeedtrapAlertAndroid.Services
             {
                 if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
                 {
-                    _SatellitesStatusListener = new GnssStatusListener();
-                    _SatellitesStatusListener.GnssSatellitesStatusChanged += SatellitesStatusListener_GnssSatellitesStatusChanged;
-                    LocManager.RegisterGnssStatusCallback(_SatellitesStatusListener);
+                    if (_SatellitesStatusListener == null)
+                    {
+                        _SatellitesStatusListener = new GnssStatusListener();
+                        _SatellitesStatusListener.GnssSatellitesStatusChanged += SatellitesStatusListener_GnssSatellitesStatusChanged;
+                        LocManager.RegisterGnssStatusCallback(_SatellitesStatusListener);
+                    }
                 }
                 else
                 {
@@ -75,7 +78,8 @@ namespace SpeedtrapAlertAndroid.Services
 
         /// <summary>
         /// The version check must match the one in SetSatellitesStatusHandler so the same kind of
-        /// listener is removed. Does nothing when LocManager is null.
+        /// listener is removed. Does nothing when LocManager is null, nor on API 24 and up when no
+        /// callback was registered.
         /// </summary>
         void RemoveSatellitesStatusHandler()
         {
@@ -83,9 +87,12 @@ namespace SpeedtrapAlertAndroid.Services
             {
                 if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
                 {
-                    LocManager.UnregisterGnssStatusCallback(_SatellitesStatusListener);
-                    _SatellitesStatusListener.GnssSatellitesStatusChanged -= SatellitesStatusListener_GnssSatellitesStatusChanged;
-                    _SatellitesStatusListener = null;
+                    if (_SatellitesStatusListener != null)
+                    {
+                        LocManager.UnregisterGnssStatusCallback(_SatellitesStatusListener);
+                        _SatellitesStatusListener.GnssSatellitesStatusChanged -= SatellitesStatusListener_GnssSatellitesStatusChanged;
+                        _SatellitesStatusListener = null;
+                    }
                 }
                 else
                 {
@@ -184,6 +191,7 @@ namespace SpeedtrapAlertAndroid.Services
             }
 
             RemoveSatellitesStatusHandler();
+            _Timer?.Dispose();
         }
 
         public override void OnTaskRemoved(Intent rootIntent)

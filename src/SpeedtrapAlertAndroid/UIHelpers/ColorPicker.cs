@@ -146,7 +146,7 @@ namespace SpeedtrapAlertAndroid.UIHelpers
         {
             // The handler is removed after the first pick, so each picker reports at most one
             // choice.
-            _Dialog.Hide();
+            _Dialog.Dismiss();
             _Adapter.ColorClick -= OnClick;
             OnColorClick?.Invoke(this, Colors[e]);
         }
