@@ -134,19 +134,19 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                     {
                         // The divisor is picked from the old _Units. It must be read before _Units
                         // is reassigned below.
-                        var fw_dist = FirstWarningDistance / (_Units == UnitsType.Metric ? 27.77777777777778 : 26.822400000000002);
+                        var fw_seconds = FirstWarningDistance / (_Units == UnitsType.Metric ? 27.77777777777778 : 26.822400000000002);
                         switch (value)
                         {
                             case UnitsType.Imperial1:
-                                FirstWarningDistance = Math.Round((fw_dist * 88) / 50) * 50 / METERS_TO_FEET;
+                                FirstWarningDistance = Math.Round((fw_seconds * 88) / 50) * 50 / METERS_TO_FEET;
                                 break;
                             case UnitsType.Imperial2:
-                                FirstWarningDistance = Math.Round((fw_dist * 29.333333333333332) / 20) * 20 / METERS_TO_YARDS;
+                                FirstWarningDistance = Math.Round((fw_seconds * 29.333333333333332) / 20) * 20 / METERS_TO_YARDS;
                                 break;
                             default:
                                 // Rounding to a unit of 25 and then multiplying by 50 / 2 rounds
                                 // to a multiple of 25 m. For example, 825 m stays 825.
-                                FirstWarningDistance = Math.Round((fw_dist * 27.77777777777778) / 25) * 50 / 2;
+                                FirstWarningDistance = Math.Round((fw_seconds * 27.77777777777778) / 25) * 50 / 2;
                                 break;
 
                         }
@@ -219,13 +219,13 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                 // shown with the label at index 9, prefixed with "~". No distance units are shown.
                 if (VariableDistanceWarning)
                 {
-                    var dist = _Units == UnitsType.Metric ? FirstWarningDistance / 27.77777777777778 : FirstWarningDistance / 26.822400000000002;
+                    var seconds = _Units == UnitsType.Metric ? FirstWarningDistance / 27.77777777777778 : FirstWarningDistance / 26.822400000000002;
                     // Negative infinity marks "no relative speed", and the bracketed part is left
                     // out. Any infinity is treated the same way here.
                     if (!Double.IsInfinity(_FirstWarningRelativeSpeed))
-                        return $"~{dist:F0}\u200A{DescriptionItems[9]}\u2009({FormatRelativeSpeed(_FirstWarningRelativeSpeed, _Units)})";
+                        return $"~{seconds:F0}\u200A{DescriptionItems[9]}\u2009({FormatRelativeSpeed(_FirstWarningRelativeSpeed, _Units)})";
                     else
-                        return $"~{dist:F0}\u200A{DescriptionItems[9]}";
+                        return $"~{seconds:F0}\u200A{DescriptionItems[9]}";
                 }
                 else
                 {
@@ -771,17 +771,17 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             // Same snapping as the Units setter, but applied within the current units.
             if (_VariableDistanceWarning)
             {
-                var fw_dist = FirstWarningDistance / (_Units == UnitsType.Metric ? 27.77777777777778 : 26.822400000000002);
+                var fw_seconds = FirstWarningDistance / (_Units == UnitsType.Metric ? 27.77777777777778 : 26.822400000000002);
                 switch (_Units)
                 {
                     case UnitsType.Imperial1:
-                        FirstWarningDistance = Math.Round((fw_dist * 88) / 50) * 50 / METERS_TO_FEET;
+                        FirstWarningDistance = Math.Round((fw_seconds * 88) / 50) * 50 / METERS_TO_FEET;
                         break;
                     case UnitsType.Imperial2:
-                        FirstWarningDistance = Math.Round((fw_dist * 29.333333333333332) / 20) * 20 / METERS_TO_YARDS;
+                        FirstWarningDistance = Math.Round((fw_seconds * 29.333333333333332) / 20) * 20 / METERS_TO_YARDS;
                         break;
                     default:
-                        FirstWarningDistance = Math.Round((fw_dist * 27.77777777777778) / 25) * 50 / 2;
+                        FirstWarningDistance = Math.Round((fw_seconds * 27.77777777777778) / 25) * 50 / 2;
                         break;
 
                 }
