@@ -298,7 +298,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             _BeeperSpeed = 0;
             _IconIndex = DEFAULT_ICON_KEY;
             _ColorArgb = 0xD0800000;
-            _PopupWindowType = 2;
+            _PopupWindowType = WindowView.Detached;
             _WindowPositionPortrait = -1;
             _WindowPositionLandscape = -1;
             Expression = null;
@@ -334,7 +334,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             _BeeperSpeed = metric ? 20 : 10;
             _IconIndex = POI.POIType.POITypeDefaultIcon(code);
             _ColorArgb = POI.POIType.POITypeDefaultColor(code);
-            _PopupWindowType = 2;
+            _PopupWindowType = WindowView.Detached;
             _WindowPositionPortrait = -1;
             _WindowPositionLandscape = -1;
             Expression = null;
@@ -365,7 +365,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             _BeeperSpeed = metric ? 20 : 10;
             _IconIndex = DEFAULT_ICON_KEY;
             _ColorArgb = 0xD0800000;
-            _PopupWindowType = 2;
+            _PopupWindowType = WindowView.Detached;
             _WindowPositionPortrait = -1;
             _WindowPositionLandscape = -1;
             Expression = null;
@@ -402,7 +402,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             _BeeperSpeed = metric ? 20 : 10;
             _IconIndex = POI.POIType.POITypeDefaultIcon(code);
             _ColorArgb = POI.POIType.POITypeDefaultColor(code);
-            _PopupWindowType = 2;
+            _PopupWindowType = WindowView.Detached;
             _WindowPositionPortrait = -1;
             _WindowPositionLandscape = -1;
             Expression = null;
@@ -1053,7 +1053,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             double result;
             if (units == UnitsType.Metric)
             {
-                var dist_step = smallStep ? 25 : 50;
+                var dist_step = smallStep ? 25 : DISTANCE_STEP_METRIC;
                 result = Math.Round(distance / dist_step) * dist_step;
                 if (result > MAX_DISTANCE_METRIC) result = MAX_DISTANCE_METRIC;
             }
@@ -1076,7 +1076,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             }
             else
             {
-                var dist_step = smallStep ? 20 : 50;
+                var dist_step = smallStep ? 20 : DISTANCE_STEP_IMPERIAL_YARDS;
                 // Yards grid: a step of 20 or 50, capped at 2200 yd, with pulls toward the
                 // quarter-, half- and whole-mile yard marks.
                 result = Math.Round((distance / dist_step) * METERS_TO_YARDS) * dist_step / METERS_TO_YARDS;
@@ -1100,7 +1100,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             int result;
             if (units == UnitsType.Metric)
             {
-                var dist_step = smallStep ? 25 : 50;
+                var dist_step = smallStep ? 25 : DISTANCE_STEP_METRIC_INT;
                 int res = distance % dist_step;
                 result = (distance / dist_step + (res < dist_step / 2 ? 0 : 1)) * dist_step;
                 if (result > MAX_DISTANCE_METRIC_INT) result = MAX_DISTANCE_METRIC_INT;
@@ -1134,7 +1134,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
             }
             else
             {
-                var dist_step = smallStep ? 20 : 50;
+                var dist_step = smallStep ? 20 : DISTANCE_STEP_IMPERIAL_YARDS_INT;
                 // Above 1760 yd the grid is counted from one mile, as with feet.
                 if (distance > 1760)
                 {
