@@ -419,7 +419,6 @@ namespace BraveRia.SpeedtrapAlert.Alerts
         {
             if (xElement != null)
             {
-                var dtf = new DateTimeFormatInfo();
                 // A freshly constructed NumberFormatInfo uses "." as the decimal separator and
                 // fixed infinity symbols. ToXml uses the same kind of instance, so numbers
                 // round-trip regardless of device locale.
@@ -983,7 +982,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                             else if (shortened)
                                 s = $"{distInFeet / FEET_IN_MILE:F2}{(showUnits ? "\u200A" + DescriptionItems[4] : "")}";
                             else if (distInFeet >= 5280)
-                                s = $"{(int)(distInFeet / 5280)}\u200A{DescriptionItems[4]}\u2009{distInFeet % 5280}\u200A{DescriptionItems[3]}";
+                                s = $"{distInFeet / 5280}\u200A{DescriptionItems[4]}\u2009{distInFeet % 5280}\u200A{DescriptionItems[3]}";
                             else
                                 s = $"{distInFeet}\u200A{DescriptionItems[3]}";
                         }
@@ -997,7 +996,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
                             else if (shortened)
                                 s = $"{distInYards / YARDS_IN_MILE:F2}{(showUnits ? "\u200A" + DescriptionItems[7] : "")}";
                             else if (distInYards >= 1760)
-                                s = $"{(int)(distInYards / 1760)}\u200A{DescriptionItems[7]}\u2009{distInYards % 1760}\u200A{DescriptionItems[6]}";
+                                s = $"{distInYards / 1760}\u200A{DescriptionItems[7]}\u2009{distInYards % 1760}\u200A{DescriptionItems[6]}";
                             else
                                 s = $"{distInYards}\u200A{DescriptionItems[6]}";
                         }
