@@ -1710,7 +1710,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
             // True when there was no usable route before this call: no query, a null polyline, or
             // an empty one.
-            bool hadRoute = (query == null) || (query.RoutePolyline == null) || (query.RoutePolyline.Length == 0);
+            bool hadNoRoute = (query == null) || (query.RoutePolyline == null) || (query.RoutePolyline.Length == 0);
 
             // The old query is reused only while the position stays inside its bounding box.
             // Otherwise every loaded network whose box contains the position is tried in order.
@@ -1766,8 +1766,8 @@ namespace BraveRia.SpeedtrapAlert.Detection
                 query = query.RoadNetwork.Query(query, location, dir);
 
 
-            // Same sense as hadRoute: true means the new query yields no usable route.
-            bool hasRoute = (query == null) || (query.RoutePolyline == null) || (query.RoutePolyline.Length == 0);
+            // Same sense as hadNoRoute: true means the new query yields no usable route.
+            bool hasNoRoute = (query == null) || (query.RoutePolyline == null) || (query.RoutePolyline.Length == 0);
 
             // The route cameras are recomputed before RoadNetworkQuery is published. This way
             // DetectSpeedtrapsOnRoute never pairs a new query with the old camera list.
@@ -1780,12 +1780,12 @@ namespace BraveRia.SpeedtrapAlert.Detection
             RoadNetworkQuery = query;
 
 
-            // hadRoute and hasRoute are both true when there is no usable route, despite their
-            // names. The event fires whenever a route now exists, or when the state flips between
+            // hadNoRoute and hasNoRoute are both true when there is no usable route, as their
+            // names say. The event fires whenever a route now exists, or when the state flips between
             // having and lacking one. Two successive empty results raise nothing.
-            if (!hasRoute || hadRoute ^ hasRoute) // != or xor (just to make it completely hard to understand)
+            if (!hasNoRoute || hadNoRoute ^ hasNoRoute) // != or xor (just to make it completely hard to understand)
             {
-                if (hasRoute)
+                if (hasNoRoute)
                 {
                     WayName = null;
                     WayMaxSpeed = 0;
