@@ -96,12 +96,12 @@ namespace BraveRia.SpeedtrapAlert.Detection
                     break;
 
 
-            int be = i1;
+            int lowerBound = i1;
             for (i1 = index + 1; i1 < cnt; i1++)
                 if (Math.Abs(Speedtraps[i1].Lat - lat) >= angle)
                     break;
 
-            int ae = i1;
+            int upperBound = i1;
 
 
             if (alsoThis)
@@ -113,7 +113,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
             }
 
 
-            for (i1 = be + 1; i1 < index; i1++)
+            for (i1 = lowerBound + 1; i1 < index; i1++)
             {
                 Speedtrap s = Speedtraps[i1];
                 if (s.Status != SpeedtrapStatus.Enabled)
@@ -132,7 +132,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
             }
 
 
-            for (i1 = index + 1; i1 < ae; i1++)
+            for (i1 = index + 1; i1 < upperBound; i1++)
             {
                 Speedtrap s = Speedtraps[i1];
                 if (s.Status != SpeedtrapStatus.Enabled)
@@ -996,12 +996,12 @@ namespace BraveRia.SpeedtrapAlert.Detection
         /// </summary>
         public static long[] GetAreaAheadQuadkeys(AleLocation location, double maxDetectionRange)
         {
-            double ccgRadius = maxDetectionRange / 2;
+            double radius = maxDetectionRange / 2;
 
-            double shift = ccgRadius - 100;
+            double shift = radius - 100;
 
             return SphereGridTile.CoverCircleByTiles(new Cartesian(location.PointTo(shift, location.Heading)),
-                                                     ccgRadius / Geomath.EarthRadius,
+                                                     radius / Geomath.EarthRadius,
                                                      LEVEL_QUADKEY_DETECTION)
                                                      .Select(t => t.QuadKey).ToArray();
         }
@@ -1036,7 +1036,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
             int cnt = speedtrapsByQuadkey.Count;
 
-            List<Speedtrap> finishMobiles = null;
+            List<Speedtrap> mobilesForStats = null;
             for (int i1 = 0; i1 < cnt; i1++)
             {
                 Speedtrap sp = speedtrapsByQuadkey[i1];
@@ -1047,14 +1047,14 @@ namespace BraveRia.SpeedtrapAlert.Detection
                 {
                     sp.Modified = DateTime.Now;
 
-                    if (finishMobiles == null)
-                        finishMobiles = new List<Speedtrap> { sp };
+                    if (mobilesForStats == null)
+                        mobilesForStats = new List<Speedtrap> { sp };
                     else
-                        finishMobiles.Add(sp);
+                        mobilesForStats.Add(sp);
                 }
             }
-            if (finishMobiles != null)
-                RaiseRequestSpeedtrapsStatsEvent(finishMobiles);
+            if (mobilesForStats != null)
+                RaiseRequestSpeedtrapsStatsEvent(mobilesForStats);
 
 
             for (int i1 = 0; i1 < cnt; i1++)
@@ -1292,13 +1292,13 @@ namespace BraveRia.SpeedtrapAlert.Detection
                 {
                     SpeedtrapExtra ext = speedtrap.ExtraInfo;
                     // The width falls back to 30 m when no positive half width is stored.
-                    double w = (ext != null) && (ext.HalfWidth > 0) ? ext.HalfWidth : 30;
+                    double halfWidth = (ext != null) && (ext.HalfWidth > 0) ? ext.HalfWidth : 30;
 
                     // dist*sin(angle) is the offset perpendicular to the heading, not the distance
                     // travelled past the camera.
-                    double behind = distanceToCamera * Math.Sin(dir);
+                    double lateralOffset = distanceToCamera * Math.Sin(dir);
 
-                    return (behind <= w);
+                    return (lateralOffset <= halfWidth);
                 }
             }
 
