@@ -898,25 +898,25 @@ namespace BraveRia.SpeedtrapAlert.Detection
                         // zero-reliability realtime entries are purged before new ones are added.
                         if (e.LoadedSpeedtraps.Any(s => s.IsRealtime))
                         {
-                            Speedtrap[] spTmp = e.LoadedSpeedtraps.Where(s => RealtimeSpeedtrapsIds.Contains(s.Id)).ToArray();
-                            for (int i1 = 0; i1 < spTmp.Length; i1++) 
+                            Speedtrap[] known = e.LoadedSpeedtraps.Where(s => RealtimeSpeedtrapsIds.Contains(s.Id)).ToArray();
+                            for (int i1 = 0; i1 < known.Length; i1++) 
                             {
-                                var sp1 = spTmp[i1];
-                                if (sp1.Reliability <= 0.5)
+                                var loaded = known[i1];
+                                if (loaded.Reliability <= 0.5)
                                 {
-                                    var sp2 = this.Speedtraps.FirstOrDefault(s => s.Id == sp1.Id);
-                                    if (sp2 != null)
+                                    var stored = this.Speedtraps.FirstOrDefault(s => s.Id == loaded.Id);
+                                    if (stored != null)
                                     {
-                                        sp2.Reliability = sp1.Reliability;
-                                        sp2.Likes = sp1.Likes;
-                                        sp2.Dislikes = sp1.Dislikes;
-                                        sp2.Lifetime = sp1.Lifetime;
+                                        stored.Reliability = loaded.Reliability;
+                                        stored.Likes = loaded.Likes;
+                                        stored.Dislikes = loaded.Dislikes;
+                                        stored.Lifetime = loaded.Lifetime;
                                     }
                                 }
 
                                 // This removes from the incoming list, which is why the loop works
-                                // on the spTmp snapshot.
-                                e.LoadedSpeedtraps.Remove(sp1);
+                                // on the known snapshot.
+                                e.LoadedSpeedtraps.Remove(loaded);
                             }
 
 
@@ -1087,7 +1087,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
                     // front geometry, then the rear, marking the rear with Id 1.
                     if (geometryTest != null)
                     {
-                        Func<ICartesian, ICartesian, ICartesian, double, double, bool> geometryTest2 = (before, start, finish, angle, azimuth) =>
+                        Func<ICartesian, ICartesian, ICartesian, double, double, bool> headingTest = (before, start, finish, angle, azimuth) =>
                         {
                             if (Math.Abs(location.Heading.HeadingsDiff(azimuth, false)) < Math.PI / 4)
                                 return true;
@@ -1098,13 +1098,13 @@ namespace BraveRia.SpeedtrapAlert.Detection
                                    location.Heading.HeadingInRange(azimuth, a));
                         };
 
-                        geometryTest = location.TestPolyline(geometryTest.Id == 0 ? sp.ExtraInfo.Geometry : sp.ExtraInfo.GeometryFromRearSide, halfWidth / Geomath.EarthRadius, false, geometryTest2, geometryTest);
+                        geometryTest = location.TestPolyline(geometryTest.Id == 0 ? sp.ExtraInfo.Geometry : sp.ExtraInfo.GeometryFromRearSide, halfWidth / Geomath.EarthRadius, false, headingTest, geometryTest);
                         if (geometryTest.Fails > 1)
                             geometryTest = null;
                     }
                     else
                     {
-                        Func<ICartesian, ICartesian, ICartesian, double, double, bool> geometryTest2 = (before, start, finish, angle, azimuth) =>
+                        Func<ICartesian, ICartesian, ICartesian, double, double, bool> headingTest = (before, start, finish, angle, azimuth) =>
                         {
                             if (Math.Abs(location.Heading.HeadingsDiff(azimuth, false)) < Math.PI / 18)
                                 return true;
@@ -1115,10 +1115,10 @@ namespace BraveRia.SpeedtrapAlert.Detection
                                    location.Heading.HeadingInRange(azimuth, a));
                         };
 
-                        geometryTest = location.TestPolyline(sp.ExtraInfo.Geometry, halfWidth / Geomath.EarthRadius, false, geometryTest2);
+                        geometryTest = location.TestPolyline(sp.ExtraInfo.Geometry, halfWidth / Geomath.EarthRadius, false, headingTest);
                         if ((geometryTest == null) && (sp.ExtraInfo.GeometryFromRearSide != null))
                         {
-                            geometryTest = location.TestPolyline(sp.ExtraInfo.GeometryFromRearSide, halfWidth / Geomath.EarthRadius, false, geometryTest2);
+                            geometryTest = location.TestPolyline(sp.ExtraInfo.GeometryFromRearSide, halfWidth / Geomath.EarthRadius, false, headingTest);
                             if (geometryTest != null)
                                 geometryTest.Id = 1;
                         }
@@ -1214,11 +1214,11 @@ namespace BraveRia.SpeedtrapAlert.Detection
                                 {
                                     if (query.RoutePolyline != null)
                                     {
-                                        var tmp = query.CurrentWay;
+                                        var way = query.CurrentWay;
                                         // On a way of type 1, a camera is rejected when it lies
                                         // outside the route's first-to-last section or more than
                                         // 75 m off the route polyline.
-                                        if ((tmp != null) && (tmp.WayType == 1))
+                                        if ((way != null) && (way.WayType == 1))
                                         {
                                             Cartesian cartesian = sp.AsCartesian();
                                             double _;
@@ -1311,7 +1311,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
             // same level-14 grouping that is keyed by the masked QuadKey.
             var covers = SphereGridTile.CoverPolylineByTiles(polyline, LEVEL_QUADKEY_DETECTION, 60 / Geomath.EarthRadius);
 
-            List<Speedtrap> tmp = new List<Speedtrap>();
+            List<Speedtrap> candidates = new List<Speedtrap>();
             lock (_LockObject)
             {
                 if (_GroupedSpeedtraps != null)
@@ -1320,7 +1320,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
                     {
                         var grp = _GroupedSpeedtraps[qk];
                         if (grp != null)
-                            tmp.AddRange(grp.Where(s => s.IsActive));
+                            candidates.AddRange(grp.Where(s => s.IsActive));
                     }
                 }
             }
@@ -1330,7 +1330,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
             // This lambda reads the captured sp, which the loop below sets before each
             // TestPolyline call. The test runs synchronously, so each camera is checked against
             // its own directions.
-            Func<ICartesian, ICartesian, ICartesian, double, double, bool> geometryTest = (before, start, finish, angle, azimuth) =>
+            Func<ICartesian, ICartesian, ICartesian, double, double, bool> directionTest = (before, start, finish, angle, azimuth) =>
             {
                 // DirType 0 means no direction, so any segment matches.
                 if (sp.DirType == 0)
@@ -1365,15 +1365,15 @@ namespace BraveRia.SpeedtrapAlert.Detection
                 }
                 if (!ok)
                 {
-                    double spv;
-                    if ((spv = sp.SecondDir) >= 0)
+                    double secondDir;
+                    if ((secondDir = sp.SecondDir) >= 0)
                     {
-                        ok = Math.Abs(spv.HeadingsDiff(azimuth, false)) < Math.PI / 6;
+                        ok = Math.Abs(secondDir.HeadingsDiff(azimuth, false)) < Math.PI / 6;
                         if (!ok)
                         {
                             ok = (before != null) &&
-                                 ((Math.Abs(spv.HeadingsDiff(a = before.AzimuthOnSphere(start), false)) < Math.PI / 6) ||
-                                 spv.HeadingInRange(azimuth, a));
+                                 ((Math.Abs(secondDir.HeadingsDiff(a = before.AzimuthOnSphere(start), false)) < Math.PI / 6) ||
+                                 secondDir.HeadingInRange(azimuth, a));
                         }
                     }
                 }
@@ -1384,7 +1384,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
             List<SpeedtrapOnRoute> result = new List<SpeedtrapOnRoute>();
 
             Cartesian cartesian = new Cartesian();
-            tmp.ForEach(sp1 =>
+            candidates.ForEach(sp1 =>
             {
                 cartesian.SetSpherical(sp1.Lat, sp1.Lon);
 
@@ -1392,7 +1392,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
                 // Cameras farther than 30 m from the polyline, or failing the direction test,
                 // yield a negative node and are skipped.
-                int node = cartesian.TestPolyline(polyline, 30 / Geomath.EarthRadius, SOFT_STRAIGHT_CONTROL, geometryTest, out _);
+                int node = cartesian.TestPolyline(polyline, 30 / Geomath.EarthRadius, SOFT_STRAIGHT_CONTROL, directionTest, out _);
                 if (node >= 0)
                 {
                     result.Add(new SpeedtrapOnRoute()
