@@ -88,7 +88,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 
             // This compares raw Lat against a radian angle, so Lat is assumed to be in radians
             // here.
-            const double angle = 100 / 6371e3;
+            const double angle = 100 / Geomath.EarthRadius;
 
             int i1;
             for (i1 = index - 1; i1 >= 0; i1--)

@@ -44,7 +44,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
 				var cos = Spherical.SphericalExtension.Cosine(polyline[i - 1], polyline[i]);
 
 				// Earth radius in meters
-				dist += Math.Acos(cos) * 6371000.0;
+				dist += Math.Acos(cos) * Spherical.Geomath.EarthRadius;
 			}
 
 			return dist + DistanceFromNode;
