@@ -279,8 +279,7 @@ namespace BraveRia.SpeedtrapAlert.Detection
                 {
                     next = chain[i1];
 
-                    var nextRoute = next.Route;
-                    var current = nextRoute;
+                    var current = next.Route;
                     if (current == null)
                         current = BuildStraightRoute(next, null);
 

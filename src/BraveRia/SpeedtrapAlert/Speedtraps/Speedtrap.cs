@@ -749,7 +749,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
                 // Validated in degrees before conversion. Any failure here or a missing or
                 // mistyped key lands in the catch, so the record is dropped and null is returned.
                 if ((Math.Abs(lon) > 180) || (Math.Abs(lat) > 90) || (dir < 0) || (dir > 360))
-                    throw new System.InvalidOperationException();
+                    throw new InvalidOperationException();
                 object objTmp;
                 double speedLimit;
                 if (jsonObject.TryGetValue("Speed", out objTmp))
@@ -801,7 +801,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
         /// <returns></returns>
         public static Speedtrap FromJSON(string json)
         {
-            BraveRia.AleLexer.AleParser.AleExpressionParser parser = new AleExpressionParser
+            AleExpressionParser parser = new AleExpressionParser
             {
                 Text = json,
                 Options = 6u
@@ -810,7 +810,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
             AleTerm term = parser.Parse();
             // Only a top-level object literal that evaluates to a dictionary is accepted; anything
             // else yields null.
-            if ((term != null) && (term as AleTerm).TypeOfTerm == AleTermType.Operation && String.Compare((term as AleTerm).Value.ToString(), "BraveRia.AleParser.ObjectConst", StringComparison.OrdinalIgnoreCase) == 0 && (term as AleTerm).Evaluate(out AleTermResult result))
+            if ((term != null) && term.TypeOfTerm == AleTermType.Operation && String.Compare(term.Value.ToString(), "BraveRia.AleParser.ObjectConst", StringComparison.OrdinalIgnoreCase) == 0 && term.Evaluate(out AleTermResult result))
                 if (result.Value is Dictionary<string, object> dict) return FromJSON(dict);
             return null;
         }

@@ -266,10 +266,10 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
                             // Guid.Empty.
                             case "Pair":
                                 var s = kvp.Value.ToString();
-                                if (System.Guid.TryParse(s, out Guid g))
+                                if (Guid.TryParse(s, out Guid g))
                                     PairSpeedtrap = g;
                                 else if (s.EndsWith("0000"))
-                                    if (System.Guid.TryParse(s.Substring(0, s.Length - 4), out g))
+                                    if (Guid.TryParse(s.Substring(0, s.Length - 4), out g))
                                         PairSpeedtrap = g;
                                 break;
                             case "Violations":

@@ -127,7 +127,7 @@ namespace BraveRia.SpeedtrapAlert.Warning
 			get{
 				// Derived from Id, plus the section Id when present; the sign is dropped so the
 				// result is non-negative.
-				long res = (long)GetHashCode ();
+				long res = GetHashCode ();
 				if (Section != null)
 					res += Section.Id.GetHashCode ();
 				return res >= 0 ? res : -res;
