@@ -22,7 +22,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
       public static string[] DBTypeLabels;
 
       // generated properties
-      public System.Guid Id { get; set; }
+      public Guid Id { get; set; }
       // notifying propertie
       protected String _Name;
       protected String _Description;
@@ -226,7 +226,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
          get => _LastUpdated == DateTime.MinValue ? NO_VALUE : _LastUpdated.ToString("g");
       }
 
-      public override void OnDataContextChange(int changedValues, BraveRia.Mvvm.IModelDataContext value)
+      public override void OnDataContextChange(int changedValues, IModelDataContext value)
       {
          // Assumes the data context is a RadarSource; the method runs only with it set.
          RadarSource source = DataContext as RadarSource;

@@ -20,7 +20,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
       public static string [] SizeUnits;
 
       // generated properties
-      public System.Guid Id { get; set; }
+      public Guid Id { get; set; }
       // notifying properties
       protected bool _Active;
       protected String _Name;

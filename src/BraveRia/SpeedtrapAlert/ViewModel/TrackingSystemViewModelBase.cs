@@ -10,7 +10,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 	/// Formatted text lives in cached fields. Each setter rebuilds the text only when the value
 	/// would display differently, and raises change notifications only then.
 	/// </summary>
-	public class TrackingSystemViewModelBase : BraveRia.Mvvm.ViewModelBase
+	public class TrackingSystemViewModelBase : ViewModelBase
 	{
 		/// <summary>
 		/// Tolerance for comparing values already rounded to display precision, so float noise in
