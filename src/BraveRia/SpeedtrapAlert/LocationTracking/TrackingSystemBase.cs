@@ -210,7 +210,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 		{
 			int start;
 			double h = 1.0;
-			if (newLocation.MeasuredSpeed <= 40.0) return h;
+			if (newLocation.MeasuredSpeed <= MEDIUM_SPEED) return h;
 			double newChange = SpeedChange(newLocation.MeasuredSpeed, 0);
 			double absChange = Math.Abs(newChange);
 			if (absChange <= 0.1) return h;
@@ -245,7 +245,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 			// when the reference speed is below 1 km/h, to avoid dividing by a near-zero value.
 			if (_Locations.Count == 0 || backOfs >= _Locations.Count) return 1.0;
 			var pr = _Locations[_Locations.Count - backOfs - 1].KalmanSpeed;
-			if (pr < 1.0) return 1.0;
+			if (pr < ZERO_SPEED) return 1.0;
 			else return (speed - pr) / pr;
 		}
 
@@ -264,7 +264,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 				// TestSection gives an angular distance, so metres are divided by the Earth radius
 				// (6.371e6 m) to compare. A negative result means the point falls outside the
 				// section.
-				if (!(currDist >= 0.0 && currDist <= STRAIGHT_LINE_DEVIATION / 6.371e6))
+				if (!(currDist >= 0.0 && currDist <= STRAIGHT_LINE_DEVIATION / Geomath.EarthRadius))
 					return -1.0;
 				double d = _LocationsHistory[i].DistanceTo(cs);
 				// Points must move strictly away from the section start. Any step back or
@@ -276,7 +276,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 
 			// The new fix may stray from the chord cs-ce only by its own AllowedDeviation. The
 			// value is converted to radians, like the intermediate points above.
-			if (!(Math.Abs(location.TestSection(cs, ce)) <= location.AllowedDeviation / 6.371e6))
+			if (!(Math.Abs(location.TestSection(cs, ce)) <= location.AllowedDeviation / Geomath.EarthRadius))
 				return -1.0;
 
 			return cs.AzimuthTo(location);
@@ -524,10 +524,10 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 						newLocation.IgnorePosition = corr > 0;
 
 						// movements must correspond to GPS fix points vector, apply a penalty if something goes wrong
-						if (corr != 0 && newLocation.MeasuredSpeed < 5.0) // 5 kmh
+						if (corr != 0 && newLocation.MeasuredSpeed < LOW_SPEED) // 5 kmh
 						{
 							newLocation.MeasuredSpeed *= Math.Abs(Math.Cos(heading.HeadingsDiff(newLocation.Heading)));
-							if (newLocation.MeasuredSpeed < 1.0 || corr == 2) // 1 kmh
+							if (newLocation.MeasuredSpeed < ZERO_SPEED || corr == 2) // 1 kmh
 								newLocation.MeasuredSpeed = 0;
 						}
 
@@ -601,7 +601,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 
 			LoadRealtimes(newLocation, false);
 			RaiseNewLocationReceivedEvent(newLocation);
-			UpdateViewModels(1, null);
+			UpdateViewModels((int)TrackingSystemChangedValues.Live, null);
 
 			return result;
 		}
