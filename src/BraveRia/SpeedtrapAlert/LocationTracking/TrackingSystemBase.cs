@@ -244,9 +244,9 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 			// A value of 1.0 means "full change" when there is no reference, and it is also used
 			// when the reference speed is below 1 km/h, to avoid dividing by a near-zero value.
 			if (_Locations.Count == 0 || backOfs >= _Locations.Count) return 1.0;
-			var pr = _Locations[_Locations.Count - backOfs - 1].KalmanSpeed;
-			if (pr < ZERO_SPEED) return 1.0;
-			else return (speed - pr) / pr;
+			var previousSpeed = _Locations[_Locations.Count - backOfs - 1].KalmanSpeed;
+			if (previousSpeed < ZERO_SPEED) return 1.0;
+			else return (speed - previousSpeed) / previousSpeed;
 		}
 
 		protected double TestStraightMovement(AleLocation location)
@@ -443,7 +443,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 			LastAcquiredLocation = newLocation;
 			NoGPSSignal = !newLocation.IsValidPosition;
 			LocationProviderDisabled = false;
-			double b;
+			double timeInterval;
 			bool result = false;
 			if (newLocation.IsValidPosition)
 			{
@@ -457,7 +457,7 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 					bool emulateSpeed, newLocationHasSpeed;
 					double polling;
 					AleLocation prev_loc;
-					double dd;
+					double headingDistance;
 					newLocationHasSpeed = newLocation.HasSpeed;
 					emulateSpeed = !newLocationHasSpeed;
 
@@ -475,26 +475,26 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 						{
 							distanceDiff = prev_loc.DistanceAndAzimuthTo(newLocation, out heading);
 						}
-						DateTime cTimestap = newLocation.Timestamp;
-						TimeSpan sCorr = cTimestap.Subtract(prev_loc.Timestamp);
-						b = sCorr.TotalSeconds;
+						DateTime timestamp = newLocation.Timestamp;
+						TimeSpan elapsed = timestamp.Subtract(prev_loc.Timestamp);
+						timeInterval = elapsed.TotalSeconds;
 						if (emulateSpeed)
 						{
 							if (polling <= 1.0)
 							{
-							    cTimestap = newLocation.Timestamp;
-								sCorr = cTimestap.Subtract(prev_loc.Timestamp);
+							    timestamp = newLocation.Timestamp;
+								elapsed = timestamp.Subtract(prev_loc.Timestamp);
 								// Intervals that vary by 10 % or more from the polling time pool
 								// the irregular recent fixes, so a single short or long gap does
 								// not spike the speed.
-								if (Math.Abs(sCorr.TotalSeconds - polling) >= polling * TIMEINTERVAL_DEVIATION)
-									newLocation.MeasuredSpeed = AverageSpeedForInvalidPoints(distanceDiff, b, polling); // kph, time interval is not stable
-								else newLocation.MeasuredSpeed = distanceDiff * 3.6 / b; // kph, 1 s polling
+								if (Math.Abs(elapsed.TotalSeconds - polling) >= polling * TIMEINTERVAL_DEVIATION)
+									newLocation.MeasuredSpeed = AverageSpeedForInvalidPoints(distanceDiff, timeInterval, polling); // kph, time interval is not stable
+								else newLocation.MeasuredSpeed = distanceDiff * 3.6 / timeInterval; // kph, 1 s polling
 							}
-							else newLocation.MeasuredSpeed = distanceDiff * 3.6 / b; // kph, 1 s polling
+							else newLocation.MeasuredSpeed = distanceDiff * 3.6 / timeInterval; // kph, 1 s polling
 						}
 						newLocation.Distance = distanceDiff;
-						newLocation.TimeInterval = b;
+						newLocation.TimeInterval = timeInterval;
 
 						if (ValidLocationsNumber == 1)
 						{
@@ -512,15 +512,15 @@ namespace BraveRia.SpeedtrapAlert.LocationTracking
 						if (prev_loc.IgnorePosition)
 						{
 							prev_loc = LastValidGPSLocation;
-							dd = prev_loc.DistanceAndAzimuthTo(newLocation, out heading);
-							cTimestap = newLocation.Timestamp;
-							sCorr = cTimestap.Subtract(prev_loc.Timestamp);
-							b = sCorr.TotalSeconds;
+							headingDistance = prev_loc.DistanceAndAzimuthTo(newLocation, out heading);
+							timestamp = newLocation.Timestamp;
+							elapsed = timestamp.Subtract(prev_loc.Timestamp);
+							timeInterval = elapsed.TotalSeconds;
 						}
-						else dd = distanceDiff;
+						else headingDistance = distanceDiff;
 
 						// HEADING CORRECTION
-						newLocation.Heading = HeadingCorrectionByGeometry(heading, Heading, newLocation, dd, b, out corr);
+						newLocation.Heading = HeadingCorrectionByGeometry(heading, Heading, newLocation, headingDistance, timeInterval, out corr);
 						newLocation.IgnorePosition = corr > 0;
 
 						// movements must correspond to GPS fix points vector, apply a penalty if something goes wrong
