@@ -125,19 +125,19 @@ namespace BraveRia.SpeedtrapAlert.POI
 			get
 			{
 				// Code -2 can never be realtime, whatever bit 4 of Parameters holds.
-				return Code != -2 && (Parameters & 4u) != 0;
+				return Code != (int)POITypeCode.Eraser && (Parameters & (uint)POIParameters.Realtime) != 0;
 			}
 			set
 			{
 				// Setting true on code -2 falls to the else branch and clears bit 4, so the getter
 				// stays false.
-				if (value && Code != -2)
+				if (value && Code != (int)POITypeCode.Eraser)
 				{
-					Parameters |= 4u;
+					Parameters |= (uint)POIParameters.Realtime;
 				}
 				else
 				{
-					Parameters &= ~4u;
+					Parameters &= ~(uint)POIParameters.Realtime;
 				}
 			}
 		}
@@ -146,7 +146,7 @@ namespace BraveRia.SpeedtrapAlert.POI
 		#region Constructor
 		public POIType()
 		{
-			Code = -1;
+			Code = (int)POITypeCode.NotSpecified;
 			Name = null;
 			Parameters = 0;
 			Violations = 0;
@@ -174,7 +174,7 @@ namespace BraveRia.SpeedtrapAlert.POI
 			ColorArgb = POITypeDefaultColor((int)code);
 			if (code == POITypeCode.SectionCamera)
 			{
-				Parameters |= 16u;
+				Parameters |= (uint)POIParameters.AverageSpeedGeneric;
 			}
 			// This overload leaves SectionSpeedStart out of the bit 32 group, unlike the
 			// three-argument constructor.
@@ -183,7 +183,7 @@ namespace BraveRia.SpeedtrapAlert.POI
 				code == POITypeCode.SectionFinish ||
 				code == POITypeCode.SectionSpeedFinish)
 			{
-				Parameters |= 32u;
+				Parameters |= (uint)POIParameters.AverageSpeedDirected;
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace BraveRia.SpeedtrapAlert.POI
 			ColorArgb = POITypeDefaultColor((int)code);
 			if (code == POITypeCode.SectionCamera)
 			{
-				Parameters |= 16u;
+				Parameters |= (uint)POIParameters.AverageSpeedGeneric;
 			}
 			if (code == POITypeCode.SectionStart ||
 				code == POITypeCode.SectionMid ||
@@ -208,7 +208,7 @@ namespace BraveRia.SpeedtrapAlert.POI
 				code == POITypeCode.SectionSpeedFinish ||
 				code == POITypeCode.SectionSpeedStart)
 			{
-				Parameters |= 32u;
+				Parameters |= (uint)POIParameters.AverageSpeedDirected;
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace BraveRia.SpeedtrapAlert.POI
 		{
 			// Same defaults as the parameterless constructor, kept when the element is null or a
 			// value fails to parse; HideOnMap keeps its field default of false.
-			Code = -1;
+			Code = (int)POITypeCode.NotSpecified;
 			Name = null;
 			Parameters = 0;
 			Violations = 0;
@@ -311,15 +311,15 @@ namespace BraveRia.SpeedtrapAlert.POI
 
 			// Flag bits are ORed in after parsing, so these codes get bits 16 or 32 even when the
 			// stored Parameters lacks them.
-			if (Code == 4)
+			if (Code == (int)POITypeCode.SectionCamera)
 			{
-				Parameters |= 16u;
+				Parameters |= (uint)POIParameters.AverageSpeedGeneric;
 			}
-			if (Code == 100010 ||
-				Code == 100012 ||
-				Code == 100011)
+			if (Code == (int)POITypeCode.SectionStart ||
+				Code == (int)POITypeCode.SectionMid ||
+				Code == (int)POITypeCode.SectionFinish)
 			{
-				Parameters |= 32u;
+				Parameters |= (uint)POIParameters.AverageSpeedDirected;
 			}
 		}
 		/// <summary>
