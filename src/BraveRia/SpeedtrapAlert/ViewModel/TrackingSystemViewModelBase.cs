@@ -662,12 +662,12 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 		/// </summary>
 		protected bool FormatDistance(double newValue, double oldValue, ref string formatted)
 		{
-			bool amount = false;
+			bool largeUnits = false;
 			switch (RegionSystem.Units)
 			{
 				case UnitsType.Metric:
-					amount = newValue > 999;
-					if (amount)
+					largeUnits = newValue > 999;
+					if (largeUnits)
 					{
 						// Truncating rather than rounding means the shown value never exceeds the
 						// distance actually covered.
@@ -694,8 +694,8 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 					newValue = newValue * METERS_TO_FEET;
 					oldValue = oldValue * METERS_TO_FEET;
 
-					amount = newValue > 999;
-					if (amount)
+					largeUnits = newValue > 999;
+					if (largeUnits)
 					{
 						newValue = Math.Truncate(newValue * 100 / MILES_TO_FEET) / 100;
 					}
@@ -717,8 +717,8 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 					oldValue = oldValue * METERS_TO_YARDS;
 					newValue = newValue * METERS_TO_YARDS;
 
-					amount = newValue > 999;
-					if (amount)
+					largeUnits = newValue > 999;
+					if (largeUnits)
 					{
 						newValue = Math.Truncate(newValue * 100 / MILES_TO_YARDS) / 100;
 					}
@@ -743,7 +743,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 			{
 				// The number of decimals follows the unit chosen for the new value: two for large
 				// units, none for small ones.
-				formatted = newValue.ToString(amount ? "F2" : "F0");
+				formatted = newValue.ToString(largeUnits ? "F2" : "F0");
 			}
 
 			return result;
@@ -756,12 +756,12 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 		/// </summary>
 		protected bool FormatSmallDistance(double newValue, double oldValue, ref string formatted)
 		{
-			bool amount = false;
+			bool largeUnits = false;
 			switch(RegionSystem.Units)
 			{
 				case UnitsType.Metric:
-					amount = newValue >= 1000;
-					if (amount)
+					largeUnits = newValue >= 1000;
+					if (largeUnits)
 					{
 						newValue = Math.Truncate(newValue / 10) / 100;
 					}
@@ -783,8 +783,8 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 					newValue = newValue * METERS_TO_FEET;
 					oldValue = oldValue * METERS_TO_FEET;
 
-					amount = newValue >= 999;
-					if (amount)
+					largeUnits = newValue >= 999;
+					if (largeUnits)
 					{
 						newValue = Math.Truncate(newValue * 100 / MILES_TO_FEET) / 100;
 					}
@@ -806,8 +806,8 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 					oldValue = oldValue * METERS_TO_YARDS;
 					newValue = newValue * METERS_TO_YARDS;
 
-					amount = newValue >= 999;
-					if (amount)
+					largeUnits = newValue >= 999;
+					if (largeUnits)
 					{
 						newValue = Math.Truncate(newValue * 100 / MILES_TO_YARDS) / 100;
 					}
@@ -830,7 +830,7 @@ namespace BraveRia.SpeedtrapAlert.ViewModel
 			var result = string.IsNullOrEmpty(formatted) || Math.Abs(newValue - oldValue) > EPSILON;
 			if(result)
 			{
-				formatted = newValue.ToString(amount ? "F1" : "F2");
+				formatted = newValue.ToString(largeUnits ? "F1" : "F2");
 			}
 
 			return result;
