@@ -323,7 +323,7 @@ namespace BraveRia.SpeedtrapAlert
 	{	
 		public const double METERS_TO_FEET = 3.280839895013123;
 		public const double METERS_TO_YARDS = 1.0936132983377076;
-		public const double MILE_TO_KM = 0.621371192237334;
+		public const double KM_TO_MILES = 0.621371192237334;
 		public const double KMH_TO_MPH = 0.621371192237334;
 
 		public string Region { get; set; }
