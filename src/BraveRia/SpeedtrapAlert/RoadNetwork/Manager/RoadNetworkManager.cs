@@ -514,7 +514,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 						foreach (var file in res)
 						{
 							file.CommunicationCompleted += OnCommunicationCompleted;
-							file.UpdatedCompleted += OnFileUpdateCompleted;
+							file.UpdateCompleted += OnFileUpdateCompleted;
 						}
 					}
 					catch
@@ -566,7 +566,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 				foreach (var file in res)
 				{
 					file.CommunicationCompleted += OnCommunicationCompleted;
-					file.UpdatedCompleted += OnFileUpdateCompleted;
+					file.UpdateCompleted += OnFileUpdateCompleted;
 				}
 
 				Files = res;
@@ -794,7 +794,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 				// Register for future events
 				file.CommunicationCompleted += OnCommunicationCompleted;
-				file.UpdatedCompleted += OnFileUpdateCompleted;
+				file.UpdateCompleted += OnFileUpdateCompleted;
 
 				IterateViewModels((vm) => { vm.OnDataContextChange(ChangeType.Added, file); });
 			}
@@ -815,7 +815,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 					// Unregister for events
 					file.CommunicationCompleted -= OnCommunicationCompleted;
-					file.UpdatedCompleted -= OnFileUpdateCompleted;
+					file.UpdateCompleted -= OnFileUpdateCompleted;
 
 					IterateViewModels((vm) => { vm.OnDataContextChange(ChangeType.Deleted, file); });
 
@@ -850,7 +850,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 					foreach (var f in Files)
 					{
 						f.CommunicationCompleted -= OnCommunicationCompleted;
-						f.UpdatedCompleted -= OnFileUpdateCompleted;
+						f.UpdateCompleted -= OnFileUpdateCompleted;
 					}
 
 					Files.Clear();
