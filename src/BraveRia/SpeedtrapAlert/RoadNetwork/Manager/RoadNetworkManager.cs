@@ -212,7 +212,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 				if (int.TryParse(s2, out n))
 				{
-					((RoadNetworkFileBase)res).LoadState = (n == 0 ? RoadNetworkFileLoadState.Incomplete : RoadNetworkFileLoadState.Complete);
+					res.LoadState = (n == 0 ? RoadNetworkFileLoadState.Incomplete : RoadNetworkFileLoadState.Complete);
 				}
 			}
 
@@ -240,7 +240,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 				// we need a valid XML document
 				if (xRoot == null || string.Compare(xRoot.Name.LocalName, "Contents", StringComparison.OrdinalIgnoreCase) != 0)
-					throw new System.Xml.XmlException();
+					throw new XmlException();
 
 				xNode = xRoot.FirstNode;
 
@@ -253,9 +253,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 						continue;
 					}
 				
-					XElement xFile = xNode as XElement;
-
-					xRoot = xFile;
+					xRoot = xNode as XElement;
 
 					// for every child of root node
 					if (xRoot == null || !string.Equals(xRoot.Name.LocalName, "File", StringComparison.OrdinalIgnoreCase))
@@ -329,14 +327,14 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 					if (xChild == null)
 						continue;
 
-					var tt = xChild.Value.Trim().Split('.');
+					var versionParts = xChild.Value.Trim().Split('.');
 
 					uint majorVer;
 					uint minorVer;
 
 					uint fileVersion;
 
-					if (tt.Length != 2 || !uint.TryParse(tt[0], out majorVer) || !uint.TryParse(tt[1], out minorVer))
+					if (versionParts.Length != 2 || !uint.TryParse(versionParts[0], out majorVer) || !uint.TryParse(versionParts[1], out minorVer))
 						continue;
 
 					// Major version goes in the high 16 bits and minor in the low 16, so comparing
@@ -410,7 +408,7 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 
 			// we need a valid XML document with <contents> tag
 			if (xRoot == null || string.Compare(xRoot.Name.LocalName, "Contents", StringComparison.OrdinalIgnoreCase) != 0)
-				throw new System.Xml.XmlException();
+				throw new XmlException();
 
 			// list
 			List<T> list = new List<T>();
@@ -655,10 +653,8 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork.Manager
 			bool loaded;
 			using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
 			{
-				foreach (var f in files)
+				foreach (var file in files)
 				{
-					var file = (RoadNetworkFileBase)f;
-
 					var roadnetwork = new OSMRoadNetwork()
 					{
 						Id = file.Id,
