@@ -76,11 +76,11 @@ namespace BraveRia.Format
 				}
 			}
 
-            if (value < (long)1024)
+            if (value < 1024)
 			    return value.ToString () + " " + SizeUnits[0]; // bytes Abrev.
-            if (value < (long)1048576)
+            if (value < 1048576)
 		        return (value / 1024F).ToString ("F2") + " " + SizeUnits[1]; // KB Abrev.
-		    if (value < (long)1048576000)
+		    if (value < 1048576000)
 			{	
 				// MB Abrev.
 				float v = value / 1048576F;
@@ -100,7 +100,7 @@ namespace BraveRia.Format
 		object IFormatProvider.GetFormat (Type formatType)
 		{
 			// Check whether a callback to IFormatProvider is being requested
-			return (formatType == typeof(ICustomFormatter) ? (object)this : null);
+			return (formatType == typeof(ICustomFormatter) ? this : null);
 		}
 
 		string HandleOtherFormats (string format, object arg)
