@@ -36,13 +36,12 @@ namespace BraveRia.SpeedtrapAlert.RadarSources
             // rather than an empty string.
             set
             {
-                string val = value;
-                if (!string.IsNullOrWhiteSpace(val))
+                if (!string.IsNullOrWhiteSpace(value))
                 {
                     // Splitting on commas with empty entries removed, then trimming, turns " a, ,b
                     // " into ["a","b"]; whitespace-only entries are dropped before trimming, so no
                     // empty region survives.
-                    List<string> regions = new List<string>(val.Split(',', StringSplitOptions.RemoveEmptyEntries));
+                    List<string> regions = new List<string>(value.Split(',', StringSplitOptions.RemoveEmptyEntries));
                     regions.RemoveAll(r => string.IsNullOrWhiteSpace(r));
                     _Regions = regions.ToArray();
                     for (int i = 0; i < _Regions.Length; ++i)
@@ -74,8 +73,7 @@ namespace BraveRia.SpeedtrapAlert.RadarSources
         {
             // OnlyMyPoints is formatted with bool.ToString, giving "True" or "False" in the query;
             // Account is URL-encoded.
-            string urlData = string.Format(QueryParamsFormat, OnlyMyPoints, WebUtility.UrlEncode(Account));
-            return SourceUrl + urlData;
+            return SourceUrl + string.Format(QueryParamsFormat, OnlyMyPoints, WebUtility.UrlEncode(Account));
         }
 
         protected override bool GetSourceContent()

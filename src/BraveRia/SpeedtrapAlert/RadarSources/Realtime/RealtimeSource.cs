@@ -50,8 +50,7 @@ namespace BraveRia.SpeedtrapAlert.RadarSources.Realtime
         {
             // Invariant number formatting keeps the decimal point a dot whatever the device
             // culture; Region must be non-null because ToLower is called on it.
-            string urlData = string.Format(System.Globalization.CultureInfo.InvariantCulture.NumberFormat, QueryParamsFormat, QueryParams.AppId, QueryParams.Longitude, QueryParams.Latitude, QueryParams.Range, QueryParams.Region.ToLower(), QUERY_PARAM_UNIQUEKEY, UniqueKey());
-            return SourceUrl + urlData;
+            return SourceUrl + string.Format(System.Globalization.CultureInfo.InvariantCulture.NumberFormat, QueryParamsFormat, QueryParams.AppId, QueryParams.Longitude, QueryParams.Latitude, QueryParams.Range, QueryParams.Region.ToLower(), QUERY_PARAM_UNIQUEKEY, UniqueKey());
         }
 
         protected override bool GetSourceContent()
