@@ -33,8 +33,8 @@ namespace SpeedtrapAlertAndroid.Activities {
         private const int REQUEST_CODE_EDIT_ALERT = 50;
 
         private RecyclerView AlertsList;
-        private SpeedtrapAlertAndroid.UIHelpers.AlertsListAdapter Adapter;
-        private SpeedtrapAlertAndroid.UIHelpers.RecyclerTouchHelper<Alert> TouchHelper;
+        private AlertsListAdapter Adapter;
+        private RecyclerTouchHelper<Alert> TouchHelper;
         private ObservableCollection<Alert> Alerts;
 
         private bool ListResetInProgress;
@@ -53,7 +53,7 @@ namespace SpeedtrapAlertAndroid.Activities {
             return App.Current.DetectionSystem.Speedtraps
             .GroupBy(st => st.Alert)
             .Select(grp => new { Alert = grp.Key, Number = grp.Count() })
-            .ToDictionary(g => g.Alert != null ? g.Alert.Id : System.Guid.Empty, g => g.Number);
+            .ToDictionary(g => g.Alert != null ? g.Alert.Id : Guid.Empty, g => g.Number);
         }
 
         /// <summary>
@@ -181,11 +181,11 @@ namespace SpeedtrapAlertAndroid.Activities {
 
                     // Only active sources whose NeedsUpdate reports false for today are reloaded
                     // from their binary files.
-                    var needUpdateSources = App.Current.RadarSourcesManager.Sources
+                    var upToDateSources = App.Current.RadarSourcesManager.Sources
                     .Where(s => s.Active && !s.NeedsUpdate(today))
                     .ToArray();
 
-                    App.Current.RadarSourcesManager.LoadFromBinaryFiles(needUpdateSources);
+                    App.Current.RadarSourcesManager.LoadFromBinaryFiles(upToDateSources);
                 });
 
                 if (!IsFinishing) {
@@ -221,10 +221,9 @@ namespace SpeedtrapAlertAndroid.Activities {
 
             AlertsList = FindViewById<RecyclerView>(Resource.Id.aledroid_alertslist_list);
 
-            var listLayoutManager = new LinearLayoutManager(this);
-            AlertsList.SetLayoutManager(listLayoutManager);
+            AlertsList.SetLayoutManager(new LinearLayoutManager(this));
             
-            Adapter = new SpeedtrapAlertAndroid.UIHelpers.AlertsListAdapter(Alerts, AmountStats(), App.Current.GraphicSystem.SpeedtrapMarkerIcons, App.Current.GraphicSystem.PriorityLevels);
+            Adapter = new AlertsListAdapter(Alerts, AmountStats(), App.Current.GraphicSystem.SpeedtrapMarkerIcons, App.Current.GraphicSystem.PriorityLevels);
             Adapter.AlertClick += OnAlertClick;
             Adapter.AlertActivation += OnAlertActivation;
 
@@ -566,7 +565,7 @@ namespace SpeedtrapAlertAndroid.Activities {
             StartActivityForResult(intent, REQUEST_CODE_EDIT_ALERT, null);
         }
 
-        private async void OnAlertActivation(object sender, SpeedtrapAlertAndroid.UIHelpers.AlertActivationEventArgs e) {
+        private async void OnAlertActivation(object sender, AlertActivationEventArgs e) {
 
             // The switch is locked until the change has been saved, so that quick repeated taps
             // cannot run overlapping enable and disable calls.
