@@ -11,8 +11,7 @@ namespace SpeedtrapAlertAndroid.Fragments
     {
         public override void OnCreatePreferences(Bundle savedInstanceState, string rootKey)
         {
-            int id = Resource.Xml.preferences;
-            SetPreferencesFromResource(id, rootKey);
+            SetPreferencesFromResource(Resource.Xml.preferences, rootKey);
 
             // Only keys that already have a stored value get a summary. Summaries set in the
             // preference XML are left as they are.
@@ -51,8 +50,7 @@ namespace SpeedtrapAlertAndroid.Fragments
                 // keys are reloaded by the settings object.
                 if (App.Current.Settings.DialogValues.ContainsKey(key))
                 {
-                    string val = sharedPreferences.GetString(key, null);
-                    pref.Summary = App.Current.Settings.SetDialogValueAndFormat(key, val);
+                    pref.Summary = App.Current.Settings.SetDialogValueAndFormat(key, sharedPreferences.GetString(key, null));
                 }
                 else
                     App.Current.Settings.UpdateSettingValue(key);
