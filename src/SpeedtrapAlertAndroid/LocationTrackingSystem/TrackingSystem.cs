@@ -94,12 +94,12 @@ namespace SpeedtrapAlertAndroid.LocationTrackingSystem
 			var res = loc != null && MapSource != null;
 			if (res)
 			{
-				var loc4 = new Location(loc.LocationProvider == LocationProviderType.Satellite ? LocationManager.GpsProvider : LocationManager.NetworkProvider);
-				loc4.Latitude = loc.Latitude;
-				loc4.Longitude = loc.Longitude;
-				loc4.Accuracy = (float)loc.Accuracy;
+				var mapLocation = new Location(loc.LocationProvider == LocationProviderType.Satellite ? LocationManager.GpsProvider : LocationManager.NetworkProvider);
+				mapLocation.Latitude = loc.Latitude;
+				mapLocation.Longitude = loc.Longitude;
+				mapLocation.Accuracy = (float)loc.Accuracy;
 
-				MapSource.RaiseOnLocationChangedEvent(loc4);
+				MapSource.RaiseOnLocationChangedEvent(mapLocation);
 			}
 
 			return res;
@@ -204,11 +204,11 @@ namespace SpeedtrapAlertAndroid.LocationTrackingSystem
 
 						// The last position is re-sent under the "network" provider so the map
 						// shows it as not coming from GPS.
-						var loc2 = new Location("network");
-						loc2.Latitude = loc.Latitude;
-						loc2.Longitude = loc.Longitude;
+						var networkLocation = new Location(LocationManager.NetworkProvider);
+						networkLocation.Latitude = loc.Latitude;
+						networkLocation.Longitude = loc.Longitude;
 
-						MapSource.RaiseOnLocationChangedEvent(loc2);
+						MapSource.RaiseOnLocationChangedEvent(networkLocation);
 
 						RaiseStateChangedEvent(TrackingSystemEventType.NoSignalDetected, null);
 					}
