@@ -7,9 +7,9 @@ namespace SpeedtrapAlertAndroid.LocationTrackingSystem
     /// </summary>
     public class TrackingSystemStateChangedEventArgs
     {
-        public SpeedtrapAlertAndroid.LocationTrackingSystem.TrackingSystemEventType EventType;
-        public BraveRia.SpeedtrapAlert.AleLocation NewLocation;
-        public SpeedtrapAlertAndroid.LocationTrackingSystem.TrackingSystem TrackingSystem;
+        public TrackingSystemEventType EventType;
+        public AleLocation NewLocation;
+        public TrackingSystem TrackingSystem;
     }
 
     /// <summary>
@@ -17,8 +17,8 @@ namespace SpeedtrapAlertAndroid.LocationTrackingSystem
     /// </summary>
     public class TrackingSystemMapUpdateEventArgs
     {
-        public BraveRia.SpeedtrapAlert.AleLocation NewLocation;
+        public AleLocation NewLocation;
         public double AverageHeading;
-        public SpeedtrapAlertAndroid.LocationTrackingSystem.TrackingSystem TrackingSystem;
+        public TrackingSystem TrackingSystem;
     }
 }
