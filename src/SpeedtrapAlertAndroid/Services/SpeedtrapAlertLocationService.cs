@@ -54,7 +54,7 @@ namespace SpeedtrapAlertAndroid.Services
 
             if (LocManager != null)
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+                if ((int)Build.VERSION.SdkInt >= 24)
                 {
                     if (_SatellitesStatusListener == null)
                     {
@@ -85,7 +85,7 @@ namespace SpeedtrapAlertAndroid.Services
         {
             if (LocManager != null)
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+                if ((int)Build.VERSION.SdkInt >= 24)
                 {
                     if (_SatellitesStatusListener != null)
                     {
@@ -129,7 +129,7 @@ namespace SpeedtrapAlertAndroid.Services
                     String channelId;
                     // Notification channels exist only from API 26. Below that the builder ignores
                     // the null channel id.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+                    if ((int)Build.VERSION.SdkInt >= 26)
                     {
                         channelId = ID_NOTIFICATION_CHANNEL;
                         NotificationChannel chan = new NotificationChannel(channelId, NAME_NOTIFICATION_CHANNEL, NotificationImportance.Default)
