@@ -108,15 +108,15 @@ namespace SpeedtrapAlertAndroid.CustomViews
                     else
                         size = _Distance.TextSize;
                     if (ta.HasValue(1))
-                        textColor = ta.GetColor(1, (int)Android.Graphics.Color.White);
+                        textColor = ta.GetColor(1, (int)Color.White);
                     else
-                        textColor = Android.Graphics.Color.White;
+                        textColor = Color.White;
 
                 }
                 catch (Exception)
                 {
                     size = _Distance.TextSize;
-                    textColor = Android.Graphics.Color.White;
+                    textColor = Color.White;
                 }
                 finally
                 {
@@ -128,7 +128,7 @@ namespace SpeedtrapAlertAndroid.CustomViews
             else
             {
                 size = _Distance.TextSize;
-                textColor = Android.Graphics.Color.White;
+                textColor = Color.White;
             }
 
             var metrics = new DisplayMetrics();

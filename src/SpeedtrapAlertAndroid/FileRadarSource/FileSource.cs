@@ -67,7 +67,7 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
                 if (length < 5)
                     return null;
                 ms.Seek(0, SeekOrigin.Begin);
-                using (var br = new BinaryReader(ms, System.Text.Encoding.UTF8))
+                using (var br = new BinaryReader(ms, Encoding.UTF8))
                 {
                     char[] buf = null;
                     int buflen, x, y, i;
@@ -298,7 +298,7 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
                 // SourceUrl holds a content URI from the picker. A persistable grant lets the file
                 // be reopened after the app restarts.
                 var url = Android.Net.Uri.Parse(BuildCompleteUrl());
-                var flags = Android.Content.ActivityFlags.GrantReadUriPermission | Android.Content.ActivityFlags.GrantWriteUriPermission;
+                var flags = ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission;
                 Context.ContentResolver.TakePersistableUriPermission(url, flags);
                 // Only OV2 is parsed as binary; every other format is handed on as raw text for
                 // later parsing.

@@ -56,7 +56,7 @@ namespace SpeedtrapAlertAndroid.UIHelpers
             return holder;
         }
 
-        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position, global::System.Collections.Generic.IList<Java.Lang.Object> payloads)
+        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position, IList<Java.Lang.Object> payloads)
         {
             // The payload overload of the base class is called only for partial binds; a full bind
             // arrives here from the two-argument overload with null.
