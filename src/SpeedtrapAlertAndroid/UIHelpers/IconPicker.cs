@@ -110,7 +110,7 @@ namespace SpeedtrapAlertAndroid.UIHelpers
     public class IconPicker
     {
         protected Context _Context;
-        protected RecyclerView _ColorsRecycler;
+        protected RecyclerView _IconsRecycler;
         protected IconsListAdapter _Adapter;
         protected AlertDialog _Dialog;
         protected EventHandler<int> OnIconClick;
@@ -134,14 +134,14 @@ namespace SpeedtrapAlertAndroid.UIHelpers
                                                           .SetView(DialogView)
                                                           .SetNegativeButton(closeButtonText, delegate { });
 
-            _ColorsRecycler = DialogView.FindViewById<RecyclerView>(listId);
-            _ColorsRecycler.SetLayoutManager(new GridLayoutManager(DialogView.Context, 6));
+            _IconsRecycler = DialogView.FindViewById<RecyclerView>(listId);
+            _IconsRecycler.SetLayoutManager(new GridLayoutManager(DialogView.Context, 6));
 
             // Selected is the position whose Key equals iconKey, or -1 if none; for keys 5, 9, 12
             // and iconKey 9 it is 1.
             _Adapter = new IconsListAdapter(icons, defaultBackground) { Selected = icons.Select(ic => ic.Key).ToList().FindIndex(key => key == iconKey) };
             _Adapter.IconClick += OnClick;
-            _ColorsRecycler.SetAdapter(_Adapter);
+            _IconsRecycler.SetAdapter(_Adapter);
 
             _Dialog = IconsDlg.Create();
         }
