@@ -119,12 +119,12 @@ namespace SpeedtrapAlertAndroid.CustomViews
                 _PixelDensity = metrics.Density;
             }
 
-            // The gap between bars equals ybar, a third of the height when there are more than 10
+            // The gap between bars is a third of the height when there are more than 10
             // bars, otherwise half. For example, 10 bars in 300x40 gives a 20 gap and (300-180)/10
             // = 12 wide bars.
-            float ybar = _BarsCount > 10 ? Height / 3.0f : Height / 2.0f;
-            float xbar = (Width - (_BarsCount - 1) * ybar) / _BarsCount;
-            float xstep = xbar + ybar;
+            float gap = _BarsCount > 10 ? Height / 3.0f : Height / 2.0f;
+            float barWidth = (Width - (_BarsCount - 1) * gap) / _BarsCount;
+            float xstep = barWidth + gap;
 
             // Lit bars count: any progress of 1% or more lights at least one bar, and 100% lights
             // all. For example, 0.5 with 10 bars gives 49*10/100+1 = 5.
@@ -137,7 +137,7 @@ namespace SpeedtrapAlertAndroid.CustomViews
             {
                 var bkgpaint = new Paint() { AntiAlias = true, Color = _Forecolor, Alpha = 64 };
                 bkgpaint.SetStyle(Paint.Style.Fill);
-                RectF brect = new RectF() { Left = 0, Top = 0, Bottom = Height, Right = xbar };
+                RectF brect = new RectF() { Left = 0, Top = 0, Bottom = Height, Right = barWidth };
 
                 for (int i = bars; i < _BarsCount; i++)
                 {
@@ -158,7 +158,7 @@ namespace SpeedtrapAlertAndroid.CustomViews
             {
                 var bkgpaint = new Paint() { AntiAlias = true, Color = _Forecolor };
                 bkgpaint.SetStyle(Paint.Style.Fill);
-                RectF brect = new RectF() { Left = 0, Top = 0, Bottom = Height, Right = xbar };
+                RectF brect = new RectF() { Left = 0, Top = 0, Bottom = Height, Right = barWidth };
 
                 for (int i = 0; i < bars; i++)
                 {
