@@ -42,7 +42,7 @@ namespace SpeedtrapAlertAndroid.Map
 
             // Within five zoom levels of MaxZoom, dots are drawn as larger anti-aliased circles
             // instead of small squares.
-            bool aliasing = (zoom + 5) >= this.MaxZoom;
+            bool antiAlias = (zoom + 5) >= this.MaxZoom;
 
             // north/west tile bounds
             var bounds = x.MercatorTileBounds(y, zoom);
@@ -57,15 +57,15 @@ namespace SpeedtrapAlertAndroid.Map
             Canvas canvas = new Canvas(image);
             Paint paint = new Paint
             {
-                AntiAlias = aliasing
+                AntiAlias = antiAlias
             };
             paint.SetStyle(Paint.Style.Fill);
             Rect rect = new Rect();
 
-            // Dot radius in pixels: 2 or 1, scaled by density. l is the full dot width, e.g.
-            // density 2 with aliasing gives d=4 and l=8.
-            int d = (int)((aliasing ? 2f : 1f) * _PixelDensity);
-            int l = d * 2;
+            // Dot radius in pixels: 2 or 1, scaled by density. diameter is the full dot width, e.g.
+            // density 2 with antiAlias gives radius=4 and diameter=8.
+            int radius = (int)((antiAlias ? 2f : 1f) * _PixelDensity);
+            int diameter = radius * 2;
 
             // draw only every n-th point of large groups
             int count = group.Count;
@@ -98,43 +98,43 @@ namespace SpeedtrapAlertAndroid.Map
 
                 paint.Color = Color.Argb((int)markerColor.Alpha(), (int)markerColor.Red(), (int)markerColor.Green(), (int)markerColor.Blue());
 
-                var px = (int)(Math.Floor(size * Math.Abs((speedtrap.Lon - w) / deltaLon))) - d;
+                var px = (int)(Math.Floor(size * Math.Abs((speedtrap.Lon - w) / deltaLon))) - radius;
 
                 n1 = Math.Sin(speedtrap.Lat);
-                var py = (int)(((0.5 - Math.Log((1 + n1) / (1 - n1)) / (4 * Math.PI)) * Math.Pow(2, zoom) - n) * size) - d;
+                var py = (int)(((0.5 - Math.Log((1 + n1) / (1 - n1)) / (4 * Math.PI)) * Math.Pow(2, zoom) - n) * size) - radius;
 
                 // Clamps the dot inside the tile so points on the edge are not cut off.
                 if (px < 0) px = 0;
-                else if ((px + l) > size) px = size - l;
+                else if ((px + diameter) > size) px = size - diameter;
                 if (py < 0) py = 0;
-                else if ((py + l) > size) py = size - l;
+                else if ((py + diameter) > size) py = size - diameter;
                 
-                if (aliasing)
+                if (antiAlias)
                 {
                     // Shifts back from the top-left corner to the circle centre.
-                    px += d;
-                    py += d;
-                    canvas.DrawCircle(px, py, d, paint);
+                    px += radius;
+                    py += radius;
+                    canvas.DrawCircle(px, py, radius, paint);
                 }
                 else
                 {
                     rect.Left = px;
-                    rect.Right = px + l;
+                    rect.Right = px + diameter;
                     rect.Top = py;
-                    rect.Bottom = py + l;
+                    rect.Bottom = py + diameter;
                     canvas.DrawRect(rect, paint);
                 }
             }
-            var bArray = new System.IO.MemoryStream();
+            var stream = new System.IO.MemoryStream();
 
-            image.Compress(Bitmap.CompressFormat.Png, 100, bArray);
+            image.Compress(Bitmap.CompressFormat.Png, 100, stream);
             // The tile holds only the PNG bytes, so the drawing objects are released here.
             paint.Dispose();
             canvas.Dispose();
             image.Dispose();
             // GetBuffer returns the whole internal buffer, which can be longer than the PNG data
             // written to it.
-            return new Tile(size, size, bArray.GetBuffer());
+            return new Tile(size, size, stream.GetBuffer());
         }
 
         public void Reset()
