@@ -36,8 +36,8 @@ namespace SpeedtrapAlertAndroid.UIHelpers
         /// </summary>
         public static (string DisplayedName, string DataString) GetFileProperties(Intent data, Context context)
         {
-            string FileName = null;
-            string FilePath = null;
+            string displayedName = null;
+            string dataString = null;
 
             var uri = data.Data;
 
@@ -46,16 +46,16 @@ namespace SpeedtrapAlertAndroid.UIHelpers
                 // Query may return null or an empty cursor for some providers.
                 if (cursor != null && cursor.MoveToFirst())
                 {
-                    FileName = cursor.GetString(cursor.GetColumnIndex(OpenableColumns.DisplayName));
+                    displayedName = cursor.GetString(cursor.GetColumnIndex(OpenableColumns.DisplayName));
                 }
             }
 
             // The URI string is returned only when a name was found, keeping the two values null
             // together.
-            if (FileName != null)
-                FilePath = data.DataString;
+            if (displayedName != null)
+                dataString = data.DataString;
 
-            return (FileName, FilePath);
+            return (displayedName, dataString);
         }
     }
 }

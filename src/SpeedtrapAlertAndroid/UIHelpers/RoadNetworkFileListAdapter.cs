@@ -65,12 +65,12 @@ namespace SpeedtrapAlertAndroid.UIHelpers
             var item = ViewModel.Items[position];
             // A null payload list means a full bind; any non-null list, even empty, means a
             // partial bind that only refreshes the progress bar and size progress text.
-            bool is_full_update = payloads == null;
+            bool fullUpdate = payloads == null;
 
             // The holder's view model is cleared while the views are set, so handlers on the
             // holder that read it see null until the bind finishes.
             theHolder.ViewModel = null;
-            if (is_full_update)
+            if (fullUpdate)
             {
                 theHolder.Name.Text = item.Name;
                 theHolder.Description.Text = item.Description;
