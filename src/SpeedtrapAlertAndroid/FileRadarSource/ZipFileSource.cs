@@ -65,11 +65,10 @@ namespace SpeedtrapAlertAndroid.FileRadarSource
         public Task<bool> OpenZipArchiveAsync(Context context, CancellationToken token)
         {
             // The token only stops the task from starting; once started, opening runs to the end.
-            Task<bool> task = Task.Run<bool>(() =>
+            return Task.Run<bool>(() =>
             {
                 return OpenZipArchive(context);
             }, token);
-            return task;
         }
 
         protected override void ReadFileStream()
