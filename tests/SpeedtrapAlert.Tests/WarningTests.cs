@@ -208,12 +208,12 @@ namespace SpeedtrapAlert.Tests
 			// A profile asking for speed near the limit stays silent below it.
 			var camera = Camera(0, 90);
 			camera.Alert = new Alert(1, "Camera", UnitsType.Metric) { FirstWarningRelativeSpeed = 5 };
-			Assert.False(camera.FirstAudibleAlertRequired2_(44, false));
-			Assert.True(camera.FirstAudibleAlertRequired2_(45, false));
+			Assert.False(camera.FirstAudibleAlertRequired(44, false));
+			Assert.True(camera.FirstAudibleAlertRequired(45, false));
 			// 3 mph below the 50 km/h limit is 45.2 km/h
 			camera.Alert = new Alert(1, "Camera", UnitsType.Imperial1) { FirstWarningRelativeSpeed = 3 };
-			Assert.False(camera.FirstAudibleAlertRequired2_(45, false));
-			Assert.True(camera.FirstAudibleAlertRequired2_(46, false));
+			Assert.False(camera.FirstAudibleAlertRequired(45, false));
+			Assert.True(camera.FirstAudibleAlertRequired(46, false));
 		}
 
 		[Fact]

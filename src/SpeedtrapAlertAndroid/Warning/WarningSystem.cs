@@ -238,7 +238,7 @@ namespace SpeedtrapAlertAndroid.Warning
 			// A type spoken every time, or a speed high enough for the profile (in megacity mode at
 			// least the limit).
 			w.VoiceWarningRequired = sp.AlwaysSpeakAlert ||
-				(sp.FirstAudibleAlertRequired2_(speed, false) && !(MegacityMode && w.SpeedLimit > 0 && speed < w.SpeedLimit));
+				(sp.FirstAudibleAlertRequired(speed, false) && !(MegacityMode && w.SpeedLimit > 0 && speed < w.SpeedLimit));
 			// A first warning given within the continuous warning's distance stands for both.
 			double contDistance = Alert.ContWarningDistanceMetric(alert, units);
 			if (w.VoiceWarningRequired && w.VoiceWarningDone == 0)

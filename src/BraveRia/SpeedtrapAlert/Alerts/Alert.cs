@@ -42,7 +42,7 @@ namespace BraveRia.SpeedtrapAlert.Alerts
 
         public const double METERS_TO_FEET = 3.280839895013123;
         public const double METERS_TO_YARDS = 1.0936132983377076;
-        public const double MILE_TO_KM = 0.621371192237334;
+        public const double KM_TO_MILES = 0.621371192237334;
 
         public const double FEET_IN_MILE = 5280;
         public const double YARDS_IN_MILE = 1760;
@@ -242,10 +242,10 @@ namespace BraveRia.SpeedtrapAlert.Alerts
         public string ContWarningFormatted => ContWarningDistance > 0 ? $"{FormatDistance(ContWarningDistance, _Units, true)}" : null;
         public string BeeperDistanceFormatted => $"{FormatDistance(BeeperDistance, _Units, true)}";
         /// <summary>
-        /// BeeperSpeed is held in the profile's units. Imperial values are divided by MILE_TO_KM to
+        /// BeeperSpeed is held in the profile's units. Imperial values are divided by KM_TO_MILES to
         /// get the metric value.
         /// </summary>
-        public double BeeperSpeedMetric => _Units == UnitsType.Metric ? BeeperSpeed : BeeperSpeed / MILE_TO_KM;
+        public double BeeperSpeedMetric => _Units == UnitsType.Metric ? BeeperSpeed : BeeperSpeed / KM_TO_MILES;
 
         /// <summary>
         /// Segments are joined with thin-space slashes in this order: first warning, then
@@ -1174,12 +1174,12 @@ namespace BraveRia.SpeedtrapAlert.Alerts
 
         public static double ToMetricSpeed(double x, UnitsType units)
         {
-            return units == UnitsType.Metric ? x : x / MILE_TO_KM;
+            return units == UnitsType.Metric ? x : x / KM_TO_MILES;
         }
 
         public static double FromMetricSpeed(double x, UnitsType units)
         {
-            return units == UnitsType.Metric ? x : x * MILE_TO_KM;
+            return units == UnitsType.Metric ? x : x * KM_TO_MILES;
         }
 
         public static double MaxDistanceMetric(UnitsType units)

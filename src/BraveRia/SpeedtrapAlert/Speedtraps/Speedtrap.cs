@@ -1104,7 +1104,7 @@ namespace BraveRia.SpeedtrapAlert.Speedtraps
         /// <param name="speed">Current speed in kilometres per hour.</param>
         /// <param name="truckmode">Truck mode active.</param>
         /// <returns></returns>
-        public bool FirstAudibleAlertRequired2_(double speed, bool truckmode)
+        public bool FirstAudibleAlertRequired(double speed, bool truckmode)
         {
             double sl = GetSpeedLimit(truckmode);
             // No bound alert means the first alert is always required. Otherwise a voice or sound
