@@ -8,6 +8,8 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BraveRia.SpeedtrapAlert;
+using BraveRia.SpeedtrapAlert.RoadNetwork;
+using BraveRia.SpeedtrapAlert.RoadNetwork.Manager;
 using SpeedtrapAlertAndroid;
 using SpeedtrapAlertAndroid.Activities;
 using Xunit;
@@ -91,6 +93,13 @@ namespace SpeedtrapAlert.Tests
 				for (; fix < 100 && detection.WayMaxSpeed == 50; fix++, Device.Pump(20))
 					Device.Fix(50.00005, 10.001 + fix * 0.0001, 30, 90);
 				Assert.Equal(40, detection.WayMaxSpeed);
+				// The update is kept in the list that the next start reads.
+				Until(() =>
+				{
+					var saved = new RoadNetworkManager<RoadNetworkFileBase>();
+					saved.LoadRoadNetworksList();
+					return saved.Files.Any(f => f.Version == (2u << 16) + 6);
+				});
 
 				Device.FindView("rn_ctx_menu", 1).PerformClick();
 				Assert.True(Device.SelectMenuItem("ctx_mnu_remove"));

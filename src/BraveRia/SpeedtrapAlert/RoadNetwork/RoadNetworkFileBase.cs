@@ -193,10 +193,10 @@ namespace BraveRia.SpeedtrapAlert.RoadNetwork
 			_Cancel = null;
 			UpdateViewModels(ModelPropertyChanged.PROP_STATE_CHANGED, this);
 
-			CommunicationCompleted?.Invoke(this, new CommunicationCompletedEventArgs() { Status = status });
-
 			if (newer != null)
 				UpdateCompleted?.Invoke(this, status == CommunicationStatus.Success);
+
+			CommunicationCompleted?.Invoke(this, new CommunicationCompletedEventArgs() { Status = status });
 		}
 
 		protected async Task Copy(Stream input, Stream output, Action<int> progress, CancellationToken token)
